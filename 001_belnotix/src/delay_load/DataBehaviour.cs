@@ -1,0 +1,11 @@
+using UnityEngine;
+using delay_load;
+
+namespace delay_load {
+    public class DataBehaviour : MonoBehaviour {
+        /// <summary>
+        /// Unity serializes this field, so the container's fields are saved with the object.
+        /// </summary>
+        public DataContainer data;
+    }
+}
