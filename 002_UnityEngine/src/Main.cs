@@ -4,7 +4,6 @@ using System;
 using System.IO;
 using System.Xml;
 using UnityEngine;
-using MM.DataCenter;
 using mygui2;
 
 #endregion

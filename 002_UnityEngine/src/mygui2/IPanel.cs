@@ -12,11 +12,11 @@ namespace mygui2
 
     public enum HideFlag
     {
-        None,                       //弹出时，不影响其它Panel的可视性也不影响3dCamera
-        HideUI,                     //弹出时，隐藏所有不能PopIgnore的UI
-        HideScene,                  //弹出时，隐藏所有能够HideByOther的3d物体Camera
-        HideAll,                    //弹出时，隐藏所有能HideByOther的3d物体，以及不能PopIgnore的UI
-        HideScene_IgnoreUpPanels,       //弹出后到该panel消失，除了HideByIgnore的panel，其它都会关闭3dCamera
+        None = 0,                   //弹出时，不影响其它Panel的可视性也不影响3dCamera
+        HideUI = 1,                 //弹出时，隐藏所有不能PopIgnore的UI
+        HideScene = 2,              //弹出时，隐藏所有能够HideByOther的3d物体Camera
+        HideAll = 3,                //弹出时，隐藏所有能HideByOther的3d物体，以及不能PopIgnore的UI
+        HideScene_IgnoreUpPanels = 64,  //弹出后到该panel消失，除了HideByIgnore的panel，其它都会关闭3dCamera
     }
 
     /// <summary>

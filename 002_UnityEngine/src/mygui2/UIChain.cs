@@ -7,65 +7,6 @@ using UnityEngine.UI;
 
 namespace mygui2 {
 
-public enum ShowMode {
-	Normal,			// 一般界面
-	Modal,			// 模态界面
-	ModalEffect,	// 效果模态界面; 脚本未加载时可以出现转圈的效果; 与 mygui 的 startup 类似
-};
-
-public enum HideFlag {
-	None = 0,
-
-	// HideUI 和 HideScene 类似, 都是隐藏其他界面, 但 HideUI 会隐藏所有 IPanel
-	// 类似新手引导界面, 可以用 HideUI, 引导 UI.
-
-	// 注: windows 模式下, 建议打开 gm 的引导 UI, 在手机模式下就能看到打开的什么什么界面了. 提示用的.
-
-	// HideScene 类似黑场幕布界面, 预览界面等, 会隐藏场景
-
-	// HideUI 和 HideScene 适合大部分界面使用, 类似 debug 界面, 注定要被 HideUI 掉的, 不用设置 Flag..
-	HideUI = 1,
-	HideScene = 2,
-
-	// HideScene_IgnoreUpPanels : 用在 HideScene 的界面邮, 当设置该 flag, 则上面的 panel 允许操作.
-	// 仅用于类似最顶层黑屏 panel 下方可以显示 Debug panel 界面, 虽然这么做并不科学, debug 模式下, 该 panel 仍然无法操作.
-	// 就是给个权限而已, 貌似比 UIChain.visible 强.
-	HideScene_IgnoreUpPanels = 64,
-}
-
-public interface IPanel {
-
-	PanelInfo info { get; }
-
-	// 界面的 depth
-	int depth { get; }
-
-	// 界面之间间隔距离, 相邻界面默认距离为 100
-	int thickness { get; }
-
-	// 当 UIChain.HideUI == true, 此界面仍然能看到
-	bool ignore_hide_ui { get; }
-
-	// 是否允许发生鼠标事件
-	bool mouseEnabled { get; }
-
-	// 过时
-	// 是否使用新分辨率, 未使用时强制使用 1024 为基准的 UI
-	bool useNewResolution { get; }
-
-	ShowMode showMode { get; }
-
-	HideFlag hideFlag { get; }
-
-	// 该界面生效时, 隐藏其他界面可达到的最                                        大alpha值(0~1), 仅当界面显示时有效, 界面隐藏时不会恢复
-	float hideAlpha { get; }
-	
-	float selfAlpha { get; }
-
-	void OnClickBelow(string btn_id);
-	bool OnPressBack();
-}
-
 public class PanelInfo {
 	public GameObject go;
 	public RectTransform rt;

@@ -146,6 +146,7 @@ namespace UnityEngine.EventSystems
         Width = 1,
         Height = 2,
         Both = 3,
+        FromParent = 4,
 
         //自身不足容器时,以自身的size为准;自身超出容器时,以容器size为准.
         ParentWidth = 5,

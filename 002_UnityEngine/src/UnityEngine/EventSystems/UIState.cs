@@ -218,7 +218,7 @@ namespace UnityEngine.EventSystems {
                 return;
             }
             _has_init = true;
-            _transform = this.transform;
+            _transform = base.transform;
             _rect_transform = _transform as RectTransform;
             _bhv_list = new List<UIBehaviour>();
 

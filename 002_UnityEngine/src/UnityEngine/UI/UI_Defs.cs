@@ -178,6 +178,7 @@ namespace UnityEngine.UI
         None,       //OnEnable保存（覆盖SavedOnDisable）,OnDisable不保存
         ByName,     //OnEnable不做任何处理，只OnDisable保存
         ByIndex,    //会改变UIState.index的含义
+        Disabled,   //不保存也不恢复
     }
 
     public enum TextExpandMode

@@ -1,0 +1,25 @@
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// Binary save/load of Unity values for the UI's Save/Load of component settings.
+/// </summary>
+public static class BinaryIOUtils
+{
+	// r, g, b, a as floats.
+	public static void Write(BinaryWriter bw, Color c)
+	{
+		bw.Write(c.r);
+		bw.Write(c.g);
+		bw.Write(c.b);
+		bw.Write(c.a);
+	}
+
+	public static Color Read_Color(BinaryReader br)
+	{
+		float r = br.ReadSingle();
+		float g = br.ReadSingle();
+		float b = br.ReadSingle();
+		return new Color(r, g, b, br.ReadSingle());
+	}
+}

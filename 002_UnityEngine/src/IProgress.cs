@@ -1,0 +1,8 @@
+/// <summary>
+/// Something that loads and can tell how much of its total size has arrived.
+/// </summary>
+public interface IProgress
+{
+	float GetLoaded();
+	float GetTotal();
+}

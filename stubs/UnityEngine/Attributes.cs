@@ -1,0 +1,83 @@
+// Stand-in for Unity's script attributes, UnityEvent and the small sub-namespaces the game's usings name.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
+	public sealed class RequireComponent : Attribute
+	{
+		public Type m_Type0, m_Type1, m_Type2;
+		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+	}
+	[AttributeUsage(AttributeTargets.Class, Inherited = false)]
+	public sealed class DisallowMultipleComponent : Attribute { }
+	public sealed class ExecuteInEditMode : Attribute { }
+	public sealed class AddComponentMenu : Attribute
+	{
+		public AddComponentMenu(string menuName) { }
+		public AddComponentMenu(string menuName, int order) { }
+	}
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class SerializeField : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class RangeAttribute : Attribute
+	{
+		public readonly float min, max;
+		public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+	}
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class TooltipAttribute : Attribute
+	{
+		public readonly string tooltip;
+		public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
+	}
+}
+
+namespace UnityEngine.Serialization
+{
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+	public sealed class FormerlySerializedAsAttribute : Attribute
+	{
+		public FormerlySerializedAsAttribute(string oldName) { }
+	}
+}
+
+namespace UnityEngine.Rendering
+{
+	public enum CullMode { Off = 0 }
+}
+
+// Only named by usings; a namespace exists in an assembly only through a type.
+namespace UnityEngine.Assertions { internal static class Placeholder { } }
+namespace UnityEngine.Sprites { internal static class Placeholder { } }
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
+
+	[Serializable]
+	public abstract class UnityEventBase
+	{
+		[NonSerialized] internal List<Delegate> listeners = new List<Delegate>();
+		public void RemoveAllListeners() { listeners.Clear(); }
+	}
+
+	// Runtime listeners only; they are called in the order added.
+	[Serializable]
+	public class UnityEvent : UnityEventBase
+	{
+		public void AddListener(UnityAction call) { listeners.Add(call); }
+		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
+		public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
+	}
+
+	[Serializable]
+	public abstract class UnityEvent<T0> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
+		public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
+		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0); }
+	}
+}
