@@ -22,7 +22,7 @@ public static class Player
 
 	public static Options Parse(string[] args)
 	{
-		var o = new Options { PlatformUrl = "http://127.0.0.1:8081/platform", ReportUrl = "" };
+		var o = new Options { PlatformUrl = "http://127.0.0.1:8081/platform.json", ReportUrl = "" };
 		for (int i = 0; i < args.Length; i++) {
 			switch (args[i]) {
 				case "--data": o.DataPath = args[++i]; break;
@@ -32,6 +32,7 @@ public static class Player
 				case "--platform-url": o.PlatformUrl = args[++i]; break;
 				case "--platform-url2": o.PlatformUrl2 = args[++i]; break;
 				case "--report-url": o.ReportUrl = args[++i]; break;
+				case "--workdir": Directory.SetCurrentDirectory(args[++i]); break;
 				default: throw new ArgumentException("unknown argument: " + args[i]);
 			}
 		}

@@ -9,15 +9,12 @@ namespace UnityEngine
 	// Plays the Unity player's part for the host program: scene reset, paths, the frame loop, IMGUI input.
 	public static class EngineHost
 	{
-		// Destroys every scene object at once (no messages), clears the resources cache, GUI records/queued clicks,
+		// Destroys every scene object at once (with OnDisable/OnDestroy), clears the resources cache, GUI records/queued clicks,
 		// Application.logMessageReceived subscribers, Exceptions; sets the paths, isEditor, screen size; Time back to 0.
 		public static void Reset(string persistentDataPath, string resourcesPath, bool isEditor, int screenWidth = 1280, int screenHeight = 720)
 		{
-			foreach (var go in Scene.AllObjects().ToList())
-			{
-				go.destroyed = true;
-				foreach (var c in go.comps) c.destroyed = true;
-			}
+			// The old scene unloads as Unity unloads one: OnDisable and OnDestroy reach its components.
+			foreach (var go in Scene.roots.ToArray()) Scene.DoDestroy(go);
 			Scene.roots.Clear();
 			Scene.destroyQueue.Clear();
 			Scene.coroutines.Clear();

@@ -38,3 +38,68 @@ public class LoaderRulesTests
 		Assert.Equal(text, Encoding.UTF8.GetString(ZipUtils.Decompress2(masked)));
 	}
 }
+
+public class LoaderVersionRulesTests
+{
+	[Fact]
+	public void VersionsPickTheChannelAndOsKeyBeforeTheOsKey()
+	{
+		var os = BuilderConfig.os_name;
+		var channel = BuilderConfig.ly_name + "-" + os;
+		Assert.Equal("1.2.0", VersionConfigUtils.ConvertVersion("path=x&" + os + "=1.1.0&" + channel + "=1.2.0"));
+		Assert.Equal("1.1.0", VersionConfigUtils.ConvertVersion("path=x&" + os + "=1.1.0"));
+		Assert.Equal("1.0.3", VersionConfigUtils.ConvertVersion("1.0.3"));
+		var config = new System.Collections.Generic.Dictionary<string, string> { { "oldest_version", "ios=2.0.0&" + os + "=1.5.0" } };
+		Assert.Equal("1.5.0", ConfigFileUtils.GetOldestVersion(config, "oldest_version"));
+		Assert.Null(ConfigFileUtils.GetOldestVersion(config, "default_version"));
+	}
+
+	[Fact]
+	public void VersionFilesKeepTheGameBaseVersion()
+	{
+		var remote = new RemoteIniFile();
+		remote.Load("share_assetbundles", new System.Collections.Generic.Dictionary<string, string> { { "share_assetbundles", "ios=8&" + BuilderConfig.os_name + "=7" } });
+		Assert.Equal("7", remote.GetDllVer());
+		var none = new RemoteIniFile();
+		none.Load("share_assetbundles", new System.Collections.Generic.Dictionary<string, string>());
+		Assert.Null(none.GetDllVer());
+
+		var path = Path.Combine(Directory.CreateTempSubdirectory().FullName, "version.txt");
+		var local = new LocalIniFile();
+		local.Load(path);
+		Assert.Null(local.GetDllVer());
+		local.SetDllVer("7");
+		var again = new LocalIniFile();
+		again.Load(path);
+		Assert.Equal("7", again.GetDllVer());
+	}
+
+	static bool Wait(WWWLoaderEx loader)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!loader.IsDone && clock.Elapsed.TotalSeconds < 10) System.Threading.Thread.Sleep(5);
+		return loader.IsDone;
+	}
+
+	[Fact]
+	public void WWWLoaderExRetriesThenSwitchesOnceToTheBackupAddress()
+	{
+		var server = new GameServer(LoaderTests.FreePort(), Path.Combine(LoaderTests.Repo, "stubs", "GameServer", "www"), null);
+		try {
+			var missing = new WWWLoaderEx(server.Prefix + "missing.txt", 0, null);
+			missing.max_retry = 3;
+			Assert.True(Wait(missing));
+			Assert.True(missing.HasError);
+			Assert.Equal(new[] { "GET /missing.txt", "GET /missing.txt?_retry=2", "GET /missing.txt?_retry=3" }, server.Requests);
+
+			server.Requests.Clear();
+			var backup = new WWWLoaderEx("http://127.0.0.1:" + LoaderTests.FreePort() + "/platform.json", 0, server.Prefix.Substring(7).TrimEnd('/'));
+			Assert.True(Wait(backup));
+			Assert.False(backup.HasError);
+			Assert.Contains("\"Local\"", backup.Text);
+			Assert.Equal(new[] { "GET /platform.json" }, server.Requests);
+		} finally {
+			server.Stop();
+		}
+	}
+}
