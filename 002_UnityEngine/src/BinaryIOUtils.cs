@@ -22,4 +22,22 @@ public static class BinaryIOUtils
 		float b = br.ReadSingle();
 		return new Color(r, g, b, br.ReadSingle());
 	}
+
+	// The count, then each string; a null array is written as empty.
+	public static void WriteArray(BinaryWriter bw, string[] arr)
+	{
+		int n = arr != null ? arr.Length : 0;
+		bw.Write(n);
+		for (int i = 0; i < n; i++) {
+			bw.Write(arr[i]);
+		}
+	}
+
+	public static void ReadArray(BinaryReader br, ref string[] arr)
+	{
+		arr = new string[br.ReadInt32()];
+		for (int i = 0; i < arr.Length; i++) {
+			arr[i] = br.ReadString();
+		}
+	}
 }

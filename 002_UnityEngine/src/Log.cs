@@ -47,6 +47,14 @@ public static class Log
 		}
 	}
 
+	// UI traces follow the Enable switch too.
+	public static void LogUI(string fmt, params object[] args)
+	{
+		if (Enable) {
+			Write("U", fmt, args);
+		}
+	}
+
 	public static void LogWarning(string fmt, params object[] args)
 	{
 		Write("W", fmt, args);

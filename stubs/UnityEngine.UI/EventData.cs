@@ -37,6 +37,8 @@ namespace UnityEngine.EventSystems
 
 		public InputButton button { get; set; }
 		public Vector2 position { get; set; }
+		public Vector2 delta { get; set; }
+		public bool eligibleForClick { get; set; }
 		public GameObject pointerPress { get; set; }
 		public RaycastResult pointerPressRaycast { get; set; }
 
@@ -61,6 +63,14 @@ namespace UnityEngine.EventSystems
 		public static readonly EventFunction<IPointerDownHandler> pointerDownHandler = (h, d) => h.OnPointerDown(Validate<PointerEventData>(d));
 		public static readonly EventFunction<IPointerUpHandler> pointerUpHandler = (h, d) => h.OnPointerUp(Validate<PointerEventData>(d));
 		public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, d) => h.OnPointerClick(Validate<PointerEventData>(d));
+		public static readonly EventFunction<IPointerEnterHandler> pointerEnterHandler = (h, d) => h.OnPointerEnter(Validate<PointerEventData>(d));
+		public static readonly EventFunction<IPointerExitHandler> pointerExitHandler = (h, d) => h.OnPointerExit(Validate<PointerEventData>(d));
+		public static readonly EventFunction<IBeginDragHandler> beginDragHandler = (h, d) => h.OnBeginDrag(Validate<PointerEventData>(d));
+		public static readonly EventFunction<IDragHandler> dragHandler = (h, d) => h.OnDrag(Validate<PointerEventData>(d));
+		public static readonly EventFunction<IEndDragHandler> endDragHandler = (h, d) => h.OnEndDrag(Validate<PointerEventData>(d));
+		public static readonly EventFunction<IDropHandler> dropHandler = (h, d) => h.OnDrop(Validate<PointerEventData>(d));
+		public static readonly EventFunction<ISubmitHandler> submitHandler = (h, d) => h.OnSubmit(d);
+		public static readonly EventFunction<ISelectHandler> selectHandler = (h, d) => h.OnSelect(d);
 
 		static bool IsHandler<T>(Component c) where T : IEventSystemHandler
 		{

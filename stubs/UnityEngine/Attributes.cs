@@ -32,6 +32,8 @@ namespace UnityEngine
 		public readonly string tooltip;
 		public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
 	}
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class HideInInspector : Attribute { }
 }
 
 namespace UnityEngine.Serialization

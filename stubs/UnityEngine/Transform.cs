@@ -57,6 +57,13 @@ namespace UnityEngine
 			list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
 		}
 
+		public void SetAsFirstSibling() { SetSiblingIndex(0); }
+		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
+
+		// Kept as set; positions and rects here do not scale with it.
+		internal Vector3 m_LocalScale = new Vector3(1, 1, 1);
+		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
+
 		// "a/b" path below this transform, inactive children included; null when missing.
 		public Transform FindChild(string name)
 		{
@@ -145,6 +152,18 @@ namespace UnityEngine
 		{
 			get { var p = AnchorReference + m_AnchoredPosition; return new Vector3(p.x, p.y, m_LocalPosition.z); }
 			set { m_AnchoredPosition = (Vector2)value - AnchorReference; m_LocalPosition.z = value.z; }
+		}
+
+		public enum Edge { Left, Right, Top, Bottom }
+
+		// Anchors both ends on that edge of the parent, then sets the size and the distance from the edge.
+		public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
+		{
+			int i = edge == Edge.Left || edge == Edge.Right ? 0 : 1;
+			bool far = edge == Edge.Right || edge == Edge.Top;
+			m_AnchorMin[i] = m_AnchorMax[i] = far ? 1 : 0;
+			m_SizeDelta[i] = size;
+			m_AnchoredPosition[i] = far ? -inset - size * (1 - m_Pivot[i]) : inset + size * m_Pivot[i];
 		}
 
 		public void SetSizeWithCurrentAnchors(Axis axis, float size)
