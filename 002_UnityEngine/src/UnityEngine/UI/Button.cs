@@ -201,6 +201,7 @@ namespace UnityEngine.UI
                 sprites.pressedSprite = (Sprite)ht["pressedSprite"];
                 sprites.highlightedSprite = (Sprite)ht["highlightedSprite"];
                 sprites.disabledSprite = (Sprite)ht["disabledSprite"];
+                spriteState = sprites;
             }
         }
 

@@ -1,0 +1,181 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+// Buttons, toggles, groups, tabs, number inputs and drag, driven by pointer events as the event system delivers them.
+public class ControlsTests
+{
+	// The screen logic of a panel: the broadcasts that reach the UIEventListener at the root, as "type sender".
+	class Screen : IUIEventHandler
+	{
+		public readonly List<string> Events = new List<string>();
+		public readonly List<UIEventData> Data = new List<UIEventData>();
+		public bool Veto;
+		public void HandleEvent(UIBehaviour sender, string type, UIEventData data)
+		{
+			Events.Add(type + " " + sender.name);
+			Data.Add(data);
+			if (type == "PreChange" && Veto) data.canceled = true;
+		}
+		public void HandleUpdate() { }
+	}
+
+	GameObject root;
+	Screen screen = new Screen();
+
+	public ControlsTests()
+	{
+		var o = Player.Parse(new string[0]);
+		EngineHost.Reset(o.DataPath, o.ResourcesPath, false);
+		new GameObject("UI EventSystem").AddComponent<EventSystem>();
+		root = new GameObject("panel", typeof(RectTransform));
+		root.AddComponent<UIEventListener>().SetHandler(screen);
+		screen.Events.Clear();
+		screen.Data.Clear();
+	}
+
+	static T Add<T>(string name, GameObject parent, bool active = true) where T : Component
+	{
+		var go = new GameObject(name, typeof(RectTransform));
+		go.SetActive(active);
+		go.transform.SetParent(parent.transform, false);
+		return go.AddComponent<T>();
+	}
+
+	static PointerEventData Pointer(float x = 0, float y = 0, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
+	{
+		return new PointerEventData(EventSystem.current) { button = button, position = new Vector2(x, y), eligibleForClick = true };
+	}
+
+	static void Frames(int n, float dt)
+	{
+		for (int i = 0; i < n; i++) EngineHost.RunFrame(dt);
+	}
+
+	static void Repeat(GameObject go, PointerEventData p)
+	{
+		ExecuteEvents.Execute<IPointerRepeatHandler>(go, p, (h, d) => h.OnPointerRepeat((PointerEventData)d));
+	}
+
+	Button NewButton(string name, GameObject parent = null)
+	{
+		var b = Add<Button>(name, parent ?? root);
+		b.targetGraphic = b.gameObject.AddComponent<Image>();
+		return b;
+	}
+
+	// ---- Button ----
+
+	[Fact]
+	public void ButtonClickReachesOnClickAndTheClickBroadcast()
+	{
+		var b = NewButton("ok");
+		int clicks = 0;
+		b.onClick.AddListener(() => clicks++);
+
+		EventSystem.current.Click(b.gameObject);
+
+		Assert.Equal(1, clicks);
+		Assert.Equal(new[] { "Click ok" }, screen.Events);
+		Assert.NotNull(screen.Data[0].pointerEventData);
+		b.MakeClick();
+		Assert.Equal(2, clicks);
+	}
+
+	[Fact]
+	public void ButtonRepeatsWhileHeldAndIgnoresOtherButtonsAndALockedButton()
+	{
+		var b = NewButton("plus");
+		int repeats = 0, clicks = 0;
+		b.onRepeat.AddListener(() => repeats++);
+		b.onClick.AddListener(() => clicks++);
+
+		Repeat(b.gameObject, Pointer());
+		Repeat(b.gameObject, Pointer());
+		Assert.Equal(2, repeats);
+		Assert.Equal(new[] { "Repeat plus", "Repeat plus" }, screen.Events);
+
+		ExecuteEvents.Execute(b.gameObject, Pointer(0, 0, PointerEventData.InputButton.Right), ExecuteEvents.pointerClickHandler);
+		Repeat(b.gameObject, Pointer(0, 0, PointerEventData.InputButton.Right));
+		b.interactable = false;
+		EventSystem.current.Click(b.gameObject);
+		Repeat(b.gameObject, Pointer());
+		Assert.Equal(0, clicks);
+		Assert.Equal(2, repeats);
+	}
+
+	[Fact]
+	public void ButtonTintsItsGraphicPerPointerState()
+	{
+		var b = NewButton("ok");
+		var cr = b.targetGraphic.canvasRenderer;
+		var colors = b.colors;
+		Assert.Equal(colors.normalColor, cr.GetColor());
+
+		ExecuteEvents.Execute(b.gameObject, Pointer(), ExecuteEvents.pointerEnterHandler);
+		Assert.Equal(colors.highlightedColor, cr.GetColor());
+		ExecuteEvents.Execute(b.gameObject, Pointer(), ExecuteEvents.pointerDownHandler);
+		Assert.Equal(colors.pressedColor, cr.GetColor());
+		ExecuteEvents.Execute(b.gameObject, Pointer(), ExecuteEvents.pointerUpHandler);
+		Assert.Equal(colors.highlightedColor, cr.GetColor());
+		ExecuteEvents.Execute(b.gameObject, Pointer(), ExecuteEvents.pointerExitHandler);
+		Assert.Equal(colors.normalColor, cr.GetColor());
+		b.interactable = false;
+		Assert.Equal(colors.disabledColor, cr.GetColor());
+	}
+
+	[Fact]
+	public void ButtonSubmitClicksAndHoldsThePressedLookForTheFadeTime()
+	{
+		var b = NewButton("ok");
+		int clicks = 0;
+		b.onClick.AddListener(() => clicks++);
+		var cr = b.targetGraphic.canvasRenderer;
+
+		ExecuteEvents.Execute(b.gameObject, new BaseEventData(EventSystem.current), ExecuteEvents.submitHandler);
+		Assert.Equal(1, clicks);
+		Assert.Equal(b.colors.pressedColor, cr.GetColor());
+		Frames(2, 0.04f);
+		Assert.Equal(b.colors.pressedColor, cr.GetColor());
+		Frames(2, 0.04f);
+		Assert.Equal(b.colors.normalColor, cr.GetColor());
+	}
+
+	[Fact]
+	public void ADelayedButtonClicksAfterTheDelayOncePerPress()
+	{
+		var b = NewButton("ok");
+		int clicks = 0;
+		b.onClick.AddListener(() => clicks++);
+		b.DelayInvokeTime = 0.1f;
+
+		EventSystem.current.Click(b.gameObject);
+		EventSystem.current.Click(b.gameObject);
+		Frames(2, 0.03f);
+		Assert.Equal(0, clicks);
+		Frames(3, 0.03f);
+		Assert.Equal(2, clicks);
+		Assert.Equal(new[] { "Click ok", "Click ok" }, screen.Events);
+	}
+
+	[Fact]
+	public void ButtonPropertiesRoundTripTheThreeSprites()
+	{
+		var b = NewButton("ok");
+		b.GetComponent<Image>().IsSpriteOverride = true;
+		var sprites = new SpriteState { pressedSprite = new Sprite(), highlightedSprite = new Sprite(), disabledSprite = new Sprite() };
+		b.spriteState = sprites;
+		var props = new Dictionary<string, object>();
+		b.SaveProperties(props);
+
+		var copy = NewButton("copy");
+		copy.LoadProperties(props);
+
+		Assert.Same(sprites.pressedSprite, copy.spriteState.pressedSprite);
+		Assert.Same(sprites.highlightedSprite, copy.spriteState.highlightedSprite);
+		Assert.Same(sprites.disabledSprite, copy.spriteState.disabledSprite);
+	}
+}
