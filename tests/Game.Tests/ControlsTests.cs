@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -58,6 +59,51 @@ public class ControlsTests
 	static void Repeat(GameObject go, PointerEventData p)
 	{
 		ExecuteEvents.Execute<IPointerRepeatHandler>(go, p, (h, d) => h.OnPointerRepeat((PointerEventData)d));
+	}
+
+	// The UI file format's saver and loader: components go by reference into a list, values into one stream.
+	class Store : IResourceSaverEx, IResourceLoaderEx
+	{
+		readonly List<Component> comps = new List<Component>();
+		int next;
+		public readonly MemoryStream Stream = new MemoryStream();
+		public void WriteComponent(Component comp) { comps.Add(comp); }
+		public Component ReadComponent() { return comps[next++]; }
+		public void WriteSprite(Sprite obj) { }
+		public void WriteTexture(Texture tex) { }
+		public void WriteClip(AnimationClip clip) { }
+		public void WritePrefab(GameObject go) { }
+		public void WriteFont(Font font) { }
+		public void WriteLang(string text, Component comp) { }
+		public IItemCreator ItemCreator { get { return null; } }
+		public Sprite ReadSprite() { return null; }
+		public Texture ReadTexture() { return null; }
+		public AnimationClip ReadClip() { return null; }
+		public string ReadPrefab() { return null; }
+		public Font ReadFont() { return null; }
+		public string ReadLang() { return null; }
+
+		public Store Save(params UIBehaviour[] items)
+		{
+			var bw = new BinaryWriter(Stream);
+			foreach (var c in items) c.Save(this, bw);
+			Stream.Position = 0;
+			return this;
+		}
+		public void Load(params UIBehaviour[] items)
+		{
+			var br = new BinaryReader(Stream);
+			foreach (var c in items) c.Load(this, br);
+			Assert.Equal(Stream.Length, Stream.Position);
+		}
+	}
+
+	static Store Bytes(params byte[] bytes)
+	{
+		var store = new Store();
+		store.Stream.Write(bytes, 0, bytes.Length);
+		store.Stream.Position = 0;
+		return store;
 	}
 
 	Button NewButton(string name, GameObject parent = null)
@@ -177,5 +223,51 @@ public class ControlsTests
 		Assert.Same(sprites.pressedSprite, copy.spriteState.pressedSprite);
 		Assert.Same(sprites.highlightedSprite, copy.spriteState.highlightedSprite);
 		Assert.Same(sprites.disabledSprite, copy.spriteState.disabledSprite);
+	}
+
+	// ---- ButtonScale ----
+
+	static float ScaleX(Component c) { return c.transform.localScale.x; }
+
+	[Fact]
+	public void ButtonScaleShrinksWhilePressedAndGrowsBackOnRelease()
+	{
+		var b = NewButton("ok");
+		var bs = b.gameObject.AddComponent<ButtonScale>();
+		int clicks = 0;
+		b.onClick.AddListener(() => clicks++);
+
+		ExecuteEvents.Execute(b.gameObject, Pointer(), ExecuteEvents.pointerEnterHandler);
+		EventSystem.current.Click(b.gameObject);
+		EngineHost.RunFrame(0.05f);
+		Assert.Equal(0.95f, ScaleX(bs), 3);
+		Assert.Equal(0, clicks);
+		EngineHost.RunFrame(0.06f);
+		Assert.Equal(1, clicks);
+		Assert.Equal(1f, ScaleX(bs), 3);
+
+		ExecuteEvents.Execute(b.gameObject, Pointer(), ExecuteEvents.pointerDownHandler);
+		Frames(3, 0.05f);
+		Assert.Equal(0.9f, ScaleX(bs), 3);
+		ExecuteEvents.Execute(b.gameObject, Pointer(), ExecuteEvents.pointerUpHandler);
+		EngineHost.RunFrame(0.05f);
+		Assert.Equal(0.95f, ScaleX(bs), 3);
+		EngineHost.RunFrame(0.05f);
+		Assert.Equal(1f, ScaleX(bs), 3);
+	}
+
+	[Fact]
+	public void ButtonScaleTakesTheScaleOfItsStyle()
+	{
+		var b = NewButton("small");
+		b.gameObject.SetActive(false);
+		var bs = b.gameObject.AddComponent<ButtonScale>();
+		Bytes(1, (byte)ButtonScaleStyle.small2).Load(bs);
+		b.gameObject.SetActive(true);
+
+		ExecuteEvents.Execute(b.gameObject, Pointer(), ExecuteEvents.pointerEnterHandler);
+		ExecuteEvents.Execute(b.gameObject, Pointer(), ExecuteEvents.pointerDownHandler);
+		Frames(3, 0.05f);
+		Assert.Equal(0.8f, ScaleX(bs), 3);
 	}
 }

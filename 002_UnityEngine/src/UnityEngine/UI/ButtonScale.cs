@@ -87,6 +87,11 @@ using UnityEngine.EventSystems;
         {
             base.OnEnable();
             m_button = gameObject.GetComponent<Button>();
+            //按样式取缩放值和动画时间
+            ButtonScaleInfo info = ButtonScaleUtil.GetScaleInfo(m_scaleStyle);
+            m_horizontalScale = info.m_horizontalScale;
+            m_verticalScale = info.m_verticalScale;
+            m_scaleTime = info.m_scaleTime;
             if (EnableDelay)
             {
                 // Delaying the click by the tween time lets the press animation play first.
