@@ -270,4 +270,167 @@ public class ControlsTests
 		Frames(3, 0.05f);
 		Assert.Equal(0.8f, ScaleX(bs), 3);
 	}
+
+	// ---- Toggle and ToggleGroup ----
+
+	Toggle NewToggle(string name, GameObject parent, ToggleGroup group = null)
+	{
+		var t = Add<Toggle>(name, parent);
+		t.graphic = Add<Image>("mark", t.gameObject);
+		if (group != null) t.group = group;
+		return t;
+	}
+
+	ToggleGroup NewGroup(string name, params string[] toggles)
+	{
+		var g = Add<ToggleGroup>(name, root);
+		foreach (var t in toggles) NewToggle(t, g.gameObject, g);
+		screen.Events.Clear();
+		return g;
+	}
+
+	static Toggle T(ToggleGroup g, string name) { return g.GetAllToggles().First(t => t.name == name); }
+	static string On(ToggleGroup g) { return string.Join(",", g.GetSelectedItemList().Select(t => t.name)); }
+
+	[Fact]
+	public void AToggleFlipsOnClickShowsItsMarkAndCanBeVetoed()
+	{
+		var t = NewToggle("sound", root);
+		var values = new List<bool>();
+		t.onValueChanged.AddListener(values.Add);
+		EngineHost.RunFrame(0.03f);
+		Assert.Equal(0f, t.graphic.canvasRenderer.GetAlpha());
+
+		EventSystem.current.Click(t.gameObject);
+		Assert.True(t.isOn);
+		Assert.Equal(1f, t.graphic.canvasRenderer.GetAlpha());
+		Assert.Equal(new[] { true }, values);
+		Assert.Equal(new[] { "PreChange sound", "Change sound", "Click sound" }, screen.Events);
+
+		screen.Events.Clear();
+		screen.Veto = true;
+		EventSystem.current.Click(t.gameObject);
+		Assert.True(t.isOn);
+		Assert.Equal(new[] { "PreChange sound", "Click sound" }, screen.Events);
+	}
+
+	[Fact]
+	public void AGroupKeepsOneSelectedAndReportsOneChangePerClick()
+	{
+		var g = NewGroup("tabs", "a", "b", "c");
+		int changes = 0;
+		g.onChanged.AddListener(() => changes++);
+		T(g, "a").isOn = true;
+		Assert.Equal(1, changes);
+		Assert.False(g.ChangeFromClick);
+		Assert.Empty(screen.Events);
+
+		EventSystem.current.Click(T(g, "b").gameObject);
+		Assert.Equal("b", On(g));
+		Assert.Equal(0f, T(g, "a").graphic.canvasRenderer.GetAlpha());
+		Assert.Equal(2, changes);
+		Assert.True(g.ChangeFromClick);
+		Assert.Equal(new[] { "PreChange tabs", "Change tabs", "Click b" }, screen.Events);
+		Assert.Same(T(g, "b"), screen.Data[1].item);
+
+		// The only one on can't be switched off: the click still arrives.
+		screen.Events.Clear();
+		EventSystem.current.Click(T(g, "b").gameObject);
+		Assert.Equal("b", On(g));
+		Assert.Equal(new[] { "Click b" }, screen.Events);
+
+		screen.Veto = true;
+		EventSystem.current.Click(T(g, "c").gameObject);
+		Assert.Equal("b", On(g));
+		screen.Veto = false;
+		g.canChange = false;
+		EventSystem.current.Click(T(g, "c").gameObject);
+		Assert.Equal("b", On(g));
+		Assert.Equal(2, changes);
+	}
+
+	[Fact]
+	public void AGroupThatAllowsSwitchOffOrMultiSelectLetsTheClickedToggleFlipAlone()
+	{
+		var g = NewGroup("filters", "a", "b", "c");
+		g.allowSwitchOff = true;
+		EventSystem.current.Click(T(g, "b").gameObject);
+		EventSystem.current.Click(T(g, "b").gameObject);
+		Assert.Equal("", On(g));
+
+		g.allowMultiSelect = true;
+		EventSystem.current.Click(T(g, "c").gameObject);
+		EventSystem.current.Click(T(g, "a").gameObject);
+		Assert.Equal("a,c", On(g));
+		Assert.Equal(new[] { 0, 2 }, g.GetSelectedIndexList());
+	}
+
+	[Fact]
+	public void AGroupIsDrivenAndReadFromCode()
+	{
+		var g = NewGroup("tabs", "a", "b", "c");
+		T(g, "b").data = "page b";
+		g.SelectItemById("b");
+		Assert.Equal(1, g.GetSelectedItemIndex());
+		Assert.Equal("b", g.GetSelectedItemId());
+		Assert.Equal("page b", g.GetSelectedItemData());
+		g.SelectItemByIndex(2);
+		g.SelectItemByIndex(5);
+		Assert.Same(T(g, "c"), g.GetSelectedItem());
+		Assert.Equal(1, g.GetSelectedItemCount());
+
+		g.SetAllTogglesOn();
+		Assert.Equal(3, g.GetSelectedItemCount());
+		g.SetAllTogglesOff();
+		Assert.False(g.HasSelection());
+		Assert.Empty(screen.Events);
+	}
+
+	[Fact]
+	public void AGroupRemembersTheLastChoiceAcrossDisableAndEnable()
+	{
+		ToggleGroup.ClearSelectionHistory();
+		var g = NewGroup("tabs", "a", "b", "c");
+		g.saveMode = SelectionSaveMode.ByName;
+		EventSystem.current.Click(T(g, "c").gameObject);
+		g.enabled = false;
+		g.SetAllTogglesOff();
+		g.enabled = true;
+		Assert.Equal("c", On(g));
+
+		g.saveMode = SelectionSaveMode.ByIndex;
+		EventSystem.current.Click(T(g, "b").gameObject);
+		g.enabled = false;
+		g.SetAllTogglesOff();
+		g.enabled = true;
+		Assert.Equal("b", On(g));
+
+		// Nothing saved: the first one is picked.
+		g.enabled = false;
+		g.SetAllTogglesOff();
+		ToggleGroup.ClearSelectionHistory();
+		g.enabled = true;
+		Assert.Equal("a", On(g));
+	}
+
+	[Fact]
+	public void AReopenedPanelShowsTheTabLastChosen()
+	{
+		ToggleGroup.ClearSelectionHistory();
+		var g = NewGroup("tabs", "a", "b", "c");
+		g.saveMode = SelectionSaveMode.ByName;
+		g.gameObject.SetActive(false);
+		var prefab = Object.Instantiate(g.gameObject);
+		g.gameObject.SetActive(true);
+		EventSystem.current.Click(T(g, "b").gameObject);
+		Object.Destroy(g.gameObject);
+		EngineHost.RunFrame(0.03f);
+
+		var again = Object.Instantiate(prefab);
+		again.name = "tabs";
+		again.transform.SetParent(root.transform, false);
+		again.SetActive(true);
+		EngineHost.RunFrame(0.03f);
+		Assert.Equal("b", On(again.GetComponent<ToggleGroup>()));
+	}
 }

@@ -82,6 +82,11 @@ namespace UnityEngine.UI
             RestoreSelection();
         }
 
+        // Member toggles enable after their group, so on a new panel they register only now.
+        protected override void Start () {
+            RestoreSelection();
+        }
+
         protected override void OnDisable () {
             // 记录此次选项
             SaveSelection();
