@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 // Buttons, toggles, groups, tabs, number inputs and drag, driven by pointer events as the event system delivers them.
-public class ControlsTests
+public class ControlsTests : System.IDisposable
 {
 	// The screen logic of a panel: the broadcasts that reach the UIEventListener at the root, as "type sender".
 	class Screen : IUIEventHandler
@@ -25,6 +25,7 @@ public class ControlsTests
 	}
 
 	GameObject root;
+	readonly List<string> errors = new List<string>();
 	Screen screen = new Screen();
 
 	public ControlsTests()
@@ -32,10 +33,18 @@ public class ControlsTests
 		var o = Player.Parse(new string[0]);
 		EngineHost.Reset(o.DataPath, o.ResourcesPath, false);
 		new GameObject("UI EventSystem").AddComponent<EventSystem>();
+		Application.logMessageReceived += (msg, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(msg); };
 		root = new GameObject("panel", typeof(RectTransform));
 		root.AddComponent<UIEventListener>().SetHandler(screen);
 		screen.Events.Clear();
 		screen.Data.Clear();
+	}
+
+	// No control may throw or log an error on the way.
+	public void Dispose()
+	{
+		Assert.Empty(EngineHost.Exceptions);
+		Assert.Empty(errors);
 	}
 
 	static T Add<T>(string name, GameObject parent, bool active = true) where T : Component
@@ -432,5 +441,111 @@ public class ControlsTests
 		again.SetActive(true);
 		EngineHost.RunFrame(0.03f);
 		Assert.Equal("b", On(again.GetComponent<ToggleGroup>()));
+	}
+
+	// ---- Tab looks and pages ----
+
+	// What the scene sets on a component's private fields.
+	static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+	}
+
+	[Fact]
+	public void ToggleAnimEasesTheTabsOfAGroupBetweenTheirOffAndOnLooks()
+	{
+		var g = NewGroup("tabs", "a", "b");
+		var cfg = g.gameObject.AddComponent<ToggleAnimConfig>();
+		cfg.change_scale = cfg.change_alpha = cfg.move_to_last = true;
+		cfg.move_type = ToggleAnimConfig.Axis.Vert;
+		cfg.pos1 = 0;
+		cfg.pos2 = 10;
+		T(g, "a").isOn = true;
+		foreach (var t in g.GetAllToggles().ToArray())
+		{
+			t.gameObject.AddComponent<CanvasGroup>();
+			t.gameObject.AddComponent<ToggleAnim>();
+		}
+		var a = T(g, "a").GetComponent<RectTransform>();
+		var b = T(g, "b").GetComponent<RectTransform>();
+		Assert.Equal(1.2f, a.localScale.x, 3);
+		Assert.Equal(0.5f, b.GetComponent<CanvasGroup>().alpha, 3);
+		EngineHost.RunFrame(0.1f);
+
+		EventSystem.current.Click(b.gameObject);
+		Assert.Equal(1, b.GetSiblingIndex());
+		EngineHost.RunFrame(0.15f);
+		float rate = (float)System.Math.Sin(System.Math.PI / 4);
+		Assert.Equal(1 + 0.2f * rate, b.localScale.x, 3);
+		Assert.Equal(1.2f - 0.2f * rate, a.localScale.x, 3);
+		Assert.Equal(10 * rate, b.anchoredPosition.y, 3);
+		EngineHost.RunFrame(0.15f);
+		Assert.Equal(1.2f, b.localScale.x, 3);
+		Assert.Equal(1f, b.GetComponent<CanvasGroup>().alpha, 3);
+		Assert.Equal(1f, a.localScale.x, 3);
+		Assert.Equal(0.5f, a.GetComponent<CanvasGroup>().alpha, 3);
+	}
+
+	[Fact]
+	public void ToggleChangeStateColoursItsGraphicWhileTheToggleIsOn()
+	{
+		var t = NewToggle("t", root);
+		var label = Add<Image>("label", root);
+		label.color = new Color(0, 0, 0, 1);
+		label.gameObject.SetActive(false);
+		var cs = label.gameObject.AddComponent<ToggleChangeState>();
+		Set(cs, "m_Toggle", t);
+		Set(cs, "m_ChangType", ToggleChangeState.ChangType.ChangeColor);
+		label.gameObject.SetActive(true);
+
+		EventSystem.current.Click(t.gameObject);
+		Assert.Equal(TextStyleUtils.GetColor(TextStyleId.red1), label.color);
+		EventSystem.current.Click(t.gameObject);
+		Assert.Equal(new Color(0, 0, 0, 1), label.color);
+	}
+
+	[Fact]
+	public void ToggleSliderSlidesScalesAndFadesItsBarsWithTheToggle()
+	{
+		var t = NewToggle("switch", root);
+		var slider = t.gameObject.AddComponent<ToggleSlider>();
+		slider.move_bar = Add<RectTransform>("knob", t.gameObject);
+		slider.move_bar.sizeDelta = new Vector2(40, 20);
+		slider.size_bar = Add<RectTransform>("fill", t.gameObject);
+		slider.alpha_bar = Add<CanvasRenderer>("glow", t.gameObject);
+		EngineHost.RunFrame(0.05f);
+
+		EventSystem.current.Click(t.gameObject);
+		EngineHost.RunFrame(0.05f);
+		Assert.Equal(30f, slider.move_bar.offsetMin.x, 3);
+		Assert.Equal(0.5f, slider.size_bar.localScale.x, 3);
+		Assert.Equal(0.5f, slider.alpha_bar.GetAlpha(), 3);
+		EngineHost.RunFrame(0.05f);
+		Assert.Equal(60f, slider.move_bar.offsetMin.x, 3);
+		Assert.Equal(1f, slider.alpha_bar.GetAlpha(), 3);
+	}
+
+	[Fact]
+	public void ViewStackShowsThePageNamedAfterTheSelectedTab()
+	{
+		var g = NewGroup("tabs", "a", "b");
+		var stack = Add<ViewStack>("pages", root);
+		var pa = Add<RectTransform>("a", stack.gameObject).gameObject;
+		var pb = Add<RectTransform>("b", stack.gameObject).gameObject;
+		stack.toggleGroup = g;
+
+		T(g, "b").isOn = true;
+		Assert.True(pb.activeSelf);
+		Assert.False(pa.activeSelf);
+		Assert.Equal(0, pb.transform.GetSiblingIndex());
+
+		EventSystem.current.Click(T(g, "a").gameObject);
+		Assert.True(pa.activeSelf);
+		EngineHost.RunFrame(0.0625f);
+		Assert.Equal(0.5f, pa.GetComponent<CanvasGroup>().alpha, 3);
+		Assert.Equal(0.5f, pb.GetComponent<CanvasGroup>().alpha, 3);
+		Frames(3, 0.0625f);
+		Assert.Equal(1f, pa.GetComponent<CanvasGroup>().alpha, 3);
+		Assert.False(pb.activeSelf);
 	}
 }
