@@ -46,6 +46,10 @@ namespace UnityEngine.UI
 			return true;
 		}
 
+		// The settings file: after the base byte, the tint's pressed colour (ColorBlock.Save).
+		public override void Save(IResourceSaverEx saver, System.IO.BinaryWriter bw) { base.Save(saver, bw); m_Colors.Save(bw); }
+		public override void Load(IResourceLoaderEx loader, System.IO.BinaryReader br) { base.Load(loader, br); m_Colors.Load(br); }
+
 		// A click made by code; Button and Toggle say what a click does.
 		public virtual void MakeClick() { }
 

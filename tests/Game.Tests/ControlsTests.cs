@@ -548,4 +548,205 @@ public class ControlsTests : System.IDisposable
 		Assert.Equal(1f, pa.GetComponent<CanvasGroup>().alpha, 3);
 		Assert.False(pb.activeSelf);
 	}
+
+	// ---- Number entry ----
+
+	[Fact]
+	public void NumberInputStepsByClickAndRepeatAndKeepsItsTextInRange()
+	{
+		var box = Add<NumberInput>("count", root, false);
+		var input = Add<InputField>("input", box.gameObject);
+		var add = NewButton("add", box.gameObject);
+		var dec = NewButton("dec", box.gameObject);
+		Set(box, "m_Input", input);
+		Set(box, "m_BtnAdd", add);
+		Set(box, "m_BtnDec", dec);
+		box.MaxValue = 10;
+		box.gameObject.SetActive(true);
+
+		EventSystem.current.Click(add.gameObject);
+		Repeat(add.gameObject, Pointer());
+		Repeat(add.gameObject, Pointer());
+		Assert.Equal("5", input.text);
+		input.text = "150";
+		Assert.Equal("10", input.text);
+		Assert.False(add.interactable);
+		EventSystem.current.Click(add.gameObject);
+		Assert.Equal(10, box.Value);
+
+		box.MaxValue = 8;
+		Assert.Equal("8", input.text);
+		Assert.True(add.interactable == false && dec.interactable);
+		input.text = "abc";
+		Assert.Equal("0", input.text);
+		Assert.False(dec.interactable);
+	}
+
+	[Fact]
+	public void NumberSliderStepsItsSliderByOneWithinItsRange()
+	{
+		var box = Add<NumberSlider>("volume", root, false);
+		var slider = Add<Slider>("slider", box.gameObject);
+		slider.maxValue = 3;
+		var add = NewButton("add", box.gameObject);
+		var dec = NewButton("dec", box.gameObject);
+		Set(box, "m_Slider", slider);
+		Set(box, "m_BtnAdd", add);
+		Set(box, "m_BtnDec", dec);
+		box.gameObject.SetActive(true);
+
+		for (int i = 0; i < 4; i++) EventSystem.current.Click(add.gameObject);
+		Assert.Equal(3f, slider.value);
+		Assert.False(add.interactable);
+		EventSystem.current.Click(dec.gameObject);
+		Assert.Equal(2f, slider.value);
+		Assert.True(add.interactable && dec.interactable);
+	}
+
+	// ---- Pointer and drag relays ----
+
+	// A drag as the event system delivers it: one PointerEventData through begin, each move and end, then a drop where it ends.
+	static PointerEventData Drag(GameObject go, GameObject dropOn, params Vector2[] path)
+	{
+		var p = Pointer(path[0].x, path[0].y);
+		ExecuteEvents.ExecuteHierarchy(go, p, ExecuteEvents.beginDragHandler);
+		for (int i = 1; i < path.Length; i++)
+		{
+			p.delta = path[i] - p.position;
+			p.position = path[i];
+			ExecuteEvents.ExecuteHierarchy(go, p, ExecuteEvents.dragHandler);
+		}
+		ExecuteEvents.ExecuteHierarchy(go, p, ExecuteEvents.endDragHandler);
+		if (dropOn != null) ExecuteEvents.ExecuteHierarchy(dropOn, p, ExecuteEvents.dropHandler);
+		return p;
+	}
+
+	[Fact]
+	public void PointerEventHandlerBroadcastsPressAndRelease()
+	{
+		var h = Add<PointerEventHandler>("bg", root);
+		EventSystem.current.Click(h.gameObject);
+		Assert.Equal(new[] { "Down bg", "Up bg" }, screen.Events);
+		Assert.NotNull(screen.Data[1].pointerEventData);
+	}
+
+	[Fact]
+	public void DragEventHandlerReportsTheDragRateAndCancelsTheClickPastTenPixels()
+	{
+		var h = Add<DragEventHandler>("card", root);
+		((RectTransform)h.transform).sizeDelta = new Vector2(200, 100);
+		Drag(h.gameObject, null, new Vector2(100, 100), new Vector2(106, 108));
+		Assert.True(screen.Data[1].pointerEventData.eligibleForClick);
+
+		screen.Events.Clear();
+		var p = Drag(h.gameObject, null, new Vector2(100, 100), new Vector2(106, 108), new Vector2(150, 125));
+		Assert.False(p.eligibleForClick);
+		Assert.Equal(new[] { "Down card", "Drag card", "Drag card", "EndDrag card" }, screen.Events);
+		var drag = screen.Data.Last().drag_data;
+		Assert.Equal(new Vector2(0.5f, 0.5f), drag.GetTotalDragRate());
+		Assert.Equal(new Vector2(0.44f, 0.34f), drag.GetDeltaDragRate());
+
+		ExecuteEvents.Execute(h.gameObject, Pointer(), ExecuteEvents.dragHandler);
+		Assert.Equal(4, screen.Events.Count);
+	}
+
+	[Fact]
+	public void DragableAndDropableRaiseTheirStaticEvents()
+	{
+		var item = Add<Dragable>("item", root);
+		var slot = Add<Dropable>("slot", root);
+		var seen = new List<string>();
+		System.Action<Dragable, PointerEventData> begin = (d, p) => seen.Add("begin " + d.name), drag = (d, p) => seen.Add("drag " + d.name), end = (d, p) => seen.Add("end " + d.name);
+		System.Action<Dropable, PointerEventData> drop = (d, p) => seen.Add("drop " + d.name);
+		Dragable.OnBeginDragEvent += begin;
+		Dragable.OnDragEvent += drag;
+		Dragable.OnEndDragEvent += end;
+		Dropable.OnDropEvent += drop;
+		try
+		{
+			ExecuteEvents.Execute(item.gameObject, Pointer(), ExecuteEvents.dragHandler);
+			Drag(item.gameObject, slot.gameObject, Vector2.zero, new Vector2(30, 0));
+			Assert.Equal(new[] { "begin item", "drag item", "end item", "drop slot" }, seen);
+		}
+		finally
+		{
+			Dragable.OnBeginDragEvent -= begin;
+			Dragable.OnDragEvent -= drag;
+			Dragable.OnEndDragEvent -= end;
+			Dropable.OnDropEvent -= drop;
+		}
+	}
+
+	// ---- Settings save/load ----
+
+	static object Get(object target, string field)
+	{
+		return target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+	}
+
+	// One panel's controls, not yet shown: a pressed-scale button, a tab group with a switch toggle, a page stack, a number box.
+	UIBehaviour[] Panel(string name)
+	{
+		var p = Add<RectTransform>(name, root, false).gameObject;
+		var btn = NewButton("btn", p);
+		var g = Add<ToggleGroup>("tabs", p);
+		var t = NewToggle("a", g.gameObject);
+		return new UIBehaviour[] { btn, btn.gameObject.AddComponent<ButtonScale>(), g, t, t.gameObject.AddComponent<ToggleSlider>(),
+			Add<ViewStack>("pages", p), Add<NumberInput>("num", p) };
+	}
+
+	[Fact]
+	public void TheControlsSettingsComeBackFromTheirSavedBytes()
+	{
+		var src = Panel("src");
+		var btn = (Button)src[0];
+		var colors = btn.colors;
+		colors.pressedColor = new Color(1, 0, 0, 1);
+		btn.colors = colors;
+		Set(src[1], "m_scaleStyle", ButtonScaleStyle.small2);
+		src[1].enabled = false;
+		var g = (ToggleGroup)src[2];
+		g.allowSwitchOff = g.allowMultiSelect = true;
+		g.canChange = g.selectDefault = false;
+		g.saveMode = SelectionSaveMode.ByIndex;
+		var t = (Toggle)src[3];
+		t.isOn = true;
+		t.group = g;
+		var ts = (ToggleSlider)src[4];
+		ts.move_bar = ts.size_bar = (RectTransform)t.transform;
+		ts.alpha_bar = t.graphic.canvasRenderer;
+		var stack = (ViewStack)src[5];
+		stack.toggleTransition = ViewStack.ToggleTransition.None;
+		stack.toggleGroup = g;
+		stack.sub_name_arr = new[] { "x", "y" };
+		var num = (NumberInput)src[6];
+		Set(num, "m_Input", Add<InputField>("input", num.gameObject));
+		Set(num, "m_BtnAdd", btn);
+		num.ClickStep = 3;
+		num.RepeatStep = 4;
+		num.MinValue = 1;
+		num.MaxValue = 50;
+
+		var dst = Panel("dst");
+		new Store().Save(src).Load(dst);
+
+		Assert.Equal(new Color(1, 0, 0, 1), ((Button)dst[0]).colors.pressedColor);
+		Assert.Equal(ButtonScaleStyle.small2, Get(dst[1], "m_scaleStyle"));
+		Assert.False(dst[1].enabled);
+		var g2 = (ToggleGroup)dst[2];
+		Assert.True(g2.allowSwitchOff && g2.allowMultiSelect && !g2.canChange && !g2.selectDefault);
+		Assert.Equal(SelectionSaveMode.ByIndex, g2.saveMode);
+		var t2 = (Toggle)dst[3];
+		Assert.True(t2.isOn);
+		Assert.Same(g2, t2.group);
+		Assert.Same(t.graphic, t2.graphic);
+		Assert.Same(ts.alpha_bar, ((ToggleSlider)dst[4]).alpha_bar);
+		var stack2 = (ViewStack)dst[5];
+		Assert.Equal(ViewStack.ToggleTransition.None, stack2.toggleTransition);
+		Assert.Same(g, stack2.toggleGroup);
+		Assert.Equal(new[] { "x", "y" }, stack2.sub_name_arr);
+		var num2 = (NumberInput)dst[6];
+		Assert.Equal(new[] { 3, 4, 1, 50 }, new[] { num2.ClickStep, num2.RepeatStep, num2.MinValue, num2.MaxValue });
+		Assert.Same(btn, Get(num2, "m_BtnAdd"));
+	}
 }
