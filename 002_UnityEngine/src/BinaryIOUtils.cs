@@ -22,4 +22,19 @@ public static class BinaryIOUtils
 		float b = br.ReadSingle();
 		return new Color(r, g, b, br.ReadSingle());
 	}
+
+	// x, y, z as floats.
+	public static void Write(BinaryWriter bw, Vector3 v)
+	{
+		bw.Write(v.x);
+		bw.Write(v.y);
+		bw.Write(v.z);
+	}
+
+	public static Vector3 Read_Vector3(BinaryReader br)
+	{
+		float x = br.ReadSingle();
+		float y = br.ReadSingle();
+		return new Vector3(x, y, br.ReadSingle());
+	}
 }

@@ -49,6 +49,11 @@ namespace UnityEngine
 		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
+		// Calls the named message on every script of this GameObject that has it; none having it is no error.
+		public void SendMessage(string methodName, SendMessageOptions options)
+		{
+			foreach (var mb in m_GameObject.comps.OfType<MonoBehaviour>().ToArray()) Scene.Send(mb, methodName);
+		}
 	}
 
 	public class Behaviour : Component

@@ -15,6 +15,9 @@ namespace UnityEngine
 		public Transform GetChild(int index) { return children[index]; }
 
 		public virtual Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
+		public Quaternion localRotation { get; set; } = Quaternion.identity;
+		// Turns by angle degrees around axis in the transform's own frame (Space.Self, the one space the game asks for).
+		public void Rotate(Vector3 axis, float angle, Space relativeTo) { localRotation = Quaternion.Multiply(localRotation, Quaternion.AngleAxis(angle, axis)); }
 		public Vector3 position
 		{
 			get { return m_Parent == null ? localPosition : m_Parent.localToWorld.MultiplyPoint3x4(localPosition); }
