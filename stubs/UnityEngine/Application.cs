@@ -11,6 +11,8 @@ namespace UnityEngine
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 		public static event LogCallback logMessageReceived;
 		public static string persistentDataPath { get; private set; }
+		// The StreamingAssets folder beside the Resources folder, as in a Unity project's Assets.
+		public static string streamingAssetsPath { get { return System.IO.Path.GetFullPath(System.IO.Path.Combine(Resources.Root, "..", "StreamingAssets")); } }
 		public static bool isEditor { get; private set; }
 		public static bool isPlaying { get { return true; } }
 		public static int targetFrameRate { get; set; } = -1;
@@ -67,7 +69,7 @@ namespace UnityEngine
 		}
 	}
 
-	public static class SystemInfo
+	public static partial class SystemInfo
 	{
 		// Stable per machine: a hash of the machine name.
 		public static string deviceUniqueIdentifier

@@ -12,7 +12,7 @@ namespace UnityEngine
 		public int height { get; protected set; }
 	}
 
-	public class Texture2D : Texture
+	public partial class Texture2D : Texture
 	{
 		static Texture2D s_White;
 		Color[] m_Pixels;
@@ -45,7 +45,7 @@ namespace UnityEngine
 		public void Apply() { }
 	}
 
-	public class Shader : Object
+	public partial class Shader : Object
 	{
 		static Dictionary<string, float> s_Globals = new Dictionary<string, float>();
 		// No shader library here: any name gives a shader of that name.
@@ -53,7 +53,7 @@ namespace UnityEngine
 		public static void SetGlobalFloat(string propertyName, float value) { s_Globals[propertyName] = value; }
 	}
 
-	public class Material : Object
+	public partial class Material : Object
 	{
 		HashSet<string> m_Keywords = new HashSet<string>();
 		Dictionary<string, float> m_Floats = new Dictionary<string, float>();
@@ -81,7 +81,7 @@ namespace UnityEngine
 
 	public enum CameraClearFlags { Depth = 3 }
 
-	public class Camera : Behaviour
+	public partial class Camera : Behaviour
 	{
 		public int cullingMask { get; set; } = -1;
 		public CameraClearFlags clearFlags { get; set; }

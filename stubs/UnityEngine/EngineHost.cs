@@ -7,7 +7,7 @@ using System.Reflection;
 namespace UnityEngine
 {
 	// Plays the Unity player's part for the host program: scene reset, paths, the frame loop, IMGUI input.
-	public static class EngineHost
+	public static partial class EngineHost
 	{
 		// Destroys every scene object at once (no messages), clears the resources cache, GUI records/queued clicks,
 		// Application.logMessageReceived subscribers, Exceptions; sets the paths, isEditor, screen size; Time back to 0.
@@ -30,20 +30,24 @@ namespace UnityEngine
 			Exceptions.Clear();
 		}
 
-		// One frame: Time advances by deltaTime; Start, FixedUpdate, Update, coroutines, LateUpdate, OnGUI on every
-		// active & enabled component in scene order; then the end-of-frame Destroy queue.
+		// One frame: Time advances by deltaTime; Start, FixedUpdate (then the trigger messages), Update, coroutines (one
+		// waiting on a WWW resumes once it is done), LateUpdate, the camera renders, OnGUI on every active & enabled
+		// component in scene order; then the end-of-frame Destroy queue.
 		public static void RunFrame(float deltaTime)
 		{
 			Time.Advance(deltaTime);
 			foreach (var mb in Scene.Live()) Scene.EnsureStarted(mb);
 			Scene.SendAll("FixedUpdate");
+			Collider.SendTriggers();
 			Scene.SendAll("Update");
 			foreach (var co in Scene.coroutines.ToArray())
 			{
 				if (co.frame == Time.frameCount) continue;
+				if (co.routine.Current is WWW && !((WWW)co.routine.Current).isDone) continue;
 				if (!co.owner || !co.owner.gameObject.activeInHierarchy || !Scene.Step(co)) Scene.coroutines.Remove(co);
 			}
 			Scene.SendAll("LateUpdate");
+			Camera.RenderAll();
 			GUI.BeginPass();
 			Scene.SendAll("OnGUI");
 			GUI.EndPass();

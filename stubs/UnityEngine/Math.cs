@@ -1,4 +1,4 @@
-// Stand-in for Unity's math value types (Vector2, Vector3, Rect, Color, Color32, Bounds, RectOffset, Matrix4x4, Mathf): plain arithmetic.
+// Stand-in for Unity's math value types (Vector2, Vector3, Quaternion, Rect, Color, Color32, Bounds, RectOffset, Matrix4x4, Mathf): plain arithmetic.
 using System;
 
 namespace UnityEngine
@@ -38,6 +38,13 @@ namespace UnityEngine
 		public static Vector3 operator *(float d, Vector3 a) { return a * d; }
 		public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
 		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
+		public static Vector3 one { get { return new Vector3(1, 1, 1); } }
+		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
+		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
+		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
+		public float magnitude { get { return (float)Math.Sqrt(Dot(this, this)); } }
+		// Unit length; a vector too short to scale becomes zero.
+		public void Normalize() { float m = magnitude; this = m > 1e-5f ? this * (1 / m) : zero; }
 		public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z); }
 	}
 
@@ -123,6 +130,22 @@ namespace UnityEngine
 				}
 			return r;
 		}
+		public float m00 { get { return this[0, 0]; } set { this[0, 0] = value; } }
+		public float m01 { get { return this[0, 1]; } set { this[0, 1] = value; } }
+		public float m02 { get { return this[0, 2]; } set { this[0, 2] = value; } }
+		public float m03 { get { return this[0, 3]; } set { this[0, 3] = value; } }
+		public float m10 { get { return this[1, 0]; } set { this[1, 0] = value; } }
+		public float m11 { get { return this[1, 1]; } set { this[1, 1] = value; } }
+		public float m12 { get { return this[1, 2]; } set { this[1, 2] = value; } }
+		public float m13 { get { return this[1, 3]; } set { this[1, 3] = value; } }
+		public float m20 { get { return this[2, 0]; } set { this[2, 0] = value; } }
+		public float m21 { get { return this[2, 1]; } set { this[2, 1] = value; } }
+		public float m22 { get { return this[2, 2]; } set { this[2, 2] = value; } }
+		public float m23 { get { return this[2, 3]; } set { this[2, 3] = value; } }
+		public float m30 { get { return this[3, 0]; } set { this[3, 0] = value; } }
+		public float m31 { get { return this[3, 1]; } set { this[3, 1] = value; } }
+		public float m32 { get { return this[3, 2]; } set { this[3, 2] = value; } }
+		public float m33 { get { return this[3, 3]; } set { this[3, 3] = value; } }
 		public Vector3 MultiplyPoint3x4(Vector3 p)
 		{
 			return new Vector3(
@@ -132,9 +155,47 @@ namespace UnityEngine
 		}
 	}
 
+	// Unit quaternion rotations.
+	public struct Quaternion
+	{
+		public float x, y, z, w;
+		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+		public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
+		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
+		public static Quaternion operator *(Quaternion a, Quaternion b)
+		{
+			return new Quaternion(a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y, a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
+				a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x, a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+		}
+		// v rotated by q: q * (v, 0) * q^-1.
+		public static Vector3 operator *(Quaternion q, Vector3 v)
+		{
+			var r = q * new Quaternion(v.x, v.y, v.z, 0) * Inverse(q);
+			return new Vector3(r.x, r.y, r.z);
+		}
+		// Along the shorter arc, t clamped to [0, 1]; nearly equal rotations blend linearly.
+		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
+		{
+			t = Mathf.Clamp01(t);
+			float cos = a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+			if (cos < 0) { cos = -cos; b = new Quaternion(-b.x, -b.y, -b.z, -b.w); }
+			double wa = 1 - t, wb = t;
+			if (cos < 0.9995f)
+			{
+				double angle = Math.Acos(cos), sin = Math.Sin(angle);
+				wa = Math.Sin((1 - t) * angle) / sin;
+				wb = Math.Sin(t * angle) / sin;
+			}
+			var r = new Quaternion((float)(wa * a.x + wb * b.x), (float)(wa * a.y + wb * b.y), (float)(wa * a.z + wb * b.z), (float)(wa * a.w + wb * b.w));
+			float n = (float)Math.Sqrt(r.x * r.x + r.y * r.y + r.z * r.z + r.w * r.w);
+			return new Quaternion(r.x / n, r.y / n, r.z / n, r.w / n);
+		}
+	}
+
 	public static class Mathf
 	{
 		public static float Clamp01(float v) { return v < 0 ? 0 : v > 1 ? 1 : v; }
+		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
 		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
 	}
 }

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, DontSave = 52 }
+	public enum HideFlags { None = 0, DontSave = 52, HideAndDontSave = 61 }
 
 	public class Object
 	{
@@ -35,6 +35,12 @@ namespace UnityEngine
 			if (!IsNull(obj) && !Scene.destroyQueue.Contains(obj)) Scene.destroyQueue.Add(obj);
 		}
 		public static void DestroyImmediate(Object obj) { Scene.DoDestroy(obj); }
+		// No asset database here: assets are destroyed like any object.
+		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Scene.DoDestroy(obj); }
+		static int s_LastId;
+		[NonSerialized] int m_InstanceId;
+		// Unique per object, given on first ask.
+		public int GetInstanceID() { if (m_InstanceId == 0) m_InstanceId = ++s_LastId; return m_InstanceId; }
 		public static void DontDestroyOnLoad(Object target) { }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original); }
 	}

@@ -1,24 +1,34 @@
-// Stand-in for Unity's Transform/RectTransform hierarchy (parent, siblings, paths, translation-only positions, rect from anchors) and RectTransformUtility.
+// Stand-in for Unity's Transform/RectTransform hierarchy (parent, siblings, paths, translation-only positions, rotations, rect from anchors) and RectTransformUtility.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component
+	public class Transform : Component, System.Collections.IEnumerable
 	{
 		[NonSerialized] internal Transform m_Parent;
 		[NonSerialized] internal List<Transform> children = new List<Transform>();
 		internal Vector3 m_LocalPosition;
+		internal Quaternion m_LocalRotation = Quaternion.identity;
 
 		public Transform parent { get { return m_Parent; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
+		// foreach over a transform walks its direct children.
+		public System.Collections.IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
 		public virtual Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
 		public Vector3 position
 		{
 			get { return m_Parent == null ? localPosition : m_Parent.localToWorld.MultiplyPoint3x4(localPosition); }
 			set { localPosition = m_Parent == null ? value : m_Parent.worldToLocalMatrix.MultiplyPoint3x4(value); }
+		}
+		// Rotations compose down the hierarchy; they do not move the children's positions.
+		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
+		public Quaternion rotation
+		{
+			get { return m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
+			set { m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
 		}
 		internal Matrix4x4 localToWorld
 		{
@@ -77,6 +87,7 @@ namespace UnityEngine
 			var go = gameObject;
 			var rt = new RectTransform { gameObject = go, m_Parent = m_Parent, children = children };
 			rt.m_LocalPosition.z = m_LocalPosition.z;
+			rt.m_LocalRotation = m_LocalRotation;
 			rt.localPosition = m_LocalPosition;
 			if (m_Parent != null) m_Parent.children[m_Parent.children.IndexOf(this)] = rt;
 			foreach (var c in children) c.m_Parent = rt;

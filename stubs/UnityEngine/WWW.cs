@@ -12,7 +12,7 @@ namespace UnityEngine
 {
 	public enum ThreadPriority { Normal = 2 }
 
-	public class WWW : IDisposable
+	public partial class WWW : IDisposable
 	{
 		static readonly HttpClient s_Client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
 		readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
@@ -32,7 +32,7 @@ namespace UnityEngine
 				{
 					if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
 					{
-						var path = Uri.UnescapeDataString(url.Substring("file://".Length));
+						var path = new Uri(url).LocalPath;
 						if (!File.Exists(path)) throw new IOException("Couldn't open file " + path);
 						m_Bytes = File.ReadAllBytes(path);
 						return;
