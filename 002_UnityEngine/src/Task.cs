@@ -15,7 +15,8 @@ public class Task
 
 	private static List<Task>		_auto_tasks						= new List<Task>();
 
-	private bool					_auto_update;
+	// The list a running task sits in: _auto_tasks for auto_update, a TaskRunner's run list, or none.
+	private List<Task>				_run_list;
 	private Stack<IEnumerator>		_stack							= new Stack<IEnumerator>();
 
 	public bool IsRunning
@@ -29,7 +30,12 @@ public class Task
 
 	public Task(bool auto_update)
 	{
-		_auto_update = auto_update;
+		_run_list = auto_update ? _auto_tasks : null;
+	}
+
+	public Task(ArrayListT<Task> run_list)
+	{
+		_run_list = run_list;
 	}
 
 	// The marker a coroutine yields to run e nested: e itself.
@@ -57,15 +63,17 @@ public class Task
 	{
 		Stop();
 		_stack.Push(e);
-		if (_auto_update) {
-			_auto_tasks.Add(this);
+		if (_run_list != null) {
+			_run_list.Add(this);
 		}
 	}
 
 	public void Stop()
 	{
 		_stack.Clear();
-		_auto_tasks.Remove(this);
+		if (_run_list != null) {
+			_run_list.Remove(this);
+		}
 	}
 
 	public void Update()

@@ -27,6 +27,7 @@ namespace UnityEngine.EventSystems
 		public BaseRaycaster module;
 		public int depth;
 		public int index;
+		public float distance;
 	}
 
 	public class PointerEventData : BaseEventData
@@ -39,6 +40,8 @@ namespace UnityEngine.EventSystems
 		public Vector2 position { get; set; }
 		public GameObject pointerPress { get; set; }
 		public RaycastResult pointerPressRaycast { get; set; }
+		public Vector3 worldPosition { get; set; }
+		public Vector3 worldNormal { get; set; }
 
 		// The camera of the raycaster that found the pressed object (null for an overlay canvas).
 		public Camera pressEventCamera

@@ -98,6 +98,12 @@ namespace UnityEngine
 			var p = transform.position;
 			return new Vector3(p.x + (position.x - Screen.width / 2f) * unit, p.y + (position.y - Screen.height / 2f) * unit, p.z + position.z);
 		}
+
+		// The camera looks along +z: the ray starts on the near plane under the screen point.
+		public Ray ScreenPointToRay(Vector3 position)
+		{
+			return new Ray(ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane)), new Vector3(0, 0, 1));
+		}
 	}
 
 	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
