@@ -98,7 +98,7 @@ public static class Player
 		return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 	}
 
-	/// <summary>`click X`: the IMGUI button or toggle labelled X, else the active UI object whose path ends with X.</summary>
+	/// <summary>`click X`: the IMGUI button or toggle labelled X, else the active UI object whose path ends with X (a click at its centre: whatever lies on top there gets it).</summary>
 	public static bool Click(string target)
 	{
 		if (EngineHost.LastGui.Any(i => i.Kind != "Label" && i.Text == target)) {
@@ -109,8 +109,7 @@ public static class Player
 			.Select(t => t.gameObject)
 			.FirstOrDefault(g => g.activeInHierarchy && ("/" + PathOf(g.transform)).EndsWith("/" + target));
 		if (go == null || EventSystem.current == null) return false;
-		EventSystem.current.Click(go);
-		return true;
+		return EventSystem.current.Click(go) != null;
 	}
 
 	public static int Main(string[] args)

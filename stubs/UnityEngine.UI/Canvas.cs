@@ -75,6 +75,7 @@ namespace UnityEngine.UI
 	public class GraphicRaycaster : BaseRaycaster
 	{
 		Canvas m_Canvas;
+		int m_Priority = int.MaxValue;
 		static readonly List<Graphic> s_Graphics = new List<Graphic>();
 
 		Canvas canvas
@@ -85,6 +86,9 @@ namespace UnityEngine.UI
 				return m_Canvas;
 			}
 		}
+
+		// The panel chain sets it, the top panel lowest (UIChain.UpdateOrders); EventSystem.RaycastAll asks it first.
+		public override int priority { get { return m_Priority; } set { m_Priority = value; } }
 
 		public override Camera eventCamera
 		{

@@ -66,24 +66,51 @@ namespace UnityEngine.EventSystems
 			base.OnDisable();
 		}
 
-		// A left click on target, delivered as the event system would: pointer down to the first down handler
-		// from target up its parents (or, without one, the click handler becomes the press object), pointer up
-		// to the press object, pointer click to the first click handler from target up.
-		public void Click(GameObject target)
+		// The hits of every live raycaster at the pointer, the first one the pointer meets first: by raycaster priority
+		// (lower first), then nearer, then drawn later (higher depth), then the order they were found.
+		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
 		{
-			PointerInputModule.FirePointerDown(target);
-			var raycaster = target.GetComponentInParentEx<BaseRaycaster>();
-			var data = new PointerEventData(this)
+			raycastResults.Clear();
+			var raycasters = RaycasterManager.GetRaycasters();
+			raycasters.RemoveAll(r => r == null);
+			foreach (var r in raycasters.ToArray())
+				if (r.IsActive()) r.Raycast(eventData, raycastResults);
+			raycastResults.Sort((a, b) =>
 			{
-				button = PointerEventData.InputButton.Left,
-				pointerPressRaycast = new RaycastResult { gameObject = target, module = raycaster },
-			};
-			data.position = ScreenCentre(target.transform as RectTransform, data.pressEventCamera);
+				int c = a.module.priority.CompareTo(b.module.priority);
+				if (c == 0) c = a.distance.CompareTo(b.distance);
+				if (c == 0) c = b.depth.CompareTo(a.depth);
+				return c != 0 ? c : a.index.CompareTo(b.index);
+			});
+		}
+
+		// A left click at a screen point, delivered as the event system would to the first object the raycast meets
+		// (nothing when that object's raycaster can't take input, e.g. a modal panel still fading in): the game's
+		// pointer-down hook, pointer down to the first down handler from it up its parents (or, without one, the click
+		// handler becomes the press object), pointer up to the press object, pointer click to the first click handler.
+		// Returns the object hit, or null.
+		public GameObject Click(Vector2 screenPosition)
+		{
+			var data = new PointerEventData(this) { button = PointerEventData.InputButton.Left, position = screenPosition };
+			var hits = new List<RaycastResult>();
+			RaycastAll(data, hits);
+			if (hits.Count == 0 || !hits[0].module.can_input) return null;
+			var target = hits[0].gameObject;
+			data.pointerPressRaycast = hits[0];
+			PointerInputModule.FirePointerDown(target);
 			var press = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
 			if (press == null) press = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
 			data.pointerPress = press;
 			ExecuteEvents.Execute(press, data, ExecuteEvents.pointerUpHandler);
 			ExecuteEvents.Execute(ExecuteEvents.GetEventHandler<IPointerClickHandler>(target), data, ExecuteEvents.pointerClickHandler);
+			return target;
+		}
+
+		// The host's click on an object: a click at the centre of its rect, which reaches whatever lies on top there.
+		public GameObject Click(GameObject target)
+		{
+			var raycaster = target.GetComponentInParentEx<BaseRaycaster>();
+			return Click(ScreenCentre(target.transform as RectTransform, raycaster != null ? raycaster.eventCamera : null));
 		}
 
 		static readonly Vector3[] s_Corners = new Vector3[4];
