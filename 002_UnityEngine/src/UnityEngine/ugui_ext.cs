@@ -357,10 +357,9 @@ namespace UnityEngine
 
         public static Bounds CalculateRelativeRectTransformBounds(Transform root, Transform child)
         {
-            // The start values are reversed (max in vmin, min in vmax), but Min and Max against
-            // four real corners still give the right result.
-            Vector3 vmax = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
-            Vector3 vmin = new Vector3(float.MinValue, float.MinValue, float.MinValue);
+            // vmin starts at the largest value and vmax at the smallest, so the four corners set both.
+            Vector3 vmin = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
+            Vector3 vmax = new Vector3(float.MinValue, float.MinValue, float.MinValue);
 
             Matrix4x4 toLocal = root.worldToLocalMatrix;
             (child as RectTransform).GetWorldCorners(m_Corners);
