@@ -46,6 +46,7 @@ namespace UnityEngine.UI
 			{
 				m_PerformingLayoutUpdate = false;
 			}
+			ClipperRegistry.instance.Cull();
 			var graphics = UIState.GetGraphicRebuildList();
 			for (int i = 0; i < graphics.Count; i++)
 				if (graphics[i] != null) graphics[i].Rebuild(CanvasUpdate.PreRender);
@@ -55,6 +56,11 @@ namespace UnityEngine.UI
 
 	public static class SetPropertyUtility
 	{
+		public static bool SetColor(ref Color currentValue, Color newValue)
+		{
+			return SetStruct(ref currentValue, newValue);
+		}
+
 		public static bool SetStruct<T>(ref T currentValue, T newValue) where T : struct
 		{
 			if (EqualityComparer<T>.Default.Equals(currentValue, newValue)) return false;

@@ -1,5 +1,6 @@
 // Stand-in for Unity UI's Graphic as the game's fork has it: dirty marks go to UIState's rebuild lists, Rebuild(PreRender) fills a VertexBuff.
 using System;
+using System.Linq;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -27,9 +28,11 @@ namespace UnityEngine.UI
 		// Null means the default UI material, as a cleared Gray leaves it.
 		public virtual Material material
 		{
-			get { return m_Material != null ? m_Material : GraphicAssets.defaultGraphicMaterial; }
+			get { return m_Material != null ? m_Material : defaultMaterial; }
 			set { if (m_Material == value) return; m_Material = value; SetMaterialDirty(); }
 		}
+
+		public virtual Material defaultMaterial { get { return GraphicAssets.defaultGraphicMaterial; } }
 
 		public virtual Texture mainTexture { get { return GraphicAssets.whiteTexture; } }
 
@@ -94,7 +97,8 @@ namespace UnityEngine.UI
 			var vbo = s_Vbo;
 			vbo.Clear();
 			OnFillVBO(vbo);
-			// The vertex modifiers of this GameObject (IVertexModifier, by order) run here once they are in the build.
+			// The vertex modifiers of this GameObject, lowest order first (OrderBy keeps component order for ties).
+			foreach (var m in GetComponents<IVertexModifier>().OrderBy(x => x.order)) m.ModifyVertices(vbo);
 			canvasRenderer.SetVertices(vbo.Buff, vbo.Count);
 			canvasRenderer.SetMaterial(MaterialForRendering(), mainTexture);
 		}

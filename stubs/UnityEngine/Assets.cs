@@ -63,7 +63,12 @@ namespace UnityEngine
 		public void SetFloat(string name, float value) { m_Floats[name] = value; }
 	}
 
-	public class Sprite : Object { }
+	public class Sprite : Object
+	{
+		public Texture2D texture { get; private set; }
+		public Rect textureRect { get; private set; }
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, textureRect = rect }; }
+	}
 	public class Font : Object
 	{
 		public Font() { }
@@ -145,6 +150,11 @@ namespace UnityEngine
 
 		public UIVertex[] vertices { get { return m_Vertices; } }
 		public void SetVertices(UIVertex[] vertices, int size) { m_Vertices = new UIVertex[size]; Array.Copy(vertices, m_Vertices, size); }
+		public void SetVertices(List<UIVertex> vertices) { m_Vertices = vertices.ToArray(); }
+		// Set by a RectMask2D: whether the graphic lies wholly outside its clip rect, and that rect.
+		public bool cull { get; set; }
+		public Rect clipRect { get; private set; }
+		public void EnableRectClipping(Rect rect) { clipRect = rect; }
 		public void SetMaterial(Material material, Texture texture) { this.material = material; this.texture = texture; }
 		public void Clear() { m_Vertices = new UIVertex[0]; }
 		public void SetColor(Color color) { m_Color = color; }

@@ -21,6 +21,8 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class HideInInspector : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class RangeAttribute : Attribute
 	{
 		public readonly float min, max;
@@ -50,7 +52,21 @@ namespace UnityEngine.Rendering
 
 // Only named by usings; a namespace exists in an assembly only through a type.
 namespace UnityEngine.Assertions { internal static class Placeholder { } }
-namespace UnityEngine.Sprites { internal static class Placeholder { } }
+namespace UnityEngine.Sprites
+{
+	internal static class Placeholder { }
+
+	public static class DataUtility
+	{
+		// The sprite's rect in its texture, as UVs (xMin, yMin, xMax, yMax).
+		public static Vector4 GetOuterUV(Sprite sprite)
+		{
+			var t = sprite.texture;
+			var r = sprite.textureRect;
+			return new Vector4(r.xMin / t.width, r.yMin / t.height, r.xMax / t.width, r.yMax / t.height);
+		}
+	}
+}
 
 namespace UnityEngine.Events
 {

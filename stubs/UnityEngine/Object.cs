@@ -49,6 +49,7 @@ namespace UnityEngine
 		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
+		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
 	}
 
 	public class Behaviour : Component
@@ -88,6 +89,7 @@ namespace UnityEngine
 		bool m_Active = true;
 		public int layer { get; set; }
 
+		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) >= 0, true, true)
 		{
 			foreach (var t in components) AddComponent(t);

@@ -29,5 +29,14 @@ namespace UnityEngine.UI
         {
             _count = 0;
         }
+
+        /// <summary>
+        /// Empties quad plane_index (vertices 4*plane_index to 4*plane_index+3) in place: its vertices
+        /// become default ones, with no area and no alpha, and the other quads keep their indices.
+        /// </summary>
+        public void ClearPlane(int plane_index)
+        {
+            Array.Clear(_buff, plane_index * 4, 4);
+        }
     }
 }
