@@ -38,6 +38,9 @@ namespace UnityEngine.UI
         /// </summary>
         void Update()
         {
+            // Nothing to fade before the first switch.
+            if (m_child == null)
+                return;
             float time = (m_useRealtime ? Time.realtimeSinceStartup : Time.time) - m_starttime;
             // With a switch time of 1 s and 0.25 s elapsed, this image has alpha 0.25 and the
             // child 0.75.

@@ -1,0 +1,387 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class GraphicsTests
+{
+	public GraphicsTests()
+	{
+		EngineHost.Reset(Path.GetTempPath(), "002_UnityEngine/Resources", false);
+	}
+
+	// A UI object of the given size, centred on its parent (or the screen), with component T.
+	static T Make<T>(float w, float h, Transform parent = null) where T : Component
+	{
+		var go = new GameObject(typeof(T).Name, typeof(RectTransform));
+		if (parent != null) go.transform.SetParent(parent, false);
+		((RectTransform)go.transform).sizeDelta = new Vector2(w, h);
+		return go.AddComponent<T>();
+	}
+
+	// What the canvas update hands each dirty graphic's CanvasRenderer.
+	static UIVertex[] Draw(Graphic g)
+	{
+		CanvasUpdateRegistry.instance.PerformUpdate();
+		return g.canvasRenderer.vertices;
+	}
+
+	static string Pos(UIVertex v) { return string.Format("{0:0.###},{1:0.###}", v.position.x, v.position.y); }
+	static string Uv(UIVertex v) { return string.Format("{0:0.###},{1:0.###}", v.uv0.x, v.uv0.y); }
+	static string Rgba(UIVertex v) { return v.color.r + "," + v.color.g + "," + v.color.b + "," + v.color.a; }
+
+	// Sets a serialized field, as the scene would.
+	static void Set(object o, string field, object value)
+	{
+		o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).SetValue(o, value);
+	}
+
+	static Sprite NewSprite(string name) { var s = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 2, 2), Vector2.zero); s.name = name; return s; }
+
+	// Job 1: vertex effects
+
+	[Fact]
+	public void BorderEffectDrawsAFrameStraddlingTheRectWithUAroundThePerimeter()
+	{
+		var b = Make<BorderEffect>(200, 100);
+		Assert.Empty(Draw(b));
+		Set(b, "m_Texture", new Texture2D(4, 4));
+		b.SetVerticesDirty();
+		var v = Draw(b);
+		Assert.Equal(new[] { "-105,-55", "-105,55", "-95,45", "-95,-45" }, v.Take(4).Select(Pos));
+		Assert.Equal(new[] { "0,1", "0.167,1", "0.167,0", "0,0" }, v.Take(4).Select(Uv));
+		Assert.Equal("1,1", Uv(v[13]));
+		Assert.Same(GraphicAssets.uvAnim, b.canvasRenderer.material);
+		Assert.Equal(20, b.GetBestSize(0));
+	}
+
+	[Fact]
+	public void FadeRawImageFadesTheBorderBandToTransparent()
+	{
+		var img = Make<FadeRawImage>(100, 100);
+		img.color = new Color(1, 1, 1, 0.5f);
+		Assert.Empty(Draw(img));
+		img.texture = new Texture2D(4, 4);
+		var v = Draw(img);
+		Assert.Equal(20, v.Length);
+		Assert.Equal(new[] { "-50,-50", "-50,50", "-40,40", "-40,-40" }, v.Take(4).Select(Pos));
+		Assert.Equal(new byte[] { 0, 0, 127, 127 }, v.Take(4).Select(x => x.color.a));
+		Assert.Equal(new[] { "-40,-40", "-40,40", "40,40", "40,-40" }, v.Skip(16).Select(Pos));
+		Assert.Equal(new[] { "0.1,0.1", "0.1,0.9", "0.9,0.9", "0.9,0.1" }, v.Skip(16).Select(Uv));
+		Assert.All(v.Skip(16), x => Assert.Equal(127, x.color.a));
+	}
+
+	[Fact]
+	public void VertexModifiersRunByOrderSoGradientColoursTheGlyphsGlowThenCopies()
+	{
+		var img = Make<Image>(10, 10);
+		var glow = img.gameObject.AddComponent<Glow>();
+		var grad = img.gameObject.AddComponent<Gradient>();
+		grad.StartColor = new Color(1, 0, 0);
+		grad.EndColor = new Color(0, 0, 1);
+		var v = Draw(img);
+		Assert.Equal(20, v.Length);
+		Assert.Equal(new[] { "-4,-6", "-4,-4", "-6,-6", "-6,-4", "-5,-5" }, new[] { 0, 4, 8, 12, 16 }.Select(i => Pos(v[i])));
+		Assert.All(v.Take(16), x => Assert.Equal("0,0,0,128", Rgba(x)));
+		Assert.Equal(new[] { "255,0,0,255", "255,0,0,255", "0,0,255,255", "0,0,255,255" }, v.Skip(16).Select(Rgba));
+
+		glow.enabled = false;
+		Assert.Equal(4, Draw(img).Length);
+	}
+
+	[Fact]
+	public void RichGradientTintsQuadsOfAStyleColourOnly()
+	{
+		var text = Make<Text>(200, 20);
+		text.text = "ab";
+		text.color = TextStyleUtils.GetColor(TextStyleId.red1);
+		var rg = text.gameObject.AddComponent<RichGradient>();
+		rg.color_list = new[] {
+			new RichGradient.ColorInfo { ColorId = TextStyleId.red1, StartColor = new Color(1, 1, 0), EndColor = new Color(1, 0, 0) },
+			new RichGradient.ColorInfo { ColorId = TextStyleId.blue1, StartColor = Color.white, EndColor = new Color(0, 0, 1) },
+		};
+		text.SetVerticesDirty();
+		var v = Draw(text);
+		Assert.Equal(8, v.Length);
+		Assert.Equal(new[] { "255,255,0,255", "255,255,0,255", "255,0,0,255", "255,0,0,255" }, v.Skip(4).Select(Rgba));
+
+		rg.color_list = rg.color_list.Take(1).ToArray();
+		text.SetVerticesDirty();
+		Assert.All(Draw(text), x => Assert.Equal("247,89,89,255", Rgba(x)));
+	}
+
+	static TextAlignModifier Aligned(string str, TextAlignModifier.TextAlignMode mode)
+	{
+		var text = Make<Text>(200, 40);
+		text.text = str;
+		var m = text.gameObject.AddComponent<TextAlignModifier>();
+		m.textAlignMode = mode;
+		return m;
+	}
+
+	[Fact]
+	public void TextAlignModifierSpreadsTheGlyphsOverTheRect()
+	{
+		var m = Aligned("abc", TextAlignModifier.TextAlignMode.AvgSpace);
+		var text = m.GetComponent<Text>();
+		Assert.Equal(new[] { -100f, -3.5f, 93f }, Draw(text).Where((x, i) => i % 4 == 0).Select(x => x.position.x));
+		m.textAlignMode = TextAlignModifier.TextAlignMode.AvgSpaceEdge;
+		Assert.Equal(new[] { -55.25f, -3.5f, 48.25f }, Draw(text).Where((x, i) => i % 4 == 0).Select(x => x.position.x));
+	}
+
+	[Fact]
+	public void TextAlignModifierLinesUpTabColumnsAndCollapsesBars()
+	{
+		var text = Aligned("ab\tc\nabcd\te|f", TextAlignModifier.TextAlignMode.SameTabSize).GetComponent<Text>();
+		var v = Draw(text);
+		// "c" (char 3) and "e" (char 10) start the second column: its edge is the furthest tab, -72, plus the tab space 2.
+		Assert.Equal(-70f, v[3 * 4].position.x);
+		Assert.Equal(-70f, v[10 * 4].position.x);
+		Assert.Single(v.Skip(11 * 4).Take(4).Select(Pos).Distinct());
+	}
+
+	[Fact]
+	public void ClipSliderShowsOnlyTheSliceBetweenItsEdges()
+	{
+		var img = Make<Image>(200, 10);
+		var clip = img.gameObject.AddComponent<ClipSlider>();
+		var v = Draw(img);
+		Assert.Equal(new[] { -60f, -60f, 40f, 40f }, v.Select(x => x.position.x));
+		Assert.Equal(new[] { 0.2f, 0.2f, 0.7f, 0.7f }, v.Select(x => x.uv0.x));
+		clip.SetValues(1, 1);
+		Assert.Empty(Draw(img));
+		clip.Value = 1;
+		Assert.Equal(new[] { -100f, -100f, 100f, 100f }, Draw(img).Select(x => x.position.x));
+	}
+
+	// Job 2: text styles, emoticons, art numbers and art text
+
+	[Fact]
+	public void TextStyleUtilsWritesAndTranslatesMarkup()
+	{
+		Assert.Equal("<color=#f75959>5</color>", TextStyleUtils.AddColor("5", TextStyleId.red1));
+		Assert.Equal("<color=#42b610>x</color><color=nope1>", TextStyleUtils.TranslateRichTextColorId("<color=green1>x</color><color=nope1>"));
+		Assert.Equal("<size=30>", TextStyleUtils.TranslateRichTextSize("<size=20>", 1.5f));
+		Assert.Equal("#ffffff", TextStyleUtils.GetColorStr((TextStyleId)12345));
+	}
+
+	class FaceManager : IRichTextManager
+	{
+		public Sprite face;
+		public Sprite GetSprite(int face_id, float time_start) { return face_id == 7 ? face : null; }
+		public Sprite GetUnderLineSprite(bool has_anim) { return null; }
+		public bool HasAnim(int face_id) { return false; }
+		public int GetCharNum(int face_id) { return 1; }
+	}
+
+	[Fact]
+	public void RichTextBuilderPutsASquareFaceQuadOnTheTaggedGlyph()
+	{
+		var text = Make<Text>(100, 20);
+		text.text = "abc";
+		var vbo = Draw(text);
+		var parser = new RT_Parser();
+		parser.TagList.Add(new RT_TagInfo { type = RT_TagType.Face, face_id = 7, index = 1 });
+		var mgr = new FaceManager { face = NewSprite("face") };
+		var builder = new RT_Builder();
+		builder.Build(text, mgr, Vector3.zero, parser, vbo, null);
+		Assert.True(builder.Valid);
+		Assert.Equal(0, vbo[4].color.a);
+
+		var cr = new GameObject("faces").AddComponent<CanvasRenderer>();
+		builder.UpdateRender(cr, null, GraphicAssets.defaultGraphicMaterial, null);
+		Assert.Equal(new[] { "-43,-4.875", "-43,2.125", "-36,2.125", "-36,-4.875" }, cr.vertices.Select(Pos));
+		Assert.Equal(new[] { "0,0", "0,0.5", "0.5,0.5", "0.5,0" }, cr.vertices.Select(Uv));
+		Assert.Same(mgr.face.texture, cr.texture);
+
+		mgr.face = null;
+		builder.UpdateRender(cr, null, GraphicAssets.defaultGraphicMaterial, null);
+		Assert.Empty(cr.vertices);
+	}
+
+	static string[] Shown(Transform root)
+	{
+		return Enumerable.Range(0, root.childCount).Select(root.GetChild).Where(t => t.gameObject.activeSelf)
+			.Select(t => t.name + ":" + t.GetComponent<Image>().sprite.name).ToArray();
+	}
+
+	[Fact]
+	public void ArtNumberShowsSignAndDigitsAndReusesChildren()
+	{
+		var n = Make<ArtNumber>(100, 20);
+		Set(n, "m_digit_list", Enumerable.Range(0, 10).Select(i => NewSprite("d" + i)).ToArray());
+		Set(n, "m_sprite_negative", NewSprite("minus"));
+		n.Value = -45;
+		Assert.Equal(new[] { "item_-:minus", "item_4:d4", "item_5:d5" }, Shown(n.transform));
+		n.Value = 7;
+		Assert.Equal(new[] { "item_7:d7" }, Shown(n.transform));
+		Assert.Equal(3, n.transform.childCount);
+	}
+
+	class ArtManager : IArtTextManager
+	{
+		public List<string> calls = new List<string>();
+		public List<Sprite> GetSpriteList(string fmt, string text)
+		{
+			calls.Add(fmt + " " + text);
+			return text.Select(c => NewSprite(string.Format(fmt, c))).ToList();
+		}
+	}
+
+	[Fact]
+	public void ArtTextShowsTheManagersSpritesOncePerChange()
+	{
+		var mgr = new ArtManager();
+		ArtText.manager = mgr;
+		var t = Make<ArtText>(100, 20);
+		t.text = "12";
+		EngineHost.RunFrame(0.1f);
+		EngineHost.RunFrame(0.1f);
+		Assert.Equal(new[] { "img_cz_{0} 12" }, mgr.calls);
+		Assert.Equal(new[] { "item_0:img_cz_1", "item_1:img_cz_2" }, Shown(t.transform));
+		t.text = "3";
+		EngineHost.RunFrame(0.1f);
+		Assert.Equal(new[] { "item_0:img_cz_3" }, Shown(t.transform));
+	}
+
+	// Job 3: images
+
+	[Fact]
+	public void RawImageUVAnimPlaysTheSheetRowByRowThenHides()
+	{
+		var img = Make<RawImage>(10, 10);
+		var anim = img.gameObject.AddComponent<RawImageUVAnim>();
+		anim.hide_time = 0.5f;
+		EngineHost.RunFrame(0f);
+		Assert.Equal("0,0.667", Uv(Draw(img)[0]));
+		EngineHost.RunFrame(0.5f);
+		Assert.Equal(new[] { "0.333,0.333", "0.333,0.667", "0.667,0.667", "0.667,0.333" }, Draw(img).Select(Uv));
+		EngineHost.RunFrame(0.7f);
+		Assert.All(Draw(img), x => Assert.Equal("0,0", Uv(x)));
+	}
+
+	[Fact]
+	public void SwitchRawImageCrossFadesFromTheOldTexture()
+	{
+		var img = Make<RawImage>(10, 10);
+		var a = new Texture2D(4, 4);
+		var b = new Texture2D(4, 4);
+		img.texture = a;
+		var sw = img.gameObject.AddComponent<SwitchRawImage>();
+		sw.UseRealtime = false;
+		EngineHost.RunFrame(0.1f);
+		Assert.Empty(EngineHost.Exceptions);
+
+		sw.SwitchTexture<RawImage>(b);
+		EngineHost.RunFrame(0.25f);
+		var child = img.transform.FindChild("childimage");
+		Assert.Same(a, child.GetComponent<RawImage>().texture);
+		Assert.Same(b, img.texture);
+		Assert.Equal(0.25f, img.canvasRenderer.GetAlpha(), 3);
+		Assert.Equal(0.75f, child.GetComponent<CanvasRenderer>().GetAlpha(), 3);
+		EngineHost.RunFrame(1f);
+		Assert.False(child.gameObject.activeSelf);
+		Assert.False(sw.enabled);
+		Assert.Equal(1f, img.canvasRenderer.GetAlpha());
+	}
+
+	[Fact]
+	public void EmptyImageDrawsNothing()
+	{
+		var img = Make<EmptyImage>(10, 10);
+		img.raycastType = RaycastType.Never;
+		Assert.Empty(Draw(img));
+		img.Clear();
+		Assert.Equal(RaycastType.Default, img.raycastType);
+	}
+
+	// Job 4: materials
+
+	[Fact]
+	public void MaterialModifiersPickTheMaterialTheCanvasRendererGets()
+	{
+		var img = Make<Image>(10, 10);
+		img.SetGray(true);
+		Draw(img);
+		Assert.Same(GraphicAssets.grayGraphicMaterial, img.canvasRenderer.material);
+		img.SetGray(false);
+		Draw(img);
+		Assert.Same(GraphicAssets.defaultGraphicMaterial, img.canvasRenderer.material);
+
+		var ds = img.gameObject.AddComponent<DoubleSide>();
+		Draw(img);
+		Assert.Same(GraphicAssets.doubleGraphicMaterial, img.canvasRenderer.material);
+		ds.enabled = false;
+		img.gameObject.AddComponent<CullBack>();
+		Draw(img);
+		Assert.Same(GraphicAssets.defaultGraphicMaterial, img.canvasRenderer.material);
+	}
+
+	// Job 5: clipping
+
+	[Fact]
+	public void RectMask2DCullsTheGraphicsOutsideItsRect()
+	{
+		var mask = Make<RectMask2D>(100, 100);
+		var inside = Make<Image>(20, 20, mask.transform);
+		var outside = Make<Image>(20, 20, mask.transform);
+		((RectTransform)outside.transform).anchoredPosition = new Vector2(200, 0);
+		CanvasUpdateRegistry.instance.PerformUpdate();
+		Assert.False(inside.canvasRenderer.cull);
+		Assert.True(outside.canvasRenderer.cull);
+		Assert.Equal(mask.canvasRect, inside.canvasRenderer.clipRect);
+
+		mask.enabled = false;
+		((RectTransform)outside.transform).anchoredPosition = Vector2.zero;
+		mask.enabled = true;
+		CanvasUpdateRegistry.instance.PerformUpdate();
+		Assert.False(outside.canvasRenderer.cull);
+	}
+
+	[Fact]
+	public void ClippingIntersectsTheMaskRectsAndRejectsEmptyOnes()
+	{
+		var a = Make<RectMask2D>(100, 50);
+		var b = Make<RectMask2D>(100, 100, a.transform);
+		((RectTransform)b.transform).anchoredPosition = new Vector2(60, 45);
+		bool valid;
+		// No canvas: rects are in world space, the screen centre (640, 360) being the parent's.
+		Assert.Equal(new Rect(650, 355, 40, 30), Clipping.FindCullAndClipWorldRect(new List<RectMask2D> { a, b }, out valid));
+		Assert.True(valid);
+		((RectTransform)b.transform).anchoredPosition = new Vector2(100, 0);
+		Clipping.FindCullAndClipWorldRect(new List<RectMask2D> { a, b }, out valid);
+		Assert.False(valid);
+		Clipping.FindCullAndClipWorldRect(new List<RectMask2D>(), out valid);
+		Assert.False(valid);
+	}
+
+	// Job 6: HP bar
+
+	[Fact]
+	public void HpBarDrainsTheLostPartAfterTheDelay()
+	{
+		var root = new GameObject("hp", typeof(RectTransform));
+		var bars = Enumerable.Range(0, 4).Select(i => Make<Image>(100, 10, root.transform)).ToArray();
+		foreach (var b in bars) b.gameObject.AddComponent<ClipSlider>();
+		var hp = root.AddComponent<HpBarBehaviour>();
+		Set(hp, "_bar_list", new[] { NewSprite("green"), NewSprite("yellow") });
+		Set(hp, "_bar_anim", NewSprite("red"));
+		System.Func<int, string> xs = i => { var v = Draw(bars[i]); return v.Length == 0 ? "-" : v[0].position.x.ToString("0.##") + ".." + v[2].position.x.ToString("0.##"); };
+
+		hp.SetValue(0, 2.3f);
+		Assert.Equal(new[] { "-50..50", "-50..-20", "-", "-" }, Enumerable.Range(0, 4).Select(xs));
+		Assert.Equal("green", bars[1].sprite.name);
+
+		hp.SetValue(0, 1.5f);
+		EngineHost.RunFrame(0.1f);
+		Assert.Equal(new[] { "-50..50", "-50..0", "0..50", "-50..-20" }, Enumerable.Range(0, 4).Select(xs));
+		Assert.Equal("red", bars[3].sprite.name);
+		EngineHost.RunFrame(0.2f);
+		EngineHost.RunFrame(0.2f);
+		Assert.Equal(new[] { "-50..50", "-50..0", "-", "-" }, Enumerable.Range(0, 4).Select(xs));
+		Assert.Equal("yellow", bars[1].sprite.name);
+	}
+}
