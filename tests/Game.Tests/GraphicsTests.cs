@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -383,5 +384,96 @@ public class GraphicsTests
 		EngineHost.RunFrame(0.2f);
 		Assert.Equal(new[] { "-50..50", "-50..0", "-", "-" }, Enumerable.Range(0, 4).Select(xs));
 		Assert.Equal("yellow", bars[1].sprite.name);
+	}
+
+	// Job 7: resource strip/restore and settings save/load
+
+	class Resources : IResourceSaver, IResourceLoader, IResourceSaverEx, IResourceLoaderEx
+	{
+		public Dictionary<string, Object> byId = new Dictionary<string, Object>();
+		public Queue<Object> stream = new Queue<Object>();
+		public bool IsDoClear { get { return true; } }
+		string ToId(Object o) { if (o == null) return null; byId[o.name] = o; return o.name; }
+		public string SpriteToId(Sprite obj) { return ToId(obj); }
+		public string TextureToId(Texture obj, bool bAddDep) { return ToId(obj); }
+		public string FontToId(Font obj) { return ToId(obj); }
+		public string LangToId(GameObject go, string lang) { return lang; }
+		public Sprite SpriteFromId(Component comp, string id) { return id == null ? null : (Sprite)byId[id]; }
+		public Texture TextureFromId(Component comp, string id) { return id == null ? null : (Texture)byId[id]; }
+		public Font FontFromId(Component comp, string id) { return null; }
+		public string LangFromId(Component comp, string id) { return id; }
+		public void ReloadResource(GameObject go) { }
+		public void WriteComponent(Component comp) { stream.Enqueue(comp); }
+		public void WriteSprite(Sprite obj) { stream.Enqueue(obj); }
+		public void WriteTexture(Texture tex) { stream.Enqueue(tex); }
+		public void WriteClip(AnimationClip clip) { stream.Enqueue(clip); }
+		public void WritePrefab(GameObject go) { stream.Enqueue(go); }
+		public void WriteFont(Font font) { stream.Enqueue(font); }
+		public void WriteLang(string text, Component comp) { }
+		public Component ReadComponent() { return (Component)stream.Dequeue(); }
+		public Sprite ReadSprite() { return (Sprite)stream.Dequeue(); }
+		public Texture ReadTexture() { return (Texture)stream.Dequeue(); }
+		public AnimationClip ReadClip() { return (AnimationClip)stream.Dequeue(); }
+		public string ReadPrefab() { return null; }
+		public Font ReadFont() { return (Font)stream.Dequeue(); }
+		public string ReadLang() { return null; }
+		public IItemCreator ItemCreator { get { return null; } }
+	}
+
+	[Fact]
+	public void ResourceOwnersDropTheirArtToIdsAndGetItBack()
+	{
+		var res = new Resources();
+		var img = Make<RawImage>(10, 10);
+		img.texture = new Texture2D(4, 4) { name = "tex" };
+		var num = Make<ArtNumber>(100, 20);
+		Set(num, "m_digit_list", Enumerable.Range(0, 10).Select(i => NewSprite("d" + i)).ToArray());
+		var owners = new IResourceOwner[] { img, num };
+		foreach (var o in owners) o.ClearResource(res);
+		Assert.Null(img.texture);
+		Assert.Throws<System.NullReferenceException>(() => num.Value = 3);
+
+		foreach (var o in owners) o.LoadResource(res);
+		Assert.Same(res.byId["tex"], img.texture);
+		num.Value = 4;
+		Assert.Equal(new[] { "item_4:d4" }, Shown(num.transform));
+	}
+
+	// Saves a configured component, loads the bytes into a fresh one of the same type on a fresh graphic, and
+	// returns what both draw.
+	static string[][] SaveAndLoad<TGraphic, TComp>(System.Action<TGraphic, TComp> setup) where TGraphic : Graphic where TComp : UIBehaviour
+	{
+		var res = new Resources();
+		var draws = new List<string[]>();
+		var ms = new MemoryStream();
+		for (int i = 0; i < 2; i++)
+		{
+			var g = Make<TGraphic>(200, 40);
+			var c = typeof(TComp) == typeof(TGraphic) ? g.GetComponent<TComp>() : g.gameObject.AddComponent<TComp>();
+			if (g is Text) ((Text)(object)g).text = "ab\tc";
+			if (i == 0) { setup(g, c); c.Save(res, new BinaryWriter(ms)); ms.Position = 0; }
+			else { setup(g, null); c.Load(res, new BinaryReader(ms)); g.SetVerticesDirty(); }
+			draws.Add(Draw(g).Select(v => Pos(v) + " " + Uv(v) + " " + Rgba(v)).ToArray());
+		}
+		return draws.ToArray();
+	}
+
+	[Fact]
+	public void SavedSettingsDrawTheSameAfterLoading()
+	{
+		var tex = new Texture2D(4, 4);
+		var red1 = TextStyleUtils.GetColor(TextStyleId.red1);
+		var blue1 = TextStyleUtils.GetColor(TextStyleId.blue1);
+		var cases = new[] {
+			SaveAndLoad<Image, Gradient>((g, c) => { if (c != null) { c.StartColor = new Color(1, 0, 0); c.EndColor = new Color(0, 1, 0); } }),
+			SaveAndLoad<Image, ClipSlider>((g, c) => { if (c != null) c.SetValues(0.3f, 0.6f); }),
+			SaveAndLoad<BorderEffect, BorderEffect>((g, c) => { if (c != null) Set(c, "m_Width", 4f); else Set(g, "m_Texture", tex); }),
+			SaveAndLoad<Text, TextAlignModifier>((g, c) => { if (c != null) { c.textAlignMode = TextAlignModifier.TextAlignMode.SameTabSize; Set(c, "m_ColumnInfos", new[] { new TextAlignModifier.ColumnInfo { width = 50, align = TextAlignModifier.ColumnAlignMode.Right } }); } }),
+			SaveAndLoad<Text, RichGradient>((g, c) => { g.color = blue1; if (c != null) c.color_list = new[] {
+				new RichGradient.ColorInfo { ColorId = TextStyleId.red1, StartColor = new Color(1, 1, 0), EndColor = red1 },
+				new RichGradient.ColorInfo { ColorId = TextStyleId.blue1, StartColor = Color.white, EndColor = blue1 } }; }),
+		};
+		foreach (var c in cases) Assert.Equal(c[0], c[1]);
+		Assert.Equal("-40,-20 0.3,0 255,255,255,255", cases[1][1][0]);
 	}
 }

@@ -67,7 +67,7 @@ namespace UnityEngine.UI
             }
             _cur_alpha = this.canvasRenderer.GetAlpha();
             // With animation off, raycasts are off, so the card cannot be dragged.
-            raycastType = m_PlayAnim ? RaycastType.Default : RaycastType.None;
+            raycastType = m_PlayAnim ? RaycastType.Default : RaycastType.Never;
             // Passing false reloads the size and pivot config for the current texture before
             // computing uvRect.
             UpdateUI(false);

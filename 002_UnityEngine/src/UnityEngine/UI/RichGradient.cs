@@ -25,18 +25,18 @@ namespace UnityEngine.UI
             }
 
             /// <summary>
-            /// Id as one byte, then start and end colours; Load reads the same order.
+            /// Id as UInt16, then start and end colours; Load reads the same order.
             /// </summary>
             public void Save(System.IO.BinaryWriter bw)
             {
-                bw.Write((byte)ColorId);
+                bw.Write((System.UInt16)ColorId);
                 global::BinaryIOUtils.Write(bw, StartColor);
                 global::BinaryIOUtils.Write(bw, EndColor);
             }
 
             public void Load(System.IO.BinaryReader br)
             {
-                ColorId = (TextStyleId)br.ReadByte();
+                ColorId = (TextStyleId)br.ReadUInt16();
                 StartColor = (Color)global::BinaryIOUtils.Read_Color(br);
                 EndColor = (Color)global::BinaryIOUtils.Read_Color(br);
             }
