@@ -60,6 +60,7 @@ namespace UnityEngine
 		{
 			foreach (var mb in m_GameObject.comps.OfType<MonoBehaviour>().ToArray()) Scene.Send(mb, methodName);
 		}
+		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
 	}
 
 	public class Behaviour : Component
@@ -99,6 +100,7 @@ namespace UnityEngine
 		bool m_Active = true;
 		public int layer { get; set; }
 
+		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) >= 0, true, true)
 		{
 			foreach (var t in components) AddComponent(t);

@@ -169,6 +169,6 @@ public class UIChainTests
 		EngineHost.RunFrame(0.03f);
 		Assert.Equal(1, called);
 		Assert.False(panel.Visible);
-		Assert.DoesNotContain("panel ErrorMsgPanel", Player.ScreenText());
+		Assert.True(go == null); // destroyed at the frame's end
 	}
 }
