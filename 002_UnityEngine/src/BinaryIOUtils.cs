@@ -40,4 +40,19 @@ public static class BinaryIOUtils
 			arr[i] = br.ReadString();
 		}
 	}
+
+	// x, y, z as floats.
+	public static void Write(BinaryWriter bw, Vector3 v)
+	{
+		bw.Write(v.x);
+		bw.Write(v.y);
+		bw.Write(v.z);
+	}
+
+	public static Vector3 Read_Vector3(BinaryReader br)
+	{
+		float x = br.ReadSingle();
+		float y = br.ReadSingle();
+		return new Vector3(x, y, br.ReadSingle());
+	}
 }

@@ -19,7 +19,7 @@ namespace easing
             switch (type)
             {
                 default:
-                    return (float)System.Math.Sin(rate * System.Math.PI * 0.5);
+                    return Mathf.Sin(rate * Mathf.PI * 0.5f);
             }
         }
     }

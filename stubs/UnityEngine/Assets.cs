@@ -12,7 +12,7 @@ namespace UnityEngine
 		public int height { get; protected set; }
 	}
 
-	public class Texture2D : Texture
+	public partial class Texture2D : Texture
 	{
 		static Texture2D s_White;
 		Color[] m_Pixels;
@@ -45,7 +45,7 @@ namespace UnityEngine
 		public void Apply() { }
 	}
 
-	public class Shader : Object
+	public partial class Shader : Object
 	{
 		static Dictionary<string, float> s_Globals = new Dictionary<string, float>();
 		// No shader library here: any name gives a shader of that name.
@@ -53,7 +53,7 @@ namespace UnityEngine
 		public static void SetGlobalFloat(string propertyName, float value) { s_Globals[propertyName] = value; }
 	}
 
-	public class Material : Object
+	public partial class Material : Object
 	{
 		HashSet<string> m_Keywords = new HashSet<string>();
 		Dictionary<string, float> m_Floats = new Dictionary<string, float>();
@@ -63,7 +63,12 @@ namespace UnityEngine
 		public void SetFloat(string name, float value) { m_Floats[name] = value; }
 	}
 
-	public class Sprite : Object { }
+	public class Sprite : Object
+	{
+		public Texture2D texture { get; private set; }
+		public Rect textureRect { get; private set; }
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, textureRect = rect }; }
+	}
 	public class Font : Object
 	{
 		public Font() { }
@@ -81,7 +86,7 @@ namespace UnityEngine
 
 	public enum CameraClearFlags { Depth = 3 }
 
-	public class Camera : Behaviour
+	public partial class Camera : Behaviour
 	{
 		public int cullingMask { get; set; } = -1;
 		public CameraClearFlags clearFlags { get; set; }
@@ -97,6 +102,12 @@ namespace UnityEngine
 			float unit = 2 * orthographicSize / Screen.height;
 			var p = transform.position;
 			return new Vector3(p.x + (position.x - Screen.width / 2f) * unit, p.y + (position.y - Screen.height / 2f) * unit, p.z + position.z);
+		}
+
+		// The camera looks along +z: the ray starts on the near plane under the screen point.
+		public Ray ScreenPointToRay(Vector3 position)
+		{
+			return new Ray(ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane)), new Vector3(0, 0, 1));
 		}
 	}
 
@@ -145,6 +156,11 @@ namespace UnityEngine
 
 		public UIVertex[] vertices { get { return m_Vertices; } }
 		public void SetVertices(UIVertex[] vertices, int size) { m_Vertices = new UIVertex[size]; Array.Copy(vertices, m_Vertices, size); }
+		public void SetVertices(List<UIVertex> vertices) { m_Vertices = vertices.ToArray(); }
+		// Set by a RectMask2D: whether the graphic lies wholly outside its clip rect, and that rect.
+		public bool cull { get; set; }
+		public Rect clipRect { get; private set; }
+		public void EnableRectClipping(Rect rect) { clipRect = rect; }
 		public void SetMaterial(Material material, Texture texture) { this.material = material; this.texture = texture; }
 		public void Clear() { m_Vertices = new UIVertex[0]; }
 		public void SetColor(Color color) { m_Color = color; }

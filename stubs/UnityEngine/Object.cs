@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, DontSave = 52 }
+	public enum HideFlags { None = 0, DontSave = 52, HideAndDontSave = 61 }
 
 	public class Object
 	{
@@ -35,6 +35,12 @@ namespace UnityEngine
 			if (!IsNull(obj) && !Scene.destroyQueue.Contains(obj)) Scene.destroyQueue.Add(obj);
 		}
 		public static void DestroyImmediate(Object obj) { Scene.DoDestroy(obj); }
+		// No asset database here: assets are destroyed like any object.
+		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Scene.DoDestroy(obj); }
+		static int s_LastId;
+		[NonSerialized] int m_InstanceId;
+		// Unique per object, given on first ask.
+		public int GetInstanceID() { if (m_InstanceId == 0) m_InstanceId = ++s_LastId; return m_InstanceId; }
 		public static void DontDestroyOnLoad(Object target) { }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original); }
 	}
@@ -49,6 +55,12 @@ namespace UnityEngine
 		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
+		// Calls the named message on every script of this GameObject that has it; none having it is no error.
+		public void SendMessage(string methodName, SendMessageOptions options)
+		{
+			foreach (var mb in m_GameObject.comps.OfType<MonoBehaviour>().ToArray()) Scene.Send(mb, methodName);
+		}
+		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
 	}
 
 	public class Behaviour : Component
@@ -88,6 +100,7 @@ namespace UnityEngine
 		bool m_Active = true;
 		public int layer { get; set; }
 
+		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) >= 0, true, true)
 		{
 			foreach (var t in components) AddComponent(t);

@@ -35,6 +35,7 @@ public class ControlsTests : System.IDisposable
 		new GameObject("UI EventSystem").AddComponent<EventSystem>();
 		Application.logMessageReceived += (msg, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(msg); };
 		root = new GameObject("panel", typeof(RectTransform));
+		root.AddComponent<GraphicRaycaster>();
 		root.AddComponent<UIEventListener>().SetHandler(screen);
 		screen.Events.Clear();
 		screen.Data.Clear();
@@ -47,11 +48,15 @@ public class ControlsTests : System.IDisposable
 		Assert.Empty(errors);
 	}
 
-	static T Add<T>(string name, GameObject parent, bool active = true) where T : Component
+	// Each new object gets a screen spot of its own, so a click at its centre meets nothing else.
+	int placed;
+	T Add<T>(string name, GameObject parent, bool active = true) where T : Component
 	{
 		var go = new GameObject(name, typeof(RectTransform));
 		go.SetActive(active);
 		go.transform.SetParent(parent.transform, false);
+		go.transform.position = new Vector3(60 + placed % 10 * 110, 60 + placed / 10 * 110, 0);
+		placed++;
 		return go.AddComponent<T>();
 	}
 
@@ -60,59 +65,22 @@ public class ControlsTests : System.IDisposable
 		return new PointerEventData(EventSystem.current) { button = button, position = new Vector2(x, y), eligibleForClick = true };
 	}
 
-	static void Frames(int n, float dt)
-	{
-		for (int i = 0; i < n; i++) EngineHost.RunFrame(dt);
-	}
-
 	static void Repeat(GameObject go, PointerEventData p)
 	{
 		ExecuteEvents.Execute<IPointerRepeatHandler>(go, p, (h, d) => h.OnPointerRepeat((PointerEventData)d));
 	}
 
-	// The UI file format's saver and loader: components go by reference into a list, values into one stream.
-	class Store : IResourceSaverEx, IResourceLoaderEx
+	// The settings of src saved in the UI file format and loaded into dst, all of the bytes read back.
+	static void RoundTrip(UIBehaviour[] src, UIBehaviour[] dst)
 	{
-		readonly List<Component> comps = new List<Component>();
-		int next;
-		public readonly MemoryStream Stream = new MemoryStream();
-		public void WriteComponent(Component comp) { comps.Add(comp); }
-		public Component ReadComponent() { return comps[next++]; }
-		public void WriteSprite(Sprite obj) { }
-		public void WriteTexture(Texture tex) { }
-		public void WriteClip(AnimationClip clip) { }
-		public void WritePrefab(GameObject go) { }
-		public void WriteFont(Font font) { }
-		public void WriteLang(string text, Component comp) { }
-		public IItemCreator ItemCreator { get { return null; } }
-		public Sprite ReadSprite() { return null; }
-		public Texture ReadTexture() { return null; }
-		public AnimationClip ReadClip() { return null; }
-		public string ReadPrefab() { return null; }
-		public Font ReadFont() { return null; }
-		public string ReadLang() { return null; }
-
-		public Store Save(params UIBehaviour[] items)
-		{
-			var bw = new BinaryWriter(Stream);
-			foreach (var c in items) c.Save(this, bw);
-			Stream.Position = 0;
-			return this;
-		}
-		public void Load(params UIBehaviour[] items)
-		{
-			var br = new BinaryReader(Stream);
-			foreach (var c in items) c.Load(this, br);
-			Assert.Equal(Stream.Length, Stream.Position);
-		}
-	}
-
-	static Store Bytes(params byte[] bytes)
-	{
-		var store = new Store();
-		store.Stream.Write(bytes, 0, bytes.Length);
-		store.Stream.Position = 0;
-		return store;
+		var io = new GraphicsTests.Resources();
+		var ms = new MemoryStream();
+		var bw = new BinaryWriter(ms);
+		foreach (var c in src) c.Save(io, bw);
+		ms.Position = 0;
+		var br = new BinaryReader(ms);
+		foreach (var c in dst) c.Load(io, br);
+		Assert.Equal(ms.Length, ms.Position);
 	}
 
 	Button NewButton(string name, GameObject parent = null)
@@ -193,9 +161,9 @@ public class ControlsTests : System.IDisposable
 		ExecuteEvents.Execute(b.gameObject, new BaseEventData(EventSystem.current), ExecuteEvents.submitHandler);
 		Assert.Equal(1, clicks);
 		Assert.Equal(b.colors.pressedColor, cr.GetColor());
-		Frames(2, 0.04f);
+		AnimTests.Frames(2, 0.04f);
 		Assert.Equal(b.colors.pressedColor, cr.GetColor());
-		Frames(2, 0.04f);
+		AnimTests.Frames(2, 0.04f);
 		Assert.Equal(b.colors.normalColor, cr.GetColor());
 	}
 
@@ -209,9 +177,9 @@ public class ControlsTests : System.IDisposable
 
 		EventSystem.current.Click(b.gameObject);
 		EventSystem.current.Click(b.gameObject);
-		Frames(2, 0.03f);
+		AnimTests.Frames(2, 0.03f);
 		Assert.Equal(0, clicks);
-		Frames(3, 0.03f);
+		AnimTests.Frames(3, 0.03f);
 		Assert.Equal(2, clicks);
 		Assert.Equal(new[] { "Click ok", "Click ok" }, screen.Events);
 	}
@@ -256,7 +224,7 @@ public class ControlsTests : System.IDisposable
 		Assert.Equal(1f, ScaleX(bs), 3);
 
 		ExecuteEvents.Execute(b.gameObject, Pointer(), ExecuteEvents.pointerDownHandler);
-		Frames(3, 0.05f);
+		AnimTests.Frames(3, 0.05f);
 		Assert.Equal(0.9f, ScaleX(bs), 3);
 		ExecuteEvents.Execute(b.gameObject, Pointer(), ExecuteEvents.pointerUpHandler);
 		EngineHost.RunFrame(0.05f);
@@ -271,12 +239,12 @@ public class ControlsTests : System.IDisposable
 		var b = NewButton("small");
 		b.gameObject.SetActive(false);
 		var bs = b.gameObject.AddComponent<ButtonScale>();
-		Bytes(1, (byte)ButtonScaleStyle.small2).Load(bs);
+		bs.Load(new GraphicsTests.Resources(), new BinaryReader(new MemoryStream(new byte[] { 1, (byte)ButtonScaleStyle.small2 })));
 		b.gameObject.SetActive(true);
 
 		ExecuteEvents.Execute(b.gameObject, Pointer(), ExecuteEvents.pointerEnterHandler);
 		ExecuteEvents.Execute(b.gameObject, Pointer(), ExecuteEvents.pointerDownHandler);
-		Frames(3, 0.05f);
+		AnimTests.Frames(3, 0.05f);
 		Assert.Equal(0.8f, ScaleX(bs), 3);
 	}
 
@@ -285,6 +253,7 @@ public class ControlsTests : System.IDisposable
 	Toggle NewToggle(string name, GameObject parent, ToggleGroup group = null)
 	{
 		var t = Add<Toggle>(name, parent);
+		t.targetGraphic = t.gameObject.AddComponent<Image>();
 		t.graphic = Add<Image>("mark", t.gameObject);
 		if (group != null) t.group = group;
 		return t;
@@ -445,12 +414,6 @@ public class ControlsTests : System.IDisposable
 
 	// ---- Tab looks and pages ----
 
-	// What the scene sets on a component's private fields.
-	static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
-	}
-
 	[Fact]
 	public void ToggleAnimEasesTheTabsOfAGroupBetweenTheirOffAndOnLooks()
 	{
@@ -475,7 +438,7 @@ public class ControlsTests : System.IDisposable
 		EventSystem.current.Click(b.gameObject);
 		Assert.Equal(1, b.GetSiblingIndex());
 		EngineHost.RunFrame(0.15f);
-		float rate = (float)System.Math.Sin(System.Math.PI / 4);
+		float rate = Mathf.Sin(Mathf.PI / 4);
 		Assert.Equal(1 + 0.2f * rate, b.localScale.x, 3);
 		Assert.Equal(1.2f - 0.2f * rate, a.localScale.x, 3);
 		Assert.Equal(10 * rate, b.anchoredPosition.y, 3);
@@ -494,8 +457,8 @@ public class ControlsTests : System.IDisposable
 		label.color = new Color(0, 0, 0, 1);
 		label.gameObject.SetActive(false);
 		var cs = label.gameObject.AddComponent<ToggleChangeState>();
-		Set(cs, "m_Toggle", t);
-		Set(cs, "m_ChangType", ToggleChangeState.ChangType.ChangeColor);
+		GraphicsTests.Set(cs, "m_Toggle", t);
+		GraphicsTests.Set(cs, "m_ChangType", ToggleChangeState.ChangType.ChangeColor);
 		label.gameObject.SetActive(true);
 
 		EventSystem.current.Click(t.gameObject);
@@ -544,7 +507,7 @@ public class ControlsTests : System.IDisposable
 		EngineHost.RunFrame(0.0625f);
 		Assert.Equal(0.5f, pa.GetComponent<CanvasGroup>().alpha, 3);
 		Assert.Equal(0.5f, pb.GetComponent<CanvasGroup>().alpha, 3);
-		Frames(3, 0.0625f);
+		AnimTests.Frames(3, 0.0625f);
 		Assert.Equal(1f, pa.GetComponent<CanvasGroup>().alpha, 3);
 		Assert.False(pb.activeSelf);
 	}
@@ -558,9 +521,9 @@ public class ControlsTests : System.IDisposable
 		var input = Add<InputField>("input", box.gameObject);
 		var add = NewButton("add", box.gameObject);
 		var dec = NewButton("dec", box.gameObject);
-		Set(box, "m_Input", input);
-		Set(box, "m_BtnAdd", add);
-		Set(box, "m_BtnDec", dec);
+		GraphicsTests.Set(box, "m_Input", input);
+		GraphicsTests.Set(box, "m_BtnAdd", add);
+		GraphicsTests.Set(box, "m_BtnDec", dec);
 		box.MaxValue = 10;
 		box.gameObject.SetActive(true);
 
@@ -590,9 +553,9 @@ public class ControlsTests : System.IDisposable
 		slider.maxValue = 3;
 		var add = NewButton("add", box.gameObject);
 		var dec = NewButton("dec", box.gameObject);
-		Set(box, "m_Slider", slider);
-		Set(box, "m_BtnAdd", add);
-		Set(box, "m_BtnDec", dec);
+		GraphicsTests.Set(box, "m_Slider", slider);
+		GraphicsTests.Set(box, "m_BtnAdd", add);
+		GraphicsTests.Set(box, "m_BtnDec", dec);
 		box.gameObject.SetActive(true);
 
 		for (int i = 0; i < 4; i++) EventSystem.current.Click(add.gameObject);
@@ -625,6 +588,7 @@ public class ControlsTests : System.IDisposable
 	public void PointerEventHandlerBroadcastsPressAndRelease()
 	{
 		var h = Add<PointerEventHandler>("bg", root);
+		h.gameObject.AddComponent<Image>();
 		EventSystem.current.Click(h.gameObject);
 		Assert.Equal(new[] { "Down bg", "Up bg" }, screen.Events);
 		Assert.NotNull(screen.Data[1].pointerEventData);
@@ -703,7 +667,7 @@ public class ControlsTests : System.IDisposable
 		var colors = btn.colors;
 		colors.pressedColor = new Color(1, 0, 0, 1);
 		btn.colors = colors;
-		Set(src[1], "m_scaleStyle", ButtonScaleStyle.small2);
+		GraphicsTests.Set(src[1], "m_scaleStyle", ButtonScaleStyle.small2);
 		src[1].enabled = false;
 		var g = (ToggleGroup)src[2];
 		g.allowSwitchOff = g.allowMultiSelect = true;
@@ -720,15 +684,15 @@ public class ControlsTests : System.IDisposable
 		stack.toggleGroup = g;
 		stack.sub_name_arr = new[] { "x", "y" };
 		var num = (NumberInput)src[6];
-		Set(num, "m_Input", Add<InputField>("input", num.gameObject));
-		Set(num, "m_BtnAdd", btn);
+		GraphicsTests.Set(num, "m_Input", Add<InputField>("input", num.gameObject));
+		GraphicsTests.Set(num, "m_BtnAdd", btn);
 		num.ClickStep = 3;
 		num.RepeatStep = 4;
 		num.MinValue = 1;
 		num.MaxValue = 50;
 
 		var dst = Panel("dst");
-		new Store().Save(src).Load(dst);
+		RoundTrip(src, dst);
 
 		Assert.Equal(new Color(1, 0, 0, 1), ((Button)dst[0]).colors.pressedColor);
 		Assert.Equal(ButtonScaleStyle.small2, Get(dst[1], "m_scaleStyle"));

@@ -65,6 +65,7 @@ public class LoaderTests : IDisposable
 		Console.SetOut(TextWriter.Synchronized(_out));
 		var o = Player.Parse(args.ToArray());
 		Player.LoadScene(o);
+		EngineHost.RunFrame(0); // Main.Start: InitEngine, then the loader starts
 		return o;
 	}
 
