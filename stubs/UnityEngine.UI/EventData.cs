@@ -73,7 +73,6 @@ namespace UnityEngine.EventSystems
 		public static readonly EventFunction<IEndDragHandler> endDragHandler = (h, d) => h.OnEndDrag(Validate<PointerEventData>(d));
 		public static readonly EventFunction<IDropHandler> dropHandler = (h, d) => h.OnDrop(Validate<PointerEventData>(d));
 		public static readonly EventFunction<ISubmitHandler> submitHandler = (h, d) => h.OnSubmit(d);
-		public static readonly EventFunction<ISelectHandler> selectHandler = (h, d) => h.OnSelect(d);
 
 		static bool IsHandler<T>(Component c) where T : IEventSystemHandler
 		{
