@@ -37,4 +37,17 @@ public static class BinaryIOUtils
 		float y = br.ReadSingle();
 		return new Vector3(x, y, br.ReadSingle());
 	}
+
+	// x, y as floats.
+	public static void Write(BinaryWriter bw, Vector2 v)
+	{
+		bw.Write(v.x);
+		bw.Write(v.y);
+	}
+
+	public static Vector2 Read_Vector2(this BinaryReader br)
+	{
+		float x = br.ReadSingle();
+		return new Vector2(x, br.ReadSingle());
+	}
 }

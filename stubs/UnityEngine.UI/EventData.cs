@@ -42,6 +42,10 @@ namespace UnityEngine.EventSystems
 		public RaycastResult pointerPressRaycast { get; set; }
 		public Vector3 worldPosition { get; set; }
 		public Vector3 worldNormal { get; set; }
+		// What an input module fills in for a drag and a wheel turn: the axes the drag moved along, the wheel's turn.
+		[Flags] public enum DragFlags { Horizontal = 1, Vertical = 2 }
+		public DragFlags drag_flags { get; set; }
+		public Vector2 scrollDelta { get; set; }
 
 		// The camera of the raycaster that found the pressed object (null for an overlay canvas).
 		public Camera pressEventCamera

@@ -8,7 +8,10 @@ namespace UnityEngine.UI
 	{
 		[SerializeField] protected RectOffset m_Padding = new RectOffset();
 
-		public RectOffset padding { get { return m_Padding; } }
+		public RectOffset padding { get { return m_Padding; } set { m_Padding = value; } }
+
+		// Asks for a layout pass of this group's layout root.
+		public void SetDirty() { SetLayoutDirty(); }
 
 		protected override void OnInitState() { state.group = this; }
 		protected override void OnEnable() { base.OnEnable(); SetLayoutDirty(); }

@@ -32,6 +32,7 @@ namespace UnityEngine.UI
 		public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; } }
 		public SpriteState spriteState { get { return m_SpriteState; } set { m_SpriteState = value; } }
 		public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
+		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; EvaluateAndTransition(); } }
 
 		// Not interactable when switched off, or when a CanvasGroup above says so (a shown-only copy, ugui_ext.CreateCopy).
 		public virtual bool IsInteractable()

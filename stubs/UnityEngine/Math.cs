@@ -16,6 +16,13 @@ namespace UnityEngine
 		public static Vector2 one { get { return new Vector2(1, 1); } }
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
+		public float sqrMagnitude { get { return x * x + y * y; } }
+		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
+		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
+		public static bool operator ==(Vector2 a, Vector2 b) { return a.x == b.x && a.y == b.y; }
+		public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
+		public override bool Equals(object o) { return o is Vector2 && this == (Vector2)o; }
+		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2); }
 		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
 		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
 		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
@@ -45,6 +52,21 @@ namespace UnityEngine
 		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 		public float magnitude { get { return (float)Math.Sqrt(Dot(this, this)); } }
+		public float sqrMagnitude { get { return Dot(this, this); } }
+		public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
+		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
+		// Mathf.SmoothDamp on each axis.
+		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
+		{
+			var r = current;
+			for (int i = 0; i < 3; i++)
+			{
+				float v = currentVelocity[i];
+				r[i] = Mathf.SmoothDamp(current[i], target[i], ref v, smoothTime, maxSpeed, deltaTime);
+				currentVelocity[i] = v;
+			}
+			return r;
+		}
 		// Unit length; a vector too short to scale becomes zero.
 		public void Normalize() { float m = magnitude; this = m > 1e-5f ? this * (1 / m) : zero; }
 		public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z); }
@@ -59,6 +81,7 @@ namespace UnityEngine
 		public float xMax { get { return x + width; } }
 		public float yMax { get { return y + height; } }
 		public Vector2 size { get { return new Vector2(width, height); } }
+		public Vector2 center { get { return new Vector2(x + width / 2, y + height / 2); } }
 		public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
 		public override string ToString() { return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height); }
 	}
@@ -209,5 +232,33 @@ namespace UnityEngine
 		public static float Clamp01(float v) { return v < 0 ? 0 : v > 1 ? 1 : v; }
 		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
 		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
+		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
+		public const float Deg2Rad = PI / 180, Rad2Deg = 180 / PI;
+		public static float Cos(float f) { return (float)Math.Cos(f); }
+		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
+		public static float Abs(float f) { return Math.Abs(f); }
+		public static float Sign(float f) { return f >= 0 ? 1 : -1; }
+		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
+		public static float Max(float a, float b) { return a > b ? a : b; }
+		// A critically damped spring from current toward target taking about smoothTime, its speed kept in currentVelocity
+		// and capped at maxSpeed; it never passes the target.
+		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
+		{
+			smoothTime = Math.Max(0.0001f, smoothTime);
+			float omega = 2 / smoothTime, x = omega * deltaTime;
+			float decay = 1 / (1 + x + 0.48f * x * x + 0.235f * x * x * x);
+			float maxChange = maxSpeed * smoothTime;
+			float change = Clamp(current - target, -maxChange, maxChange);
+			float goal = current - change;
+			float temp = (currentVelocity + omega * change) * deltaTime;
+			currentVelocity = (currentVelocity - omega * temp) * decay;
+			float output = goal + (change + temp) * decay;
+			if ((target - current > 0) == (output > target))
+			{
+				output = target;
+				currentVelocity = deltaTime > 0 ? (output - target) / deltaTime : 0;
+			}
+			return output;
+		}
 	}
 }

@@ -55,6 +55,14 @@ namespace UnityEngine
 		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
+		public void GetComponents(Type type, List<Component> results) { results.Clear(); results.AddRange(m_GameObject.comps.Where(type.IsInstanceOfType)); }
+		// On this object or the nearest active parent that has one.
+		public T GetComponentInParent<T>()
+		{
+			for (var t = transform; t != null; t = t.parent)
+				if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent(typeof(T)) != null) return (T)(object)t.gameObject.GetComponent(typeof(T));
+			return default(T);
+		}
 		// Calls the named message on every script of this GameObject that has it; none having it is no error.
 		public void SendMessage(string methodName, SendMessageOptions options)
 		{
@@ -82,6 +90,13 @@ namespace UnityEngine
 			var co = new Coroutine { owner = this, routine = routine, frame = Time.frameCount };
 			if (Scene.Step(co)) Scene.coroutines.Add(co);
 			return co;
+		}
+		// Sends the message by name once delay seconds of game time have passed (while the object stays active).
+		public void Invoke(string methodName, float time) { StartCoroutine(InvokeLater(methodName, Time.time + time)); }
+		IEnumerator InvokeLater(string methodName, float at)
+		{
+			while (Time.time < at) yield return null;
+			Scene.Send(this, methodName);
 		}
 	}
 

@@ -55,6 +55,11 @@ namespace UnityEngine
 			Scene.SendTree(go, "OnTransformParentChanged");
 		}
 
+		// Kept as set; positions and rects here do not scale with it.
+		internal Vector3 m_LocalScale = new Vector3(1, 1, 1);
+		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
+		public Transform root { get { return m_Parent == null ? this : m_Parent.root; } }
+
 		public int GetSiblingIndex() { return m_Parent != null ? m_Parent.children.IndexOf(this) : Scene.roots.IndexOf(gameObject); }
 		public void SetSiblingIndex(int index)
 		{
@@ -158,6 +163,24 @@ namespace UnityEngine
 		{
 			get { var p = AnchorReference + m_AnchoredPosition; return new Vector3(p.x, p.y, m_LocalPosition.z); }
 			set { m_AnchoredPosition = (Vector2)value - AnchorReference; m_LocalPosition.z = value.z; }
+		}
+
+		public enum Edge { Left, Right, Top, Bottom }
+
+		// Anchors both ends on that edge of the parent, then sets the size and the distance from the edge.
+		public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
+		{
+			int i = edge == Edge.Left || edge == Edge.Right ? 0 : 1;
+			bool far = edge == Edge.Right || edge == Edge.Top;
+			m_AnchorMin[i] = m_AnchorMax[i] = far ? 1 : 0;
+			m_SizeDelta[i] = size;
+			m_AnchoredPosition[i] = far ? -inset - size * (1 - m_Pivot[i]) : inset + size * m_Pivot[i];
+		}
+
+		public Vector3 anchoredPosition3D
+		{
+			get { return new Vector3(m_AnchoredPosition.x, m_AnchoredPosition.y, m_LocalPosition.z); }
+			set { m_AnchoredPosition = value; m_LocalPosition.z = value.z; }
 		}
 
 		public void SetSizeWithCurrentAnchors(Axis axis, float size)

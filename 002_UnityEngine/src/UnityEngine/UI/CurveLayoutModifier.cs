@@ -22,14 +22,14 @@ namespace UnityEngine.UI
         {
             if (m_PosAmount != 0)
             {
-                float v1 = Misc.EvaluateEx(m_PosCurve, rate, true);
+                float v1 = UnityEngineEx.Misc.EvaluateEx(m_PosCurve, rate, true);
                 int axis = _is_horz ? 0 : 1;
                 item.target_pos[axis] = v1 * m_PosAmount;
             }
             // Scale is touched only for a positive amount, position for any non-zero amount.
             if (m_ScaleAmount > 0)
             {
-                float v2 = Misc.EvaluateEx(m_ScaleCurve, rate, false);
+                float v2 = UnityEngineEx.Misc.EvaluateEx(m_ScaleCurve, rate, false);
                 item.target_scale = Vector3.one * (1 + v2);
             }
         }

@@ -914,6 +914,16 @@ namespace UnityEngine.UI
             return bounds;
         }
 
+        // The view's bounds and the content's (padded to at least the view) in view space, as LateUpdate
+        // last measured them, or measured now when update is set.
+        public void GetBounds(out Bounds view_bounds, out Bounds content_bounds, bool update)
+        {
+            if (update)
+                UpdateBounds();
+            view_bounds = m_ViewBounds;
+            content_bounds = m_ContentBounds;
+        }
+
         public Rect GetViewRectInContent()
         {
             UpdateBounds();
