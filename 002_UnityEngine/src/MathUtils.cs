@@ -35,9 +35,16 @@ public static class MathUtils
 		return IsEqual(a.center, b.center, eps) && IsEqual(a.extents, b.extents, eps);
 	}
 
-	// Mathf.SmoothDamp with the frame time given, so a caller can step with a time of its own.
+	// Mathf.SmoothDamp with the frame time given, so a caller can step with a time of its own. The scroll
+	// works in whole units, so a step that ends within a unit of the target settles on it (speed 0);
+	// otherwise the last unit would round away every frame and the move stop one short.
 	public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
 	{
-		return Mathf.SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, deltaTime);
+		float pos = Mathf.SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, deltaTime);
+		if (Mathf.Abs(target - pos) < 1) {
+			currentVelocity = 0;
+			return target;
+		}
+		return pos;
 	}
 }

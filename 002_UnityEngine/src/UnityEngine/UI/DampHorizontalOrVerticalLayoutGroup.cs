@@ -398,6 +398,8 @@ namespace UnityEngine.UI
             if (m_Elasticity <= 0 || !Application.isPlaying || m_InitEnable)
             {
                 m_InitEnable = false;
+                // Children being hidden still need LateUpdate to deactivate or destroy them.
+                m_IsRuning = m_DeadList.Count > 0;
                 foreach (LayoutItemDataEx item in m_ItemList)
                 {
                     item.rect.anchoredPosition3D = item.target_pos;

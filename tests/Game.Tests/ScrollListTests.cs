@@ -1,0 +1,350 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+// ScrollRect, the damped layout groups with their modifiers, and List, driven as the engine and the event system drive them.
+public class ScrollListTests
+{
+	const float DT = 1 / 30f; // the game's frame rate (Application.targetFrameRate)
+
+	static RectTransform Rect(string name, Transform parent, Vector2 size, Vector2 anchor, Vector2 pivot)
+	{
+		var go = new GameObject(name, typeof(RectTransform));
+		var rt = (RectTransform)go.transform;
+		rt.SetParent(parent, false);
+		rt.anchorMin = rt.anchorMax = anchor;
+		rt.pivot = pivot;
+		rt.sizeDelta = size;
+		go.AddComponent<UIState>();
+		return rt;
+	}
+
+	// A 400x400 view at the screen centre scrolling a 400x1000 content pinned at its top; items 400x100 at y -100*i.
+	static ScrollRect View(int items = 10, System.Action<ScrollRect> setup = null)
+	{
+		StartTests.LoadScene();
+		var view = Rect("view", null, new Vector2(400, 400), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f));
+		view.gameObject.SetActive(false);
+		var content = Rect("content", view, new Vector2(400, 1000), new Vector2(0.5f, 1), new Vector2(0.5f, 1));
+		for (int i = 0; i < items; i++)
+			Rect("item" + i, content, new Vector2(400, 100), new Vector2(0.5f, 1), new Vector2(0.5f, 1)).anchoredPosition = new Vector2(0, -100 * i);
+		var sr = view.gameObject.AddComponent<ScrollRect>();
+		sr.content = content;
+		sr.horizontal = false;
+		if (setup != null) setup(sr);
+		view.gameObject.SetActive(true);
+		EngineHost.RunFrame(DT);
+		return sr;
+	}
+
+	// The pointer as the event system hands it over: pressed at the view's centre, then moved by dy.
+	class Finger
+	{
+		readonly GameObject target;
+		readonly PointerEventData data = new PointerEventData(null) { button = PointerEventData.InputButton.Left, position = new Vector2(640, 360), drag_flags = PointerEventData.DragFlags.Vertical };
+		public Finger(ScrollRect sr, PointerEventData.DragFlags flags = PointerEventData.DragFlags.Vertical)
+		{
+			target = sr.content.GetChild(0).gameObject;
+			data.drag_flags = flags;
+			ExecuteEvents.ExecuteHierarchy<IInitializePotentialDragHandler>(target, data, (h, d) => h.OnInitializePotentialDrag((PointerEventData)d));
+			ExecuteEvents.ExecuteHierarchy<IBeginDragHandler>(target, data, (h, d) => h.OnBeginDrag((PointerEventData)d));
+		}
+		public Finger To(float dy, int frames = 1)
+		{
+			data.position = new Vector2(640, 360 + dy);
+			ExecuteEvents.ExecuteHierarchy<IDragHandler>(target, data, (h, d) => h.OnDrag((PointerEventData)d));
+			Frames(frames);
+			return this;
+		}
+		public void Up() { ExecuteEvents.ExecuteHierarchy<IEndDragHandler>(target, data, (h, d) => h.OnEndDrag((PointerEventData)d)); }
+	}
+
+	static void Frames(int n) { for (int i = 0; i < n; i++) EngineHost.RunFrame(DT); }
+	static float Y(ScrollRect sr) { return sr.content.anchoredPosition.y; }
+
+	// The broadcasts a test's code sends, as "type" or "type data".
+	static List<string> Broadcasts(System.Action run)
+	{
+		var seen = new List<string>();
+		UIBehaviour.BroadcastEventHandler spy = (s, type, d) => seen.Add(d != null && d.data != null ? type + " " + d.data : type);
+		UIBehaviour.BordcastEvent += spy;
+		try { run(); } finally { UIBehaviour.BordcastEvent -= spy; }
+		return seen;
+	}
+
+	[Fact]
+	public void ADragFollowsThePointerRubberBandsPastTheTopAndSpringsBackWithOneStopAndOneEdge()
+	{
+		var sr = View();
+		var values = new List<Vector2>();
+		sr.onValueChanged.AddListener(values.Add);
+		new Finger(sr).To(100).Up();
+		Assert.Equal(100, Y(sr));
+		Assert.Equal(0.8333f, values[0].y, 3);
+
+		sr.content.anchoredPosition = Vector2.zero;
+		sr.StopMovement();
+		Frames(1);
+		var seen = Broadcasts(() => {
+			var f = new Finger(sr).To(-100);
+			Assert.Equal(-48.35f, Y(sr), 2);
+			f.Up();
+			Frames(60);
+		});
+		Assert.Equal(0, Y(sr));
+		Assert.Equal(new[] { "ScrollReachEdge Up", "ScrollStop" }, seen.Distinct().ToArray());
+		Assert.Single(seen, "ScrollStop");
+
+		sr.movementType = ScrollRect.MovementType.Clamped;
+		new Finger(sr).To(-100).Up();
+		Assert.Equal(0, Y(sr));
+		new Finger(sr, PointerEventData.DragFlags.Horizontal).To(100).Up();
+		Assert.Equal(0, Y(sr));
+	}
+
+	[Fact]
+	public void AfterAFlingTheContentGlidesOnSlowingDownAndStopsAtTheBottomEdge()
+	{
+		var sr = View();
+		new Finger(sr).To(20).To(40).To(60).To(80).Up();
+		Assert.True(sr.velocity.y > 100);
+		Frames(1);
+		float y1 = Y(sr), v1 = sr.velocity.y;
+		Frames(5);
+		Assert.True(Y(sr) > y1 && sr.velocity.y < v1);
+		Frames(600);
+		Assert.Equal(0, sr.velocity.y);
+		Assert.InRange(Y(sr), 80, 600);
+
+		new Finger(sr).To(100).To(300).To(500).To(700).Up();
+		Frames(600);
+		Assert.Equal(600, Y(sr));
+		Assert.True(sr.IsAtBottom);
+	}
+
+	[Fact]
+	public void TheWheelScrollsByItsSensitivityAndTheClampedViewStopsAtTheTop()
+	{
+		var sr = View(10, s => s.scrollSensitivity = 20);
+		var wheel = new PointerEventData(null) { scrollDelta = new Vector2(0, -3) };
+		ExecuteEvents.ExecuteHierarchy<IScrollHandler>(sr.content.gameObject, wheel, (h, d) => h.OnScroll((PointerEventData)d));
+		Assert.Equal(60, Y(sr));
+
+		sr.content.anchoredPosition = Vector2.zero;
+		wheel.scrollDelta = new Vector2(0, 3);
+		sr.OnScroll(wheel);
+		Assert.Equal(-60, Y(sr));
+		Frames(60);
+		Assert.Equal(0, Y(sr));
+		sr.movementType = ScrollRect.MovementType.Clamped;
+		sr.OnScroll(wheel);
+		Assert.Equal(0, Y(sr));
+	}
+
+	[Fact]
+	public void TheNormalizedPositionAndTheScrollbarFollowEachOther()
+	{
+		Scrollbar bar = null;
+		var sr = View(10, s => bar = s.verticalScrollbar = s.gameObject.AddComponent<Scrollbar>());
+		sr.verticalNormalizedPosition = 0;
+		Assert.Equal(600, Y(sr));
+		sr.verticalNormalizedPosition = 0.5f;
+		Assert.Equal(300, Y(sr));
+		Assert.Equal(0.5f, sr.verticalNormalizedPosition);
+
+		bar.value = 0.25f;
+		Assert.Equal(450, Y(sr));
+		sr.content.anchoredPosition = new Vector2(0, 150);
+		Frames(1);
+		Assert.Equal(0.4f, bar.size, 3);
+		Assert.Equal(0.75f, bar.value, 3);
+	}
+
+	[Fact]
+	public void MoveToBringsAnItemIntoViewOrCentresItAndGoesToTheFirstOrLast()
+	{
+		var sr = View();
+		var seen = Broadcasts(() => {
+			sr.MoveToTarget(sr.content.GetChild(5).gameObject, false, false);
+			Frames(1);
+			Assert.Equal(200, Y(sr));
+			Assert.True(sr.IsMoveTo);
+			Frames(1);
+		});
+		Assert.False(sr.IsMoveTo);
+		Assert.Equal(new[] { "ScrollStop" }, seen);
+
+		sr.MoveToTarget(sr.content.GetChild(5).gameObject, true, true);
+		Frames(120);
+		Assert.Equal(350, Y(sr));
+		sr.MoveToTargetNow(sr.content.GetChild(9).gameObject, false, true);
+		Assert.Equal(600, Y(sr));
+		sr.MoveToFirst(true);
+		Frames(120);
+		Assert.Equal(0, Y(sr));
+		sr.MoveToLast(false);
+		Frames(3);
+		Assert.Equal(600, Y(sr));
+	}
+
+	[Fact]
+	public void AfterReleaseTheViewSnapsToTheNearestItem()
+	{
+		var sr = View(10, s => { s.itemSnapType = ScrollRect.ItemSnapType.Center; s.inertia = false; });
+		Frames(10);
+		Assert.Equal(0, Y(sr));
+		new Finger(sr).To(130).Up();
+		Frames(120);
+		Assert.Equal(150, Y(sr));
+
+		sr.itemSnapType = ScrollRect.ItemSnapType.LeftOrBottom;
+		new Finger(sr).To(-20).Up();
+		Frames(120);
+		Assert.Equal(100, Y(sr));
+	}
+
+	static ScrollRect ToggleView(ScrollRect.MoveToSelection mode)
+	{
+		return View(10, s => {
+			var group = s.content.gameObject.AddComponent<ToggleGroup>();
+			foreach (Transform t in s.content)
+				t.gameObject.AddComponent<Toggle>().group = group;
+			s.moveToSelection = mode;
+		});
+	}
+
+	[Fact]
+	public void TheViewFollowsTheSelectionAndCanSelectTheItemAtItsCentre()
+	{
+		var sr = ToggleView(ScrollRect.MoveToSelection.Center);
+		sr.content.GetChild(7).GetComponent<Toggle>().isOn = true;
+		Frames(120);
+		Assert.Equal(550, Y(sr));
+
+		sr = ToggleView(ScrollRect.MoveToSelection.CenterAndAutoSelect);
+		sr.inertia = false;
+		new Finger(sr).To(250).Up();
+		Frames(120);
+		Assert.True(sr.content.GetChild(4).GetComponent<Toggle>().isOn);
+		Assert.Equal(new[] { "item4" }, sr.content.GetComponent<ToggleGroup>().GetSelectedItemList().Select(t => t.name));
+	}
+
+	[Fact]
+	public void EdgeAndGeometryQueriesKeepATenUnitMargin()
+	{
+		var sr = View();
+		sr.content.anchoredPosition = new Vector2(0, 590);
+		Frames(1);
+		Assert.True(sr.IsAtBottom);
+		Assert.False(sr.IsAtTop);
+		sr.content.anchoredPosition = new Vector2(0, 589);
+		Frames(1);
+		Assert.False(sr.IsAtBottom);
+		sr.content.anchoredPosition = new Vector2(0, 100);
+		var rc = sr.GetViewRectInContent();
+		Assert.Equal(new Rect(0, -500, 400, 400), rc);
+		Assert.True(sr.IsTargetVisible(sr.content.GetChild(2).gameObject, 0));
+		Assert.False(sr.IsTargetVisible(sr.content.GetChild(8).gameObject, 0));
+		Bounds view, content;
+		sr.GetBounds(out view, out content, true);
+		Assert.Equal(new Vector3(-200, -200, 0), view.min);
+		Assert.Equal(new Vector3(200, 300, 0), content.max);
+	}
+
+	// A serialized field set as the scene or a prefab would set it.
+	static void Set(object o, string field, object value)
+	{
+		for (var t = o.GetType(); t != null; t = t.BaseType)
+		{
+			var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+			if (f != null) { f.SetValue(o, value); return; }
+		}
+		throw new MissingFieldException(field);
+	}
+
+	[Fact]
+	public void AnIndicatorShowsOnlyWhileTheViewCanStillMoveThatWay()
+	{
+		var sr = View();
+		var arrow = Rect("arrow", null, new Vector2(20, 20), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f)).gameObject;
+		arrow.SetActive(false);
+		arrow.AddComponent<Image>();
+		var button = arrow.AddComponent<Button>();
+		var ms = arrow.AddComponent<ScrollRectMoveState>();
+		Set(ms, "m_ScrollRect", sr);
+		Set(ms, "m_Dir", MoveDirection.Down);
+		arrow.SetActive(true);
+		Assert.Equal(0, arrow.GetComponent<CanvasRenderer>().GetAlpha());
+		Frames(1);
+		Assert.True(button.interactable);
+		Assert.Equal(1, arrow.GetComponent<CanvasRenderer>().GetAlpha());
+		sr.content.anchoredPosition = new Vector2(0, 600);
+		Frames(1);
+		Assert.False(button.interactable);
+		Assert.Equal(0, arrow.GetComponent<CanvasRenderer>().GetAlpha());
+	}
+
+	// A 400x100 row with a damped horizontal group: padding 5, spacing 10, three 100x50 children anchored at its top-left.
+	static DampHorizontalOrVerticalLayoutGroup Row(float elasticity)
+	{
+		StartTests.LoadScene();
+		var row = Rect("row", null, new Vector2(400, 100), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f));
+		for (int i = 0; i < 3; i++)
+			Rect("c" + i, row, new Vector2(100, 50), new Vector2(0, 1), new Vector2(0.5f, 0.5f));
+		row.gameObject.SetActive(false);
+		var g = row.gameObject.AddComponent<DampHorizontalLayoutGroup>();
+		g.padding = new RectOffset(5, 5, 5, 5);
+		g.spacing = 10;
+		g.elasticity = elasticity;
+		row.gameObject.SetActive(true);
+		CanvasUpdateRegistry.instance.PerformUpdate();
+		return g;
+	}
+
+	static Vector2 Pos(Component g, int i) { return ((RectTransform)g.transform.GetChild(i)).anchoredPosition; }
+
+	[Fact]
+	public void TheDampedGroupPlacesChildrenByPaddingAndSpacingThenGlidesThemToNewSlotsAndHidesOne()
+	{
+		var g = Row(0.1f);
+		Assert.Equal(new[] { new Vector2(55, -30), new Vector2(165, -30), new Vector2(275, -30) }, new[] { Pos(g, 0), Pos(g, 1), Pos(g, 2) });
+
+		g.spacing = 20;
+		CanvasUpdateRegistry.instance.PerformUpdate();
+		Assert.Equal(new Vector2(165, -30), Pos(g, 1));
+		Frames(1);
+		Assert.InRange(Pos(g, 2).x, 276, 294);
+		Frames(30);
+		Assert.InRange(Pos(g, 2).x, 294, 296);
+		Assert.Equal(new Vector2(0, 0), g.GetLayoutPosError((RectTransform)g.transform.GetChild(0)));
+
+		var c1 = g.transform.GetChild(1).gameObject;
+		g.HideItem(c1);
+		CanvasUpdateRegistry.instance.PerformUpdate();
+		Frames(30);
+		Assert.False(c1.activeSelf);
+		Assert.InRange(Pos(g, 2).x, 174, 176);
+		g.ShowItem(c1);
+		CanvasUpdateRegistry.instance.PerformUpdate();
+		Frames(30);
+		Assert.True(c1.activeSelf);
+		Assert.InRange(Pos(g, 2).x, 294, 296);
+	}
+
+	[Fact]
+	public void WithoutElasticityChildrenSnapAndAHiddenChildStillGoesAway()
+	{
+		var g = Row(0);
+		var c1 = g.transform.GetChild(1).gameObject;
+		g.HideItem(c1, true);
+		CanvasUpdateRegistry.instance.PerformUpdate();
+		Assert.Equal(new Vector2(165, -30), Pos(g, 2));
+		Frames(2);
+		Assert.True(c1 == null);
+	}
+}
