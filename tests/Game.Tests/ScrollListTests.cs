@@ -347,4 +347,74 @@ public class ScrollListTests
 		Frames(2);
 		Assert.True(c1 == null);
 	}
+
+	static Vector3 Target(Component g, int i) { return ((RectTransform)g.transform.GetChild(i)).anchoredPosition3D; }
+	static Vector3 Scale(Component g, int i) { return g.transform.GetChild(i).localScale; }
+
+	[Fact]
+	public void APolygonModifierPutsTheItemsEvenlyOnACircle()
+	{
+		var g = Row(0);
+		var m = g.gameObject.AddComponent<PolygonLayoutModifier>();
+		CanvasUpdateRegistry.instance.PerformUpdate();
+		Assert.Equal(0, Target(g, 0).x, 3);
+		Assert.Equal(100, Target(g, 0).y, 3);
+		Assert.Equal(-86.6f, Target(g, 1).x, 1);
+		Assert.Equal(-50f, Target(g, 1).y, 1);
+		Assert.Equal(86.6f, Target(g, 2).x, 1);
+		Set(m, "m_Clockwise", true);
+		g.ReApplyModifier();
+		Assert.Equal(86.6f, Target(g, 1).x, 1);
+	}
+
+	static AnimationCurve Line(float v0, float v1) { return new AnimationCurve(new Keyframe(0, v0, v1 - v0, v1 - v0), new Keyframe(1, v1, v1 - v0, v1 - v0)); }
+
+	// A horizontal damped row (pivot at its top-left, padding left 150) as the content of the 400x400 view: item i's centre is at
+	// x 200 + 110i in the row, and the view spans x 0..400 of it.
+	static DampHorizontalOrVerticalLayoutGroup Carousel<T>(Action<T> setup) where T : Component
+	{
+		var sr = View(0, s => { s.horizontal = true; s.vertical = false; });
+		var row = sr.content;
+		row.anchorMin = row.anchorMax = row.pivot = new Vector2(0, 1);
+		row.sizeDelta = new Vector2(1000, 100);
+		for (int i = 0; i < 3; i++)
+			Rect("c" + i, row, new Vector2(100, 50), new Vector2(0, 1), new Vector2(0.5f, 0.5f));
+		row.gameObject.SetActive(false);
+		var g = row.gameObject.AddComponent<DampHorizontalLayoutGroup>();
+		g.padding = new RectOffset(150, 0, 0, 0);
+		g.spacing = 10;
+		g.elasticity = 0;
+		var m = row.gameObject.AddComponent<T>();
+		Set(m, "m_ScrollRect", sr);
+		setup(m);
+		row.gameObject.SetActive(true);
+		CanvasUpdateRegistry.instance.PerformUpdate();
+		return g;
+	}
+
+	[Fact]
+	public void ModifiersShapeTheItemsByWhereTheySitInTheView()
+	{
+		var g = Carousel<ScaleLayoutModifier>(m => m.Curve = Line(0.5f, 1.5f));
+		Assert.Equal(new Vector3(1, 1, 1), Scale(g, 0));
+		Assert.Equal(new Vector3(1.275f, 1.275f, 1), Scale(g, 1));
+		Assert.Equal(1.5f, Scale(g, 2).x, 3);
+		var sr = g.GetComponentInParent<ScrollRect>();
+		sr.content.anchoredPosition = new Vector2(-110, 0);
+		Frames(1);
+		Assert.Equal(1, Scale(g, 1).x, 3);
+
+		g = Carousel<CurveLayoutModifier>(m => { Set(m, "m_PosAmount", 200f); Set(m, "m_PosCurve", Line(0, 1)); Set(m, "m_ScaleAmount", 1f); Set(m, "m_ScaleCurve", Line(0.2f, 0.2f)); });
+		Assert.Equal(new[] { 100f, 155f, 210f }, new[] { Target(g, 0).x, Target(g, 1).x, Target(g, 2).x }.Select(x => (float)Math.Round(x, 3)));
+		Assert.Equal(1.2f, Scale(g, 1).x, 3);
+
+		g = Carousel<CircleLayoutModifier>(m => {
+			var centre = Rect("centre", m.transform.parent, Vector2.one, new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f));
+			centre.anchoredPosition = new Vector2(0, -150);
+			Set(m, "m_Center", centre.transform);
+		});
+		Assert.Equal(200, Target(g, 0).x, 2);
+		Assert.Equal(-50, Target(g, 0).y, 2);
+		Assert.Equal(300, (Target(g, 1) - new Vector3(200, -350, 0)).magnitude, 2);
+	}
 }
