@@ -192,7 +192,7 @@ namespace UnityEngine
 			foreach (var c in list) c.destroyed = true;
 			obj.destroyed = true;
 			if (com != null) com.gameObject.comps.Remove(com);
-			if (go == null) return;
+			if (ReferenceEquals(go, null)) return;
 			foreach (var g in Tree(go)) g.destroyed = true;
 			var p = go.transform.m_Parent;
 			if (p != null) p.children.Remove(go.transform); else roots.Remove(go);

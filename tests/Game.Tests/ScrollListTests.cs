@@ -417,4 +417,183 @@ public class ScrollListTests
 		Assert.Equal(-50, Target(g, 0).y, 2);
 		Assert.Equal(300, (Target(g, 1) - new Vector3(200, -350, 0)).magnitude, 2);
 	}
+
+	// The game's serializer as the components use it: components go by reference, items come from a creator of 400x100 rows
+	// (with a Toggle in the list's group when it has one) that FreeItem takes out at once.
+	class Io : UICoreTests.NoResources, IResourceSaverEx, IResourceLoaderEx, IItemCreator
+	{
+		public readonly Queue<Component> comps = new Queue<Component>();
+		public int freed;
+		public ToggleGroup group;
+		public string name { get { return "rows"; } }
+		public GameObject CreateItem(string proto_key)
+		{
+			var go = Rect(proto_key, null, new Vector2(400, 100), new Vector2(0, 1), new Vector2(0.5f, 0.5f)).gameObject;
+			if (group != null) go.AddComponent<Toggle>();
+			return go;
+		}
+		public void FreeItem(GameObject go) { freed++; go.transform.SetParent(null, false); UnityEngine.Object.Destroy(go); }
+		public new IItemCreator ItemCreator { get { return this; } }
+		public new void WriteComponent(Component comp) { comps.Enqueue(comp); }
+		public new Component ReadComponent() { return comps.Dequeue(); }
+	}
+
+	// The view's content as a List of rows under a damped vertical group (sized by its rows), saved with a template row and
+	// loaded as the game loads a panel.
+	static List MakeList(bool dynamic, bool toggles, Io io)
+	{
+		var sr = View(0);
+		var content = sr.content;
+		content.gameObject.SetActive(false);
+		content.GetComponent<UIState>().useContentSize = UseContentSize.Height;
+		content.gameObject.AddComponent<DampVerticalLayoutGroup>().elasticity = 0;
+		var list = content.gameObject.AddComponent<List>();
+		list.item_proto_id = "row";
+		var template = Rect("template", content, new Vector2(400, 100), new Vector2(0, 1), new Vector2(0.5f, 0.5f));
+		if (toggles)
+			template.gameObject.AddComponent<Toggle>().group = io.group = content.gameObject.AddComponent<ToggleGroup>();
+		list.isDynamic = dynamic;
+		var ms = new MemoryStream();
+		list.Save(io, new BinaryWriter(ms));
+		UnityEngine.Object.DestroyImmediate(template.gameObject);
+		ms.Position = 0;
+		list.Load(io, new BinaryReader(ms));
+		content.gameObject.SetActive(true);
+		return list;
+	}
+
+	static object[] Rows(List list) { return list.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.GetComponent<UIState>().data).ToArray(); }
+
+	[Fact]
+	public void AStaticListMakesOneRowPerDataAndFindsRowsByTheirData()
+	{
+		var io = new Io();
+		var list = MakeList(false, true, io);
+		var painted = new List<int>();
+		list.UpdateItems(new List<int> { 1, 2, 3 }, (go, d) => painted.Add(d));
+		Assert.Equal(new[] { "row 0", "row 1", "row 2" }, list.transform.Cast<Transform>().Select(t => t.name));
+		Assert.Equal(3, list.ItemCount);
+		list.SelectItemByData(2);
+		Assert.Equal(2, list.GetFirstSelectedData());
+		Assert.Same(list.GetItem(1), list.FindItemByData(2));
+
+		int freed = io.freed;
+		list.UpdateItems(new List<int> { 4 }, (go, d) => painted.Add(d));
+		Assert.Equal(new[] { "row 3" }, list.transform.Cast<Transform>().Select(t => t.name));
+		Assert.Equal(3, io.freed - freed);
+		painted.Clear();
+		list.RepaintItems();
+		Assert.Equal(new[] { 4 }, painted);
+		list.RemoveItem(0);
+		Assert.Equal(0, list.ItemCount);
+	}
+
+	[Fact]
+	public void ADynamicListMakesOnlyTheRowsInViewAndPadsForTheRest()
+	{
+		var io = new Io();
+		var list = MakeList(true, false, io);
+		var data = Enumerable.Range(0, 100).ToList();
+		list.UpdateItems(data, (go, d) => { });
+		Assert.Equal(new object[] { 0, 1, 2, 3 }, Rows(list).Take(4));
+		Assert.InRange(Rows(list).Length, 4, 5);
+		Assert.Equal(0, list.layoutGroup.padding.top);
+		Assert.Equal((100 - Rows(list).Length) * 100, list.layoutGroup.padding.bottom);
+
+		list.scrollRect.content.anchoredPosition = new Vector2(0, 1000);
+		Frames(1);
+		Assert.Equal(10, Rows(list)[0]);
+		Assert.InRange(Rows(list).Length, 4, 5);
+		Assert.Equal(1000, list.layoutGroup.padding.top);
+		Assert.Equal(10000f, ((RectTransform)list.transform).rect.height);
+
+		list.RemoveItem((object)10);
+		Assert.DoesNotContain(10, Rows(list));
+		Assert.Contains(11, Rows(list));
+		Assert.Equal(99, list.GetInnerDataList().Count);
+	}
+
+	[Fact]
+	public void ADynamicListKeepsTheSelectionByDataAndScrollsToAnItem()
+	{
+		var io = new Io();
+		var list = MakeList(true, true, io);
+		list.UpdateItems(Enumerable.Range(0, 100).ToList(), (go, d) => { });
+		Assert.Equal(0, list.GetFirstSelectedData());
+		list.SelectItemByData(50);
+		Assert.Equal(50, list.GetFirstSelectedData());
+		Assert.False(list.IsDataVisible(50, 0));
+
+		list.MoveToItem(50, false, false);
+		Frames(10);
+		Assert.True(list.IsDataVisible(50, 0));
+		Assert.True(list.FindItemByData(50).GetComponent<Toggle>().isOn);
+		Assert.Equal(new object[] { 50 }, list.GetSelectedDataList());
+		list.MoveToFirst(true);
+		Frames(60);
+		Assert.Equal(0, list.scrollRect.content.anchoredPosition.y);
+		Assert.Equal(0, Rows(list)[0]);
+	}
+
+	[Fact]
+	public void ANewKindOfDataFliesTheOldRowsOutOnACopyAndTheNewRowsIn()
+	{
+		var io = new Io();
+		var list = MakeList(false, false, io);
+		list.UpdateItems(new List<int> { 1, 2, 3, 4, 5 }, (go, d) => { });
+		List.enable_fly_anim = true;
+		try {
+			list.UpdateItems(new List<int> { 6, 7, 8, 9, 10 }, (go, d) => { }, 1);
+		} finally {
+			List.enable_fly_anim = false;
+		}
+		var copy = list.transform.parent.Cast<Transform>().Select(t => t.GetComponent<List>()).Single(l => l != null && l.is_clone);
+		var anim = list.GetComponent<ListSlideAnim>();
+		Assert.Equal(0.28f, anim.duration, 3);
+		Func<Transform, int, float> alpha = (t, i) => t.GetChild(i).GetComponent<CanvasGroup>().alpha;
+		Assert.Equal(1, alpha(copy.transform, 1));
+		Assert.Equal(0, alpha(list.transform, 1));
+		Assert.Equal(280, ((RectTransform)list.transform.GetChild(1)).anchoredPosition.x, 3);
+		Frames(9);
+		Assert.True(copy == null);
+		Frames(9);
+		Assert.Equal(new[] { 1f, 1f, 1f, 1f }, Enumerable.Range(1, 4).Select(i => alpha(list.transform, i)));
+		Assert.Equal(200, ((RectTransform)list.transform.GetChild(1)).anchoredPosition.x, 3);
+	}
+
+	[Fact]
+	public void TheSettingsOfScrollViewsLayoutsModifiersAndListsRoundTripTogether()
+	{
+		var io = new Io();
+		var list = MakeList(true, true, io);
+		list.UpdateItems(Enumerable.Range(0, 10).ToList(), (go, d) => { });
+		var sr = list.scrollRect;
+		sr.itemSnapType = ScrollRect.ItemSnapType.Center;
+		sr.decelerationRate = 0.5f;
+		var group = list.GetComponent<DampVerticalLayoutGroup>();
+		var scale = list.gameObject.AddComponent<ScaleLayoutModifier>();
+		scale.Curve = Line(0.5f, 1.5f);
+		var state = sr.gameObject.AddComponent<ScrollRectMoveState>();
+		var parts = new UIBehaviour[] { sr, group, scale, list, state };
+		Func<UIBehaviour[], byte[]> save = all => {
+			var ms = new MemoryStream();
+			var bw = new BinaryWriter(ms);
+			foreach (var c in all) c.Save(io, bw);
+			return ms.ToArray();
+		};
+		var bytes = save(parts);
+
+		var other = new GameObject("other", typeof(RectTransform));
+		var copies = new UIBehaviour[] { other.AddComponent<ScrollRect>(), other.AddComponent<DampVerticalLayoutGroup>(), other.AddComponent<ScaleLayoutModifier>(), other.AddComponent<List>(), other.AddComponent<ScrollRectMoveState>() };
+		var br = new BinaryReader(new MemoryStream(bytes));
+		foreach (var c in copies) c.Load(io, br);
+		Assert.Equal(bytes.Length, br.BaseStream.Position);
+		Assert.Equal(ScrollRect.ItemSnapType.Center, ((ScrollRect)copies[0]).itemSnapType);
+		Assert.Equal(1.25f, ((ScaleLayoutModifier)copies[2]).Curve.Evaluate(0.75f), 3);
+		Assert.True(((List)copies[3]).isDynamic);
+		Assert.Equal(new Vector2(400, 100), ((List)copies[3]).GetItemDefaultSize());
+		Assert.Equal("row", ((List)copies[3]).item_proto_id);
+		Func<UIBehaviour[], UIBehaviour[]> notList = all => all.Where(c => !(c is List)).ToArray();
+		Assert.Equal(save(notList(parts)), save(notList(copies)));
+	}
 }

@@ -203,7 +203,7 @@ public class UICoreTests
 	}
 
 	// Binary save/load as the game's serializer runs it; the resources pass through unchanged here.
-	class NoResources : IResourceSaverEx, IResourceLoaderEx
+	internal class NoResources : IResourceSaverEx, IResourceLoaderEx
 	{
 		public IItemCreator ItemCreator { get { return null; } }
 		public void WriteComponent(Component comp) { }

@@ -1540,6 +1540,7 @@ namespace UnityEngine.UI
         {
             var go = AddItem();
             UpdateUIHandler(go, var);
+            go.GetComponent<UIState>().data = var;
         }
 
         if (_has_toggle)
