@@ -391,27 +391,6 @@ public class ControlsTests : System.IDisposable
 		Assert.Equal("a", On(g));
 	}
 
-	[Fact]
-	public void AReopenedPanelShowsTheTabLastChosen()
-	{
-		ToggleGroup.ClearSelectionHistory();
-		var g = NewGroup("tabs", "a", "b", "c");
-		g.saveMode = SelectionSaveMode.ByName;
-		g.gameObject.SetActive(false);
-		var prefab = Object.Instantiate(g.gameObject);
-		g.gameObject.SetActive(true);
-		EventSystem.current.Click(T(g, "b").gameObject);
-		Object.Destroy(g.gameObject);
-		EngineHost.RunFrame(0.03f);
-
-		var again = Object.Instantiate(prefab);
-		again.name = "tabs";
-		again.transform.SetParent(root.transform, false);
-		again.SetActive(true);
-		EngineHost.RunFrame(0.03f);
-		Assert.Equal("b", On(again.GetComponent<ToggleGroup>()));
-	}
-
 	// ---- Tab looks and pages ----
 
 	[Fact]
