@@ -3,6 +3,4 @@
 /// </summary>
 public interface IProgress
 {
-	float GetLoaded();
-	float GetTotal();
 }

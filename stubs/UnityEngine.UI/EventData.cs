@@ -32,7 +32,7 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left, Right, Middle }
+		public enum InputButton { Left, Right }
 
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 

@@ -12,8 +12,6 @@ namespace UnityEngine.UI
 		[SerializeField] string m_Text = string.Empty;
 		[SerializeField] OnChangeEvent m_OnValueChange = new OnChangeEvent();
 
-		protected InputField() { }
-
 		public OnChangeEvent onValueChange { get { return m_OnValueChange; } set { m_OnValueChange = value; } }
 
 		public string text

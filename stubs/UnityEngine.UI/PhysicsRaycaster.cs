@@ -21,8 +21,6 @@ namespace UnityEngine.EventSystems
 			}
 		}
 
-		public int eventMask { get { return m_EventMask; } set { m_EventMask = value; } }
-
 		// The layers both the camera draws and the raycaster listens to.
 		public int finalEventMask
 		{

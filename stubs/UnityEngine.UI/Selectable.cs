@@ -14,7 +14,7 @@ namespace UnityEngine.UI
 
 	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
 	{
-		public enum Transition { None, ColorTint, SpriteSwap, Animation }
+		public enum Transition { None, ColorTint }
 
 		protected enum SelectionState { Normal, Highlighted, Pressed, Disabled }
 

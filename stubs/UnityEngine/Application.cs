@@ -94,8 +94,6 @@ namespace UnityEngine
 		public static void Log(object message) { Write(message == null ? "Null" : message.ToString(), LogType.Log); }
 		public static void LogFormat(string format, params object[] args) { Write(string.Format(format, args), LogType.Log); }
 		public static void LogWarning(object message) { Write(message == null ? "Null" : message.ToString(), LogType.Warning); }
-		public static void LogWarningFormat(string format, params object[] args) { Write(string.Format(format, args), LogType.Warning); }
-		public static void LogError(object message) { Write(message == null ? "Null" : message.ToString(), LogType.Error); }
 		public static void LogErrorFormat(string format, params object[] args) { Write(string.Format(format, args), LogType.Error); }
 		public static void LogException(Exception exception)
 		{

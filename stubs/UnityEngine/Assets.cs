@@ -71,7 +71,6 @@ namespace UnityEngine
 	}
 	public class Font : Object
 	{
-		public Font() { }
 		public Font(string name) { this.name = name; }
 	}
 	public class AnimationClip : Object { }

@@ -170,7 +170,7 @@ namespace UnityEngine
 			set { m_AnchoredPosition = (Vector2)value - AnchorReference; m_LocalPosition.z = value.z; }
 		}
 
-		public enum Edge { Left, Right, Top, Bottom }
+		public enum Edge { Left, Right, Top }
 
 		// Anchors both ends on that edge of the parent, then sets the size and the distance from the edge.
 		public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
