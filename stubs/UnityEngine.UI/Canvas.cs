@@ -72,7 +72,7 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(Canvas))]
 	public class CanvasScaler : UIBehaviour
 	{
-		[SerializeField] Vector2 m_ReferenceResolution = new Vector2(800, 600);
+		[SerializeField] Vector2 m_ReferenceResolution;
 
 		public Vector2 referenceResolution { get { return m_ReferenceResolution; } set { m_ReferenceResolution = value; } }
 	}

@@ -48,7 +48,7 @@ namespace UnityEngine.EventSystems
 
 	public class EventSystem : UIBehaviour
 	{
-		[SerializeField] int m_DragThreshold = 5;
+		[SerializeField] int m_DragThreshold;
 
 		public static EventSystem current { get; set; }
 

@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { }
 
 	[Serializable]
 	public struct Keyframe

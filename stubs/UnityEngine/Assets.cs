@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { RGBA32 = 4 }
+	public enum TextureFormat { RGBA32 }
 
 	public class Texture : Object
 	{
@@ -83,7 +83,7 @@ namespace UnityEngine
 
 	public class AsyncOperation { }
 
-	public enum CameraClearFlags { Depth = 3 }
+	public enum CameraClearFlags { Depth = 1 }
 
 	public partial class Camera : Behaviour
 	{

@@ -1,10 +1,10 @@
-// Stand-in for Unity's IMGUI (GUI, GUIStyle, GUIStyleState, GUISkin, GUIContent, TextAnchor): records what each OnGUI pass draws, answers queued clicks.
+// Stand-in for Unity's IMGUI (GUI, GUIStyle, GUIStyleState, GUISkin (a ScriptableObject), GUIContent, TextAnchor): records what each OnGUI pass draws, answers queued clicks.
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-	public enum TextAnchor { LowerCenter = 7 }
+	public enum TextAnchor { LowerCenter = 1 }
 
 	public static class GUI
 	{

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum KeyCode { A = 97 }
+	public enum KeyCode { A }
 
 	public static class Input
 	{

@@ -1,4 +1,4 @@
-// Stand-in for Unity's math value types (Vector2, Vector3, Quaternion, Rect, Color, Color32, Bounds, RectOffset, Matrix4x4, Mathf): plain arithmetic.
+// Stand-in for Unity's math value types (Vector2, Vector3, Vector4, Quaternion, Rect, Color, Color32, Bounds, RectOffset, Matrix4x4, Mathf): plain arithmetic.
 using System;
 
 namespace UnityEngine
@@ -23,7 +23,7 @@ namespace UnityEngine
 		public static bool operator ==(Vector2 a, Vector2 b) { return a.x == b.x && a.y == b.y; }
 		public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
 		public override bool Equals(object o) { return o is Vector2 && this == (Vector2)o; }
-		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2); }
+		public override int GetHashCode() { return HashCode.Combine(x, y); }
 		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
 		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
 		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }

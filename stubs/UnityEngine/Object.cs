@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum HideFlags { DontSave = 52, HideAndDontSave = 61 }
+	public enum HideFlags { DontSave = 1, HideAndDontSave }
 
 	public class Object
 	{

@@ -10,7 +10,7 @@ using System.Threading;
 
 namespace UnityEngine
 {
-	public enum ThreadPriority { Normal = 2 }
+	public enum ThreadPriority { Normal }
 
 	public partial class WWW : IDisposable
 	{
