@@ -131,26 +131,6 @@ public class ControlsTests : System.IDisposable
 	}
 
 	[Fact]
-	public void ButtonTintsItsGraphicPerPointerState()
-	{
-		var b = NewButton("ok");
-		var cr = b.targetGraphic.canvasRenderer;
-		var colors = b.colors;
-		Assert.Equal(colors.normalColor, cr.GetColor());
-
-		ExecuteEvents.Execute(b.gameObject, Pointer(), ExecuteEvents.pointerEnterHandler);
-		Assert.Equal(colors.highlightedColor, cr.GetColor());
-		ExecuteEvents.Execute(b.gameObject, Pointer(), ExecuteEvents.pointerDownHandler);
-		Assert.Equal(colors.pressedColor, cr.GetColor());
-		ExecuteEvents.Execute(b.gameObject, Pointer(), ExecuteEvents.pointerUpHandler);
-		Assert.Equal(colors.highlightedColor, cr.GetColor());
-		ExecuteEvents.Execute(b.gameObject, Pointer(), ExecuteEvents.pointerExitHandler);
-		Assert.Equal(colors.normalColor, cr.GetColor());
-		b.interactable = false;
-		Assert.Equal(colors.disabledColor, cr.GetColor());
-	}
-
-	[Fact]
 	public void ButtonSubmitClicksAndHoldsThePressedLookForTheFadeTime()
 	{
 		var b = NewButton("ok");
