@@ -424,17 +424,17 @@ public class GraphicsTests
 	public void ResourceOwnersDropTheirArtToIdsAndGetItBack()
 	{
 		var res = new Resources();
-		var img = Make<RawImage>(10, 10);
-		img.texture = new Texture2D(4, 4) { name = "tex" };
+		var border = Make<BorderEffect>(10, 10);
+		Set(border, "m_Texture", new Texture2D(4, 4) { name = "tex" });
 		var num = Make<ArtNumber>(100, 20);
 		Set(num, "m_digit_list", Enumerable.Range(0, 10).Select(i => NewSprite("d" + i)).ToArray());
-		var owners = new IResourceOwner[] { img, num };
+		var owners = new IResourceOwner[] { border, num };
 		foreach (var o in owners) o.ClearResource(res);
-		Assert.Null(img.texture);
+		Assert.Null(border.mainTexture);
 		Assert.Throws<System.NullReferenceException>(() => num.Value = 3);
 
 		foreach (var o in owners) o.LoadResource(res);
-		Assert.Same(res.byId["tex"], img.texture);
+		Assert.Same(res.byId["tex"], border.mainTexture);
 		num.Value = 4;
 		Assert.Equal(new[] { "item_4:d4" }, Shown(num.transform));
 	}
