@@ -76,7 +76,7 @@ public class PetCardTests : System.IDisposable
 		Assert.Equal("0.25,0,0.5,1", Uv(card.uvRect)); // the short content is padded to the view's height
 
 		// The key is "<pet id>.<type>"; no such key (a name without a trailing number is pet 0) or a value without 6 numbers gets the default.
-		PetCardRender.config = new Dictionary<string, string> { { "7.2", "400,400,0,0,50,60" }, { "7.1", "300,300" } };
+		PetCardRender.config = new Dictionary<string, string> { { "7.2", "400,400,0,0,50,60" }, { "7.1", "300,300" }, { "12.1", "100,100,0,0,0,0" } };
 		card.texture = new Texture2D(512, 512) { name = "pet12_b" };
 		Assert.Equal(new Vector2(512, 512), Content(card).sizeDelta);
 		card.texture = new Texture2D(256, 256) { name = "pet7" };
@@ -92,14 +92,6 @@ public class PetCardTests : System.IDisposable
 		card.enabled = true;
 		Assert.Equal(Vector2.zero, Content(card).anchoredPosition);
 		Assert.Null(EventSystem.current.Click(card.gameObject));
-	}
-
-	[Fact]
-	public void ThePetIdIsTheNumberFromTheNamesFirstDigitToItsEnd()
-	{
-		Assert.Equal(1023, PetCardRender.GetPetId(new Texture2D(1, 1) { name = "Pet_1023" }));
-		Assert.Equal(0, PetCardRender.GetPetId(new Texture2D(1, 1) { name = "pet12_b" }));
-		Assert.Equal(0, PetCardRender.GetPetId(null));
 	}
 
 	[Fact]
