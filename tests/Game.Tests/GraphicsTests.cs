@@ -34,10 +34,15 @@ public class GraphicsTests
 	static string Uv(UIVertex v) { return string.Format("{0:0.###},{1:0.###}", v.uv0.x, v.uv0.y); }
 	static string Rgba(UIVertex v) { return v.color.r + "," + v.color.g + "," + v.color.b + "," + v.color.a; }
 
-	// Sets a serialized field, as the scene would.
+	// Sets a serialized field (of the type or a base type), as the scene would.
 	internal static void Set(object o, string field, object value)
 	{
-		o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).SetValue(o, value);
+		for (var t = o.GetType(); t != null; t = t.BaseType)
+		{
+			var f = t.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+			if (f != null) { f.SetValue(o, value); return; }
+		}
+		throw new System.MissingFieldException(field);
 	}
 
 	static Sprite NewSprite(string name) { var s = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 2, 2), Vector2.zero); s.name = name; return s; }

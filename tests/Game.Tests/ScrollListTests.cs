@@ -256,17 +256,6 @@ public class ScrollListTests
 		Assert.Equal(new Vector3(200, 300, 0), content.max);
 	}
 
-	// A serialized field set as the scene or a prefab would set it.
-	static void Set(object o, string field, object value)
-	{
-		for (var t = o.GetType(); t != null; t = t.BaseType)
-		{
-			var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
-			if (f != null) { f.SetValue(o, value); return; }
-		}
-		throw new MissingFieldException(field);
-	}
-
 	[Fact]
 	public void AnIndicatorShowsOnlyWhileTheViewCanStillMoveThatWay()
 	{
@@ -276,8 +265,8 @@ public class ScrollListTests
 		arrow.AddComponent<Image>();
 		var button = arrow.AddComponent<Button>();
 		var ms = arrow.AddComponent<ScrollRectMoveState>();
-		Set(ms, "m_ScrollRect", sr);
-		Set(ms, "m_Dir", MoveDirection.Down);
+		GraphicsTests.Set(ms, "m_ScrollRect", sr);
+		GraphicsTests.Set(ms, "m_Dir", MoveDirection.Down);
 		arrow.SetActive(true);
 		Assert.Equal(0, arrow.GetComponent<CanvasRenderer>().GetAlpha());
 		Frames(1);
@@ -362,7 +351,7 @@ public class ScrollListTests
 		Assert.Equal(-86.6f, Target(g, 1).x, 1);
 		Assert.Equal(-50f, Target(g, 1).y, 1);
 		Assert.Equal(86.6f, Target(g, 2).x, 1);
-		Set(m, "m_Clockwise", true);
+		GraphicsTests.Set(m, "m_Clockwise", true);
 		g.ReApplyModifier();
 		Assert.Equal(86.6f, Target(g, 1).x, 1);
 	}
@@ -385,7 +374,7 @@ public class ScrollListTests
 		g.spacing = 10;
 		g.elasticity = 0;
 		var m = row.gameObject.AddComponent<T>();
-		Set(m, "m_ScrollRect", sr);
+		GraphicsTests.Set(m, "m_ScrollRect", sr);
 		setup(m);
 		row.gameObject.SetActive(true);
 		CanvasUpdateRegistry.instance.PerformUpdate();
@@ -404,14 +393,14 @@ public class ScrollListTests
 		Frames(1);
 		Assert.Equal(1, Scale(g, 1).x, 3);
 
-		g = Carousel<CurveLayoutModifier>(m => { Set(m, "m_PosAmount", 200f); Set(m, "m_PosCurve", Line(0, 1)); Set(m, "m_ScaleAmount", 1f); Set(m, "m_ScaleCurve", Line(0.2f, 0.2f)); });
+		g = Carousel<CurveLayoutModifier>(m => { GraphicsTests.Set(m, "m_PosAmount", 200f); GraphicsTests.Set(m, "m_PosCurve", Line(0, 1)); GraphicsTests.Set(m, "m_ScaleAmount", 1f); GraphicsTests.Set(m, "m_ScaleCurve", Line(0.2f, 0.2f)); });
 		Assert.Equal(new[] { 100f, 155f, 210f }, new[] { Target(g, 0).x, Target(g, 1).x, Target(g, 2).x }.Select(x => (float)Math.Round(x, 3)));
 		Assert.Equal(1.2f, Scale(g, 1).x, 3);
 
 		g = Carousel<CircleLayoutModifier>(m => {
 			var centre = Rect("centre", m.transform.parent, Vector2.one, new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f));
 			centre.anchoredPosition = new Vector2(0, -150);
-			Set(m, "m_Center", centre.transform);
+			GraphicsTests.Set(m, "m_Center", centre.transform);
 		});
 		Assert.Equal(200, Target(g, 0).x, 2);
 		Assert.Equal(-50, Target(g, 0).y, 2);
