@@ -271,8 +271,7 @@ public class WWWLoaderEx : IProgress
             }
             else {
                 float pass = TimeNow - _last_time;
-                // Uses the shared static TimeOut, not this instance's time_out.
-                if (pass >= TimeOut) {
+                if (pass >= time_out) {
                     if (StartLoad()) {
                         return;
                     }

@@ -177,12 +177,14 @@ namespace UnityEngine
 		}
 
 		// OnDisable (if enabled and active), then OnDestroy, on every component of the hierarchy; then detach.
+		// From OnDisable on, the object counts as inactive (a GameObject) or disabled (a component).
 		internal static void DoDestroy(Object obj)
 		{
 			if (ReferenceEquals(obj, null) || obj.destroyed) return;
 			var go = obj as GameObject;
 			var com = obj as Component;
 			if (com is Transform) return;
+			obj.dying = true;
 			List<Component> list = go != null ? Tree(go).SelectMany(g => g.comps).ToList()
 				: com != null ? new List<Component> { com } : new List<Component>();
 			foreach (var mb in list.OfType<MonoBehaviour>())

@@ -10,7 +10,7 @@ namespace UnityEngine
 
 	public class Object
 	{
-		[NonSerialized] internal bool destroyed;
+		[NonSerialized] internal bool destroyed, dying; // dying: being destroyed, counts as inactive/disabled in its OnDisable
 		string m_Name = "";
 		public string name { get { return GetName(); } set { SetName(value); } }
 		internal virtual string GetName() { return m_Name; }
@@ -79,7 +79,7 @@ namespace UnityEngine
 			get { return m_Enabled; }
 			set { if (m_Enabled == value) return; m_Enabled = value; Scene.Refresh(this); }
 		}
-		public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
+		public bool isActiveAndEnabled { get { return m_Enabled && !dying && gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -135,7 +135,7 @@ namespace UnityEngine
 		public bool activeSelf { get { return m_Active; } }
 		public bool activeInHierarchy
 		{
-			get { var p = transform.parent; return m_Active && (p == null || p.gameObject.activeInHierarchy); }
+			get { var p = transform.parent; return m_Active && !dying && (p == null || p.gameObject.activeInHierarchy); }
 		}
 		public void SetActive(bool value)
 		{

@@ -187,17 +187,20 @@ public class ControlsTests : System.IDisposable
 	static float ScaleX(Component c) { return c.transform.localScale.x; }
 
 	[Fact]
-	public void ButtonScaleShrinksWhilePressedAndGrowsBackOnRelease()
+	public void ButtonScaleShrinksToItsStylesScaleWhilePressedAndGrowsBackOnRelease()
 	{
 		var b = NewButton("ok");
+		b.gameObject.SetActive(false);
 		var bs = b.gameObject.AddComponent<ButtonScale>();
+		GraphicsTests.Set(bs, "m_scaleStyle", ButtonScaleStyle.small2);
+		b.gameObject.SetActive(true);
 		int clicks = 0;
 		b.onClick.AddListener(() => clicks++);
 
 		ExecuteEvents.Execute(b.gameObject, Pointer(), ExecuteEvents.pointerEnterHandler);
 		EventSystem.current.Click(b.gameObject);
 		EngineHost.RunFrame(0.05f);
-		Assert.Equal(0.95f, ScaleX(bs), 3);
+		Assert.Equal(0.9f, ScaleX(bs), 3);
 		Assert.Equal(0, clicks);
 		EngineHost.RunFrame(0.06f);
 		Assert.Equal(1, clicks);
@@ -205,27 +208,12 @@ public class ControlsTests : System.IDisposable
 
 		ExecuteEvents.Execute(b.gameObject, Pointer(), ExecuteEvents.pointerDownHandler);
 		AnimTests.Frames(3, 0.05f);
-		Assert.Equal(0.9f, ScaleX(bs), 3);
+		Assert.Equal(0.8f, ScaleX(bs), 3);
 		ExecuteEvents.Execute(b.gameObject, Pointer(), ExecuteEvents.pointerUpHandler);
 		EngineHost.RunFrame(0.05f);
-		Assert.Equal(0.95f, ScaleX(bs), 3);
+		Assert.Equal(0.9f, ScaleX(bs), 3);
 		EngineHost.RunFrame(0.05f);
 		Assert.Equal(1f, ScaleX(bs), 3);
-	}
-
-	[Fact]
-	public void ButtonScaleTakesTheScaleOfItsStyle()
-	{
-		var b = NewButton("small");
-		b.gameObject.SetActive(false);
-		var bs = b.gameObject.AddComponent<ButtonScale>();
-		bs.Load(new GraphicsTests.Resources(), new BinaryReader(new MemoryStream(new byte[] { 1, (byte)ButtonScaleStyle.small2 })));
-		b.gameObject.SetActive(true);
-
-		ExecuteEvents.Execute(b.gameObject, Pointer(), ExecuteEvents.pointerEnterHandler);
-		ExecuteEvents.Execute(b.gameObject, Pointer(), ExecuteEvents.pointerDownHandler);
-		AnimTests.Frames(3, 0.05f);
-		Assert.Equal(0.8f, ScaleX(bs), 3);
 	}
 
 	// ---- Toggle and ToggleGroup ----
@@ -626,7 +614,7 @@ public class ControlsTests : System.IDisposable
 		var colors = btn.colors;
 		colors.pressedColor = new Color(1, 0, 0, 1);
 		btn.colors = colors;
-		GraphicsTests.Set(src[1], "m_scaleStyle", ButtonScaleStyle.small2);
+		GraphicsTests.Set(src[1], "m_scaleStyle", ButtonScaleStyle.bigger1);
 		src[1].enabled = false;
 		var g = (ToggleGroup)src[2];
 		g.allowSwitchOff = g.allowMultiSelect = true;
@@ -654,7 +642,7 @@ public class ControlsTests : System.IDisposable
 		RoundTrip(src, dst);
 
 		Assert.Equal(new Color(1, 0, 0, 1), ((Button)dst[0]).colors.pressedColor);
-		Assert.Equal(ButtonScaleStyle.small2, Get(dst[1], "m_scaleStyle"));
+		Assert.Equal(ButtonScaleStyle.bigger1, Get(dst[1], "m_scaleStyle"));
 		Assert.False(dst[1].enabled);
 		var g2 = (ToggleGroup)dst[2];
 		Assert.True(g2.allowSwitchOff && g2.allowMultiSelect && !g2.canChange && !g2.selectDefault);

@@ -170,7 +170,7 @@ public class GraphicsTests
 	{
 		Assert.Equal("<color=#f75959>5</color>", TextStyleUtils.AddColor("5", TextStyleId.red1));
 		Assert.Equal("<color=#42b610>x</color><color=nope1>", TextStyleUtils.TranslateRichTextColorId("<color=green1>x</color><color=nope1>"));
-		Assert.Equal("<size=30>", TextStyleUtils.TranslateRichTextSize("<size=20>", 1.5f));
+		Assert.Equal("<size=30><size=12>", TextStyleUtils.TranslateRichTextSize("<size=20><size=8>", 1.5f));
 		Assert.Equal("#ffffff", TextStyleUtils.GetColorStr((TextStyleId)12345));
 	}
 

@@ -466,15 +466,16 @@ public class ScrollListTests
 		Assert.Equal(2, list.GetFirstSelectedData());
 		Assert.Same(list.GetItem(1), list.FindItemByData(2));
 
-		int freed = io.freed;
-		list.UpdateItems(new List<int> { 4 }, (go, d) => painted.Add(d));
-		Assert.Equal(new[] { "row 3" }, list.transform.Cast<Transform>().Select(t => t.name));
-		Assert.Equal(3, io.freed - freed);
+		list.RemoveItem(list.AddItem());
+		list.RemoveItem(0);
 		painted.Clear();
 		list.RepaintItems();
-		Assert.Equal(new[] { 4 }, painted);
-		list.RemoveItem(0);
-		Assert.Equal(0, list.ItemCount);
+		Assert.Equal(new[] { 2, 3 }, painted);
+		int freed = io.freed;
+		list.UpdateItems(new List<int> { 4, 5, 6 }, (go, d) => painted.Add(d));
+		Assert.Equal(new object[] { 4, 5, 6 }, Rows(list));
+		Assert.Equal(2, io.freed - freed);
+		Assert.Equal(list.transform.Cast<Transform>().Select(t => t.GetComponent<Toggle>()), io.group.GetAllToggles());
 	}
 
 	[Fact]

@@ -225,14 +225,13 @@ using UnityEngine.EventSystems;
         public override void Save(IResourceSaverEx saver, System.IO.BinaryWriter bw)
         {
             base.Save(saver, bw);
-            // Stored as one byte, so style values above 255 do not survive Save and Load.
-            bw.Write((byte)m_scaleStyle);
+            bw.Write((System.UInt16)m_scaleStyle);
         }
 
         public override void Load(IResourceLoaderEx loader, System.IO.BinaryReader br)
         {
             base.Load(loader, br);
-            m_scaleStyle = (ButtonScaleStyle)br.ReadByte();
+            m_scaleStyle = (ButtonScaleStyle)br.ReadUInt16();
         }
 
         public override void Clear()

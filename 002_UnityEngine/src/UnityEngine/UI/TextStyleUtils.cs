@@ -117,9 +117,7 @@ namespace UnityEngine.UI
         static float s_pixelsPerUnit;
         public static string TranslateRichTextSize(string text, float pixelsPerUnit)
         {
-            // \w+\d+ needs at least two characters, so a one-digit size such as <size=8> is not
-            // matched.
-            Regex rx = new Regex(@"<size=(\w+\d+)>");
+            Regex rx = new Regex(@"<size=(\w*\d+)>");
             s_pixelsPerUnit = pixelsPerUnit;
             return rx.Replace(text, new MatchEvaluator(TranslateSize));
         }
