@@ -7,12 +7,6 @@ using Xunit;
 // Animations and timed effects, each run over frames of a known length.
 public class AnimTests
 {
-	// A text-bearing component for TextValueUpAnim to find by its interface.
-	class Label : MonoBehaviour, ITextOwner
-	{
-		public string text { get; set; }
-	}
-
 	internal static void Frames(int count, float dt)
 	{
 		for (int i = 0; i < count; i++) EngineHost.RunFrame(dt);
@@ -182,7 +176,8 @@ public class AnimTests
 	public void TextValueUpAnimCountsUpToTheShownNumber()
 	{
 		var go = new GameObject("score", typeof(RectTransform));
-		var label = go.AddComponent<Label>();
+		ArtText.manager = new GraphicsTests.ArtManager();
+		var label = go.AddComponent<ArtText>();
 		label.text = "200";
 		go.AddComponent<TextValueUpAnim>();
 		EngineHost.RunFrame(0.5f);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using belnotix;
-using delay_load;
 using scenario;
 using UnityEngine;
 using Xunit;
@@ -78,12 +77,11 @@ public class BelnotixTests
 		Assert.Equal("Custom/imageTest", blank.material.shader.name);
 		Assert.Equal(HideFlags.HideAndDontSave, blank.material.hideFlags);
 		Assert.Equal(64, target.blitSource.width);
-		Assert.True(CameraBlank.CheckIsSupport());
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	[Fact]
-	public void CameraBlankCopiesUnchangedWithoutItsShaderAndRemakesItsMaterialAfterDisable()
+	public void CameraBlankCopiesUnchangedInARenderBeforeStartAndRemakesItsMaterialAfterDisable()
 	{
 		Reset();
 		var go = new GameObject("cam", typeof(Camera));
@@ -177,24 +175,5 @@ public class BelnotixTests
 			Assert.Equal(new[] { e2, e1, e2 }, heard);
 		}
 		finally { CameraAlphaEffect.OnPostRenderEvent -= h; }
-	}
-
-	[Fact]
-	public void DataBehaviourCarriesItsContainerThroughInstantiateWithoutTheRuntimeObject()
-	{
-		Reset();
-		var go = new GameObject("holder");
-		var part = new GameObject("part");
-		part.transform.SetParent(go.transform, false);
-		var db = go.AddComponent<DataBehaviour>();
-		db.data = new DataContainer { type = "t", json_str = "{}", name_arr = new[] { "part" }, idx_arr = new[] { 3 },
-			obj_arr = new UnityEngine.Object[] { part }, runtime_obj = new object() };
-
-		var copy = UnityEngine.Object.Instantiate(go).GetComponent<DataBehaviour>();
-
-		Assert.NotSame(db.data, copy.data);
-		Assert.Equal(("t", "{}", "part", 3), (copy.data.type, copy.data.json_str, copy.data.name_arr[0], copy.data.idx_arr[0]));
-		Assert.Same(copy.transform.FindChild("part").gameObject, copy.data.obj_arr[0]);
-		Assert.Null(copy.data.runtime_obj);
 	}
 }

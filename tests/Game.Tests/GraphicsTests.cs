@@ -227,7 +227,7 @@ public class GraphicsTests
 		Assert.Equal(3, n.transform.childCount);
 	}
 
-	class ArtManager : IArtTextManager
+	internal class ArtManager : IArtTextManager
 	{
 		public List<string> calls = new List<string>();
 		public List<Sprite> GetSpriteList(string fmt, string text)
@@ -295,13 +295,16 @@ public class GraphicsTests
 	}
 
 	[Fact]
-	public void EmptyImageDrawsNothing()
+	public void AClickAtAnEmptyImageHitsItUnlessItsRaycastTypeIsNever()
 	{
-		var img = Make<EmptyImage>(10, 10);
-		img.raycastType = RaycastType.Never;
-		Assert.Empty(Draw(img));
-		img.Clear();
-		Assert.Equal(RaycastType.Default, img.raycastType);
+		var root = new GameObject("panel", typeof(RectTransform));
+		root.AddComponent<GraphicRaycaster>();
+		new GameObject("events").AddComponent<EventSystem>();
+		var below = Make<Image>(10, 10, root.transform);
+		var empty = Make<EmptyImage>(10, 10, root.transform);
+		Assert.Same(empty.gameObject, EventSystem.current.Click(empty.gameObject));
+		empty.raycastType = RaycastType.Never;
+		Assert.Same(below.gameObject, EventSystem.current.Click(empty.gameObject));
 	}
 
 	// Job 4: materials

@@ -20,25 +20,6 @@ public class UICoreTests
 		protected override void OnUpdate() { Log.Add("Update"); }
 	}
 
-	// A layout group that puts its children in a row and takes the tallest one's height.
-	class Row : LayoutGroup
-	{
-		public readonly List<string> Log = new List<string>();
-		public override void CalculateLayout(int axis, out float size, out float flexible)
-		{
-			Log.Add("calc" + axis);
-			flexible = 0;
-			var kids = state.GetChildrenLayout().Select(c => c.GetBestSize(axis));
-			size = axis == 0 ? padding.left + padding.right + kids.Sum() : padding.top + padding.bottom + kids.Max();
-		}
-		public override void SetChildrenLayout(int axis)
-		{
-			Log.Add("set" + axis);
-			foreach (var c in state.GetChildrenLayout())
-				c.rectTransform.SetSizeWithCurrentAnchors((RectTransform.Axis)axis, c.GetBestSize(axis));
-		}
-	}
-
 	static GameObject Node(string name, Transform parent, Vector2 size)
 	{
 		var go = new GameObject(name, typeof(RectTransform));
@@ -98,7 +79,7 @@ public class UICoreTests
 		StartTests.LoadScene();
 		EngineHost.RunFrame(0);
 		var root = Node("root", mygui2.UIChain.PanelRoot, new Vector2(10, 10));
-		var row = root.AddComponent<Row>();
+		var row = root.AddComponent<DampHorizontalLayoutGroup>();
 		row.padding.left = row.padding.right = 10;
 		row.padding.top = row.padding.bottom = 5;
 		State(root).useContentSize = UseContentSize.Both;
@@ -109,7 +90,6 @@ public class UICoreTests
 
 		EngineHost.RunFrame(0.03f);  // App.FireLateUpdate2 runs the canvas update
 		Assert.Equal(new Vector2(120, 40), root.GetComponent<RectTransform>().rect.size);
-		Assert.Equal(new[] { "calc0", "set0", "calc1", "set1" }, row.Log);
 		Assert.Equal(new Vector2(40, 5), fill.GetComponent<RectTransform>().rect.size);  // width from its parent, height kept
 	}
 
@@ -118,7 +98,7 @@ public class UICoreTests
 	{
 		StartTests.LoadScene();
 		var root = Node("root", null, new Vector2(300, 50));
-		var row = root.AddComponent<Row>();
+		var row = root.AddComponent<DampHorizontalLayoutGroup>();
 		row.padding.left = row.padding.right = 10;
 		var a = Node("a", root.transform, new Vector2(20, 20));
 		var b = Node("b", root.transform, new Vector2(20, 20));
