@@ -4,7 +4,7 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 for project in stubs/GameBase stubs/GameServer stubs/Player; do
-	dotnet build "$project" -nologo -v q | grep -E ' error |rror\(s\)' | grep -v ' 0 Error' || true
+	out=$(dotnet build "$project" -nologo -v q 2>&1) || { echo "$out"; exit 1; }
 done
 port=${GAME_SERVER_PORT:-8081}
 dotnet stubs/GameServer/bin/Debug/net10.0/GameServer.dll --port "$port" --root stubs/GameServer/www \

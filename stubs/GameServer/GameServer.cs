@@ -89,12 +89,12 @@ public class GameServer
 		}
 	}
 
-	// `{{host}}` in the platform lists and config files becomes the address the client asked for.
+	// `{{host}}` in the platform lists becomes the address the client asked for.
 	byte[] Read(string path, string host)
 	{
 		var full = Path.GetFullPath(Path.Combine(_root, path));
 		if (full.StartsWith(_root) && File.Exists(full)) {
-			if (path.EndsWith(".json") || path.EndsWith(".txt"))
+			if (path.EndsWith(".json"))
 				return Encoding.UTF8.GetBytes(File.ReadAllText(full).Replace("{{host}}", host));
 			return File.ReadAllBytes(full);
 		}

@@ -26,7 +26,6 @@ public static class Player
 		for (int i = 0; i < args.Length; i++) {
 			switch (args[i]) {
 				case "--data": o.DataPath = args[++i]; break;
-				case "--resources": o.ResourcesPath = args[++i]; break;
 				case "--editor": o.Editor = true; break;
 				case "--frames": o.Frames = int.Parse(args[++i]); break;
 				case "--platform-url": o.PlatformUrl = args[++i]; break;
@@ -37,7 +36,7 @@ public static class Player
 			}
 		}
 		o.DataPath = o.DataPath ?? Directory.CreateTempSubdirectory("player-").FullName;
-		o.ResourcesPath = o.ResourcesPath ?? FindResources();
+		o.ResourcesPath = FindResources();
 		return o;
 	}
 
@@ -87,16 +86,11 @@ public static class Player
 			if (info.go == null || !info.go.activeInHierarchy) continue;
 			sb.Append("panel ").AppendLine(info.panel.GetType().Name);
 			foreach (var text in info.go.GetComponentsInChildren<Text>())
-				sb.Append("  ").Append(PathOf(text.transform)).Append(": ").AppendLine(text.text);
+				sb.Append("  ").Append(text.gameObject.GetPath()).Append(": ").AppendLine(text.text);
 			foreach (var button in info.go.GetComponentsInChildren<Button>())
-				sb.Append("  [button] ").AppendLine(PathOf(button.transform));
+				sb.Append("  [button] ").AppendLine(button.gameObject.GetPath());
 		}
 		return sb.ToString();
-	}
-
-	public static string PathOf(Transform t)
-	{
-		return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 	}
 
 	/// <summary>`click X`: the IMGUI button or toggle labelled X, else the active UI object whose path ends with X (a click at its centre: whatever lies on top there gets it).</summary>
@@ -108,7 +102,7 @@ public static class Player
 		}
 		var go = EngineHost.SceneRoots.SelectMany(r => r.GetComponentsInChildren<Transform>())
 			.Select(t => t.gameObject)
-			.FirstOrDefault(g => g.activeInHierarchy && ("/" + PathOf(g.transform)).EndsWith("/" + target));
+			.FirstOrDefault(g => ("/" + g.GetPath()).EndsWith("/" + target));
 		if (go == null || EventSystem.current == null) return false;
 		return EventSystem.current.Click(go) != null;
 	}

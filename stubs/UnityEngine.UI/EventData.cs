@@ -10,11 +10,8 @@ namespace UnityEngine.EventSystems
 
 	public class BaseEventData
 	{
-		protected readonly EventSystem m_EventSystem;
-
 		public BaseEventData(EventSystem eventSystem)
 		{
-			m_EventSystem = eventSystem;
 		}
 
 		// The base keeps nothing per event; UIEventData clears its own fields.
@@ -40,7 +37,6 @@ namespace UnityEngine.EventSystems
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
 		public bool eligibleForClick { get; set; }
-		public GameObject pointerPress { get; set; }
 		public RaycastResult pointerPressRaycast { get; set; }
 		public Vector3 worldPosition { get; set; }
 		public Vector3 worldNormal { get; set; }
@@ -71,7 +67,6 @@ namespace UnityEngine.EventSystems
 		public static readonly EventFunction<IPointerUpHandler> pointerUpHandler = (h, d) => h.OnPointerUp(Validate<PointerEventData>(d));
 		public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, d) => h.OnPointerClick(Validate<PointerEventData>(d));
 		public static readonly EventFunction<IPointerEnterHandler> pointerEnterHandler = (h, d) => h.OnPointerEnter(Validate<PointerEventData>(d));
-		public static readonly EventFunction<IPointerExitHandler> pointerExitHandler = (h, d) => h.OnPointerExit(Validate<PointerEventData>(d));
 		public static readonly EventFunction<IBeginDragHandler> beginDragHandler = (h, d) => h.OnBeginDrag(Validate<PointerEventData>(d));
 		public static readonly EventFunction<IDragHandler> dragHandler = (h, d) => h.OnDrag(Validate<PointerEventData>(d));
 		public static readonly EventFunction<IEndDragHandler> endDragHandler = (h, d) => h.OnEndDrag(Validate<PointerEventData>(d));

@@ -100,7 +100,6 @@ namespace UnityEngine.EventSystems
 			PointerInputModule.FirePointerDown(target);
 			var press = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
 			if (press == null) press = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
-			data.pointerPress = press;
 			ExecuteEvents.Execute(press, data, ExecuteEvents.pointerUpHandler);
 			ExecuteEvents.Execute(ExecuteEvents.GetEventHandler<IPointerClickHandler>(target), data, ExecuteEvents.pointerClickHandler);
 			return target;

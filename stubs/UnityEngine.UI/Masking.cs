@@ -70,7 +70,7 @@ namespace UnityEngine.UI.Collections
 		readonly HashSet<T> m_Set = new HashSet<T>();
 
 		public int Count { get { return m_List.Count; } }
-		public T this[int index] { get { return m_List[index]; } set { m_Set.Remove(m_List[index]); m_List[index] = value; m_Set.Add(value); } }
+		public T this[int index] { get { return m_List[index]; } }
 
 		public bool AddUnique(T item)
 		{

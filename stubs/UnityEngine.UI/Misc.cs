@@ -1,12 +1,11 @@
-// Stand-in for Unity UI's internal helper Misc: Destroy works in play mode and in the editor alike.
+// Stand-in for Unity UI's internal helper Misc: Destroy, as in play mode (the Player always plays).
 namespace UnityEngine.UI
 {
 	internal static class Misc
 	{
 		public static void Destroy(Object obj)
 		{
-			if (Application.isPlaying) Object.Destroy(obj);
-			else Object.DestroyImmediate(obj);
+			Object.Destroy(obj);
 		}
 	}
 }

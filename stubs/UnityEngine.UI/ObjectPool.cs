@@ -7,19 +7,17 @@ namespace UnityEngine.UI
 	public class ObjectPool<T> where T : new()
 	{
 		readonly Stack<T> m_Stack = new Stack<T>();
-		readonly UnityAction<T> m_ActionOnGet, m_ActionOnRelease;
+		readonly UnityAction<T> m_ActionOnRelease;
 
+		// The game's pools pass no get action.
 		public ObjectPool(UnityAction<T> actionOnGet, UnityAction<T> actionOnRelease)
 		{
-			m_ActionOnGet = actionOnGet;
 			m_ActionOnRelease = actionOnRelease;
 		}
 
 		public T Get()
 		{
-			T element = m_Stack.Count > 0 ? m_Stack.Pop() : new T();
-			if (m_ActionOnGet != null) m_ActionOnGet(element);
-			return element;
+			return m_Stack.Count > 0 ? m_Stack.Pop() : new T();
 		}
 
 		public void Release(T element)

@@ -23,7 +23,7 @@ namespace UnityEngine.UI
 			get { return m_Value; }
 			set
 			{
-				value = Math.Max(m_MinValue, Math.Min(m_MaxValue, value));
+				value = Mathf.Clamp(value, m_MinValue, m_MaxValue);
 				if (m_Value == value) return;
 				m_Value = value;
 				m_OnValueChanged.Invoke(value);

@@ -41,28 +41,15 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Shadow : BaseVertexEffect
+	// The base of Glow: the effect's colour and offset, and the shadow copy of a run of vertices.
+	public abstract class Shadow : BaseVertexEffect
 	{
 		[SerializeField] Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
 		[SerializeField] Vector2 m_EffectDistance = new Vector2(1f, -1f);
 
-		public Color effectColor
-		{
-			get { return m_EffectColor; }
-			set { m_EffectColor = value; SetGraphicVerticesDirty(); }
-		}
+		public Color effectColor { get { return m_EffectColor; } }
 
-		public Vector2 effectDistance
-		{
-			get { return m_EffectDistance; }
-			set { m_EffectDistance = value; SetGraphicVerticesDirty(); }
-		}
-
-		public override void ModifyVertices(VertexBuff verts)
-		{
-			if (!IsActive()) return;
-			ApplyShadow(verts, effectColor, 0, verts.Count, effectDistance.x, effectDistance.y);
-		}
+		public Vector2 effectDistance { get { return m_EffectDistance; } }
 
 		// Vertices [start, end) are copied to the end of the buffer unchanged, and in place they become the
 		// shadow: moved by (x, y) in the given colour. So the copies drawn later lie on top of the shadow.

@@ -47,19 +47,19 @@ namespace UnityEngine
 
 	public partial class Shader : Object
 	{
-		static Dictionary<string, float> s_Globals = new Dictionary<string, float>();
 		// No shader library here: any name gives a shader of that name.
 		public static Shader Find(string name) { return new Shader { name = name }; }
-		public static void SetGlobalFloat(string propertyName, float value) { s_Globals[propertyName] = value; }
+		// Nothing renders here, so a global shader value goes nowhere.
+		public static void SetGlobalFloat(string propertyName, float value) { }
 	}
 
 	public partial class Material : Object
 	{
-		HashSet<string> m_Keywords = new HashSet<string>();
 		Dictionary<string, float> m_Floats = new Dictionary<string, float>();
 		public Shader shader { get; private set; }
 		public Material(Shader shader) { this.shader = shader; }
-		public void EnableKeyword(string keyword) { m_Keywords.Add(keyword); }
+		// No shader variants here.
+		public void EnableKeyword(string keyword) { }
 		public void SetFloat(string name, float value) { m_Floats[name] = value; }
 	}
 
@@ -78,7 +78,6 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		public string text { get; internal set; }
-		public byte[] bytes { get; internal set; }
 	}
 
 	public class AsyncOperation { }

@@ -24,6 +24,7 @@ namespace UnityEngine
 			Screen.width = screenWidth;
 			Screen.height = screenHeight;
 			Time.Reset();
+			Input.held.Clear();
 			Exceptions.Clear();
 		}
 
@@ -70,7 +71,6 @@ namespace UnityEngine
 		internal static List<GameObject> roots = new List<GameObject>();
 		internal static List<Object> destroyQueue = new List<Object>();
 		internal static List<Coroutine> coroutines = new List<Coroutine>();
-		static Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
 
 		internal static IEnumerable<GameObject> AllObjects()
 		{
@@ -106,23 +106,9 @@ namespace UnityEngine
 			Send(mb, "Start");
 		}
 
-		// Finds the message by name from the runtime type upward (any access, no parameters); the first found wins.
-		static MethodInfo Find(Type type, string msg)
+		internal static void Send(MonoBehaviour mb, string msg)
 		{
-			MethodInfo m;
-			if (s_Methods.TryGetValue((type, msg), out m)) return m;
-			for (var t = type; m == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-				m = t.GetMethod(msg, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-			return s_Methods[(type, msg)] = m;
-		}
-
-		internal static void Send(Component c, string msg)
-		{
-			var mb = c as MonoBehaviour;
-			var m = mb == null ? null : Find(mb.GetType(), msg);
-			if (m == null) return;
-			try { m.Invoke(mb, null); }
-			catch (TargetInvocationException e) { Report(e.InnerException); }
+			Messages.Send(mb, msg, Type.EmptyTypes);
 		}
 
 		internal static void Report(Exception e)
@@ -199,7 +185,6 @@ namespace UnityEngine
 			var p = go.transform.m_Parent;
 			if (p != null) p.children.Remove(go.transform); else roots.Remove(go);
 			go.transform.m_Parent = null;
-			coroutines.RemoveAll(co => co.owner.destroyed);
 		}
 	}
 }

@@ -137,11 +137,12 @@ namespace UnityEngine
 		public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
 	}
 
-	// Row-major 4x4 matrix; m[row, col].
+	// Row-major 4x4 matrix; m[row, col]. A new one reads as the identity; a write copies the storage first, so
+	// copies of a matrix stay apart as a value should.
 	public struct Matrix4x4
 	{
 		float[] m;
-		float this[int r, int c] { get { return m == null ? (r == c ? 1 : 0) : m[r * 4 + c]; } set { if (m == null) m = Identity(); m[r * 4 + c] = value; } }
+		float this[int r, int c] { get { return m == null ? (r == c ? 1 : 0) : m[r * 4 + c]; } set { m = m == null ? Identity() : (float[])m.Clone(); m[r * 4 + c] = value; } }
 		static float[] Identity() { return new float[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 }; }
 		static Matrix4x4 identity { get { return new Matrix4x4 { m = Identity() }; } }
 		// p' = p + t

@@ -3,11 +3,11 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public class Collider : Component
+	public abstract class Collider : Component
 	{
 		public bool isTrigger { get; set; }
-		// The world-space box it covers; a plain collider is a point at its position.
-		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+		// The world-space box it covers.
+		public abstract Bounds bounds { get; }
 
 		static bool Overlap(Bounds a, Bounds b)
 		{
@@ -38,9 +38,8 @@ namespace UnityEngine
 
 	public class BoxCollider : Collider
 	{
-		public Vector3 center { get; set; }
 		public Vector3 size { get; set; } = Vector3.one;
 		// Translation-only, like the transforms.
-		public override Bounds bounds { get { return new Bounds(transform.position + center, size); } }
+		public override Bounds bounds { get { return new Bounds(transform.position, size); } }
 	}
 }

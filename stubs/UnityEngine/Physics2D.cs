@@ -13,19 +13,18 @@ namespace UnityEngine
 
 	public abstract class Collider2D : Behaviour
 	{
-		public Vector2 offset { get; set; }
 		// Whether a world point on the collider's plane lies inside its shape.
 		internal abstract bool OverlapPoint(Vector2 point);
 	}
 
-	// A box of the given size around the transform's position plus offset (no rotation or scale here).
+	// A box of the given size around the transform's position (no rotation or scale here).
 	public class BoxCollider2D : Collider2D
 	{
 		public Vector2 size { get; set; } = Vector2.one;
 
 		internal override bool OverlapPoint(Vector2 point)
 		{
-			Vector2 c = (Vector2)transform.position + offset;
+			Vector2 c = transform.position;
 			return System.Math.Abs(point.x - c.x) <= size.x / 2 && System.Math.Abs(point.y - c.y) <= size.y / 2;
 		}
 	}

@@ -128,15 +128,19 @@ namespace UnityEngine
 		}
 	}
 
-	// Messages that take arguments, found by name and parameter types like the lifecycle messages.
+	// Script messages (the lifecycle ones take no parameters), found by name and parameter types from the runtime
+	// type upward (any access); the first found wins. A message name always comes with the same parameter types.
 	internal static class Messages
 	{
+		static Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
+
 		internal static MethodInfo Find(Type type, string msg, Type[] types)
 		{
-			MethodInfo m = null;
+			MethodInfo m;
+			if (s_Methods.TryGetValue((type, msg), out m)) return m;
 			for (var t = type; m == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 				m = t.GetMethod(msg, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, types, null);
-			return m;
+			return s_Methods[(type, msg)] = m;
 		}
 		internal static void Send(MonoBehaviour mb, string msg, Type[] types, params object[] args)
 		{

@@ -77,8 +77,6 @@ namespace UnityEngine
 		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
-		// Kept as set; positions and rects here do not scale with it.
-
 		// "a/b" path below this transform, inactive children included; null when missing.
 		public Transform FindChild(string name)
 		{
@@ -98,7 +96,6 @@ namespace UnityEngine
 		{
 			var go = gameObject;
 			var rt = new RectTransform { gameObject = go, m_Parent = m_Parent, children = children };
-			rt.m_LocalPosition.z = m_LocalPosition.z;
 			rt.m_LocalRotation = m_LocalRotation;
 			rt.localPosition = m_LocalPosition;
 			if (m_Parent != null) m_Parent.children[m_Parent.children.IndexOf(this)] = rt;
