@@ -7,7 +7,7 @@ using scenario;
 using UnityEngine;
 using Xunit;
 
-// 001_belnotix: spline paths, the grayscale image effect, weather presets, trigger collection, render broadcast, data.
+// 001_belnotix: spline paths, the grayscale image effect, weather presets, trigger collection, render broadcast.
 public class BelnotixTests
 {
 	static void Reset() { EngineHost.Reset(Path.GetTempPath(), Path.GetTempPath(), false); }
@@ -149,7 +149,6 @@ public class BelnotixTests
 		Assert.Equal(new Collider[] { a, b }, box.GetCurrentList());
 
 		b.transform.position = new Vector3(0, 9, 0);
-		far.gameObject.SetActive(false);
 		EngineHost.RunFrame(0.02f);
 		Assert.Equal(new Collider[] { a }, box.GetCurrentList());
 	}

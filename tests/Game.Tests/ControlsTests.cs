@@ -70,10 +70,9 @@ public class ControlsTests : System.IDisposable
 		ExecuteEvents.Execute<IPointerRepeatHandler>(go, p, (h, d) => h.OnPointerRepeat((PointerEventData)d));
 	}
 
-	// The settings of src saved in the UI file format and loaded into dst, all of the bytes read back.
-	static void RoundTrip(UIBehaviour[] src, UIBehaviour[] dst)
+	// The settings of src saved in the UI file format through io and loaded into dst, all of the bytes read back.
+	internal static void RoundTrip(UIBehaviour[] src, UIBehaviour[] dst, GraphicsTests.Resources io)
 	{
-		var io = new GraphicsTests.Resources();
 		var ms = new MemoryStream();
 		var bw = new BinaryWriter(ms);
 		foreach (var c in src) c.Save(io, bw);
@@ -639,7 +638,7 @@ public class ControlsTests : System.IDisposable
 		num.MaxValue = 50;
 
 		var dst = Panel("dst");
-		RoundTrip(src, dst);
+		RoundTrip(src, dst, new GraphicsTests.Resources());
 
 		Assert.Equal(new Color(1, 0, 0, 1), ((Button)dst[0]).colors.pressedColor);
 		Assert.Equal(ButtonScaleStyle.bigger1, Get(dst[1], "m_scaleStyle"));

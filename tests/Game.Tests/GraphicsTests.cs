@@ -15,7 +15,7 @@ public class GraphicsTests
 	}
 
 	// A UI object of the given size, centred on its parent (or the screen), with component T.
-	static T Make<T>(float w, float h, Transform parent = null) where T : Component
+	internal static T Make<T>(float w, float h, Transform parent = null) where T : Component
 	{
 		var go = new GameObject(typeof(T).Name, typeof(RectTransform));
 		if (parent != null) go.transform.SetParent(parent, false);

@@ -1,6 +1,7 @@
+using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Text;
+using UnityEngine;
 using Xunit;
 
 public class LoaderRulesTests
@@ -31,10 +32,7 @@ public class LoaderRulesTests
 	public void MaskedGzipUnmasksAndGunzips()
 	{
 		var text = "GameBase bytes " + new string('x', 5000);
-		var ms = new MemoryStream();
-		using (var gz = new GZipStream(ms, CompressionLevel.Optimal, true))
-			gz.Write(Encoding.UTF8.GetBytes(text));
-		var masked = ZipUtils.DecompressFast(ms.ToArray()); // the mask is its own inverse
+		var masked = GameServer.Pack(Encoding.UTF8.GetBytes(text));
 		Assert.Equal(text, Encoding.UTF8.GetString(ZipUtils.Decompress2(masked)));
 	}
 }
@@ -49,7 +47,7 @@ public class LoaderVersionRulesTests
 		Assert.Equal("1.2.0", VersionConfigUtils.ConvertVersion("path=x&" + os + "=1.1.0&" + channel + "=1.2.0"));
 		Assert.Equal("1.1.0", VersionConfigUtils.ConvertVersion("path=x&" + os + "=1.1.0"));
 		Assert.Equal("1.0.3", VersionConfigUtils.ConvertVersion("1.0.3"));
-		var config = new System.Collections.Generic.Dictionary<string, string> { { "oldest_version", "ios=2.0.0&" + os + "=1.5.0" } };
+		var config = new Dictionary<string, string> { { "oldest_version", "ios=2.0.0&" + os + "=1.5.0" } };
 		Assert.Equal("1.5.0", ConfigFileUtils.GetOldestVersion(config, "oldest_version"));
 		Assert.Null(ConfigFileUtils.GetOldestVersion(config, "default_version"));
 	}
@@ -58,10 +56,10 @@ public class LoaderVersionRulesTests
 	public void VersionFilesKeepTheGameBaseVersion()
 	{
 		var remote = new RemoteIniFile();
-		remote.Load("share_assetbundles", new System.Collections.Generic.Dictionary<string, string> { { "share_assetbundles", "ios=8&" + BuilderConfig.os_name + "=7" } });
+		remote.Load("share_assetbundles", new Dictionary<string, string> { { "share_assetbundles", "ios=8&" + BuilderConfig.os_name + "=7" } });
 		Assert.Equal("7", remote.GetDllVer());
 		var none = new RemoteIniFile();
-		none.Load("share_assetbundles", new System.Collections.Generic.Dictionary<string, string>());
+		none.Load("share_assetbundles", new Dictionary<string, string>());
 		Assert.Null(none.GetDllVer());
 
 		var path = Path.Combine(Directory.CreateTempSubdirectory().FullName, "version.txt");
@@ -84,16 +82,16 @@ public class LoaderVersionRulesTests
 	[Fact]
 	public void WWWLoaderExGivesUpAfterItsOwnTimeOut()
 	{
-		UnityEngine.EngineHost.Reset(Path.GetTempPath(), null, false);
+		EngineHost.Reset(Path.GetTempPath(), null, false);
 		var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0); // takes the connection, never answers
 		silent.Start();
 		try {
 			var loader = new WWWLoaderEx("http://127.0.0.1:" + ((System.Net.IPEndPoint)silent.LocalEndpoint).Port + "/platform.json", 0, null);
 			loader.time_out = 0.5f;
 			loader.max_retry = 1;
-			while (!loader.IsDone && UnityEngine.Time.unscaledTime < WWWLoaderEx.TimeOut) UnityEngine.EngineHost.RunFrame(0.1f);
+			while (!loader.IsDone && Time.unscaledTime < WWWLoaderEx.TimeOut) EngineHost.RunFrame(0.1f);
 			Assert.Equal("time out", loader.Error);
-			Assert.True(UnityEngine.Time.unscaledTime < WWWLoaderEx.TimeOut / 2);
+			Assert.True(Time.unscaledTime < WWWLoaderEx.TimeOut / 2);
 		} finally {
 			silent.Stop();
 		}
@@ -102,7 +100,7 @@ public class LoaderVersionRulesTests
 	[Fact]
 	public void WWWLoaderExRetriesThenSwitchesOnceToTheBackupAddress()
 	{
-		var server = new GameServer(LoaderTests.FreePort(), Path.Combine(LoaderTests.Repo, "stubs", "GameServer", "www"), null);
+		var server = new GameServer(LoaderTests.FreePort(), LoaderTests.Www, null);
 		try {
 			var missing = new WWWLoaderEx(server.Prefix + "missing.txt", 0, null);
 			missing.max_retry = 3;

@@ -14,7 +14,7 @@ using Xunit;
 public class LoaderTests : IDisposable
 {
 	public static readonly string Repo = FindRepo();
-	static readonly string Www = Path.Combine(Repo, "stubs", "GameServer", "www");
+	internal static readonly string Www = Path.Combine(Repo, "stubs", "GameServer", "www");
 	static readonly string GameBaseDll = Path.Combine(Repo, "stubs", "GameBase", "bin", "Debug", "net10.0", "GameBase.dll");
 
 	readonly List<GameServer> _servers = new List<GameServer>();

@@ -19,15 +19,6 @@ public class PetCardTests : System.IDisposable
 
 	public void Dispose() { Assert.Empty(EngineHost.Exceptions); }
 
-	// A 200x200 card at the screen centre.
-	static PetCardRender Card(Transform parent = null)
-	{
-		var go = new GameObject("card", typeof(RectTransform));
-		if (parent != null) go.transform.SetParent(parent, false);
-		((RectTransform)go.transform).sizeDelta = new Vector2(200, 200);
-		return go.AddComponent<PetCardRender>();
-	}
-
 	static RectTransform Content(PetCardRender card) { return (RectTransform)card.transform.FindChild("content"); }
 	static string Uv(Rect r) { return string.Format("{0:0.###},{1:0.###},{2:0.###},{3:0.###}", r.x, r.y, r.width, r.height); }
 
@@ -48,7 +39,7 @@ public class PetCardTests : System.IDisposable
 	public void ACardIsSizedByItsPetsConfigAndShowsThePartOfTheTextureUnderTheView()
 	{
 		PetCardRender.config = new Dictionary<string, string> { { "1023.1", "400,400,0.5,0.5,100,0" } };
-		var card = Card();
+		var card = GraphicsTests.Make<PetCardRender>(200, 200);
 		card.texture = new Texture2D(512, 512) { name = "Pet_1023" };
 		var content = Content(card);
 		Assert.Same(content, card.GetComponent<ScrollRect>().content);
@@ -69,7 +60,7 @@ public class PetCardTests : System.IDisposable
 		var root = new GameObject("panel", typeof(RectTransform));
 		root.AddComponent<GraphicRaycaster>();
 		new GameObject("events").AddComponent<EventSystem>();
-		var card = Card(root.transform);
+		var card = GraphicsTests.Make<PetCardRender>(200, 200, root.transform);
 		card.texture = new Texture2D(400, 100) { name = "pet7" };
 		Assert.Equal(new Vector2(400, 100), Content(card).sizeDelta);
 		Assert.Equal(Vector2.zero, Content(card).anchoredPosition);
@@ -97,7 +88,7 @@ public class PetCardTests : System.IDisposable
 	[Fact]
 	public void ACardFadesToItsTargetAlphaAndDropsItsTextureOnceHidden()
 	{
-		var card = Card();
+		var card = GraphicsTests.Make<PetCardRender>(200, 200);
 		card.texture = new Texture2D(8, 8);
 		card.SetTargetAlpha(0, 2);
 		EngineHost.RunFrame(0.25f);
@@ -169,7 +160,7 @@ public class PetCardTests : System.IDisposable
 	public void ACardDropsItsTextureToAnIdGetsItBackResizedAndSavesItsSettingsOnce()
 	{
 		var res = new GraphicsTests.Resources();
-		var card = Card();
+		var card = GraphicsTests.Make<PetCardRender>(200, 200);
 		card.texture = new Texture2D(400, 300) { name = "pet3" };
 		((IResourceOwner)card).ClearResource(res);
 		Assert.Null(card.texture);

@@ -25,7 +25,7 @@ public class ScrollListTests
 	}
 
 	// A 400x400 view at the screen centre scrolling a 400x1000 content pinned at its top; items 400x100 at y -100*i.
-	static ScrollRect View(int items = 10, System.Action<ScrollRect> setup = null)
+	static ScrollRect View(int items = 10, Action<ScrollRect> setup = null)
 	{
 		StartTests.LoadScene();
 		var view = Rect("view", null, new Vector2(400, 400), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f));
@@ -46,7 +46,7 @@ public class ScrollListTests
 	class Finger
 	{
 		readonly GameObject target;
-		readonly PointerEventData data = new PointerEventData(null) { button = PointerEventData.InputButton.Left, position = new Vector2(640, 360), drag_flags = PointerEventData.DragFlags.Vertical };
+		readonly PointerEventData data = new PointerEventData(null) { button = PointerEventData.InputButton.Left, position = new Vector2(640, 360) };
 		public Finger(ScrollRect sr, PointerEventData.DragFlags flags = PointerEventData.DragFlags.Vertical)
 		{
 			target = sr.content.GetChild(0).gameObject;
@@ -58,17 +58,16 @@ public class ScrollListTests
 		{
 			data.position = new Vector2(640, 360 + dy);
 			ExecuteEvents.ExecuteHierarchy<IDragHandler>(target, data, (h, d) => h.OnDrag((PointerEventData)d));
-			Frames(frames);
+			AnimTests.Frames(frames, DT);
 			return this;
 		}
 		public void Up() { ExecuteEvents.ExecuteHierarchy<IEndDragHandler>(target, data, (h, d) => h.OnEndDrag((PointerEventData)d)); }
 	}
 
-	static void Frames(int n) { for (int i = 0; i < n; i++) EngineHost.RunFrame(DT); }
 	static float Y(ScrollRect sr) { return sr.content.anchoredPosition.y; }
 
 	// The broadcasts a test's code sends, as "type" or "type data".
-	static List<string> Broadcasts(System.Action run)
+	static List<string> Broadcasts(Action run)
 	{
 		var seen = new List<string>();
 		UIBehaviour.BroadcastEventHandler spy = (s, type, d) => seen.Add(d != null && d.data != null ? type + " " + d.data : type);
@@ -89,12 +88,12 @@ public class ScrollListTests
 
 		sr.content.anchoredPosition = Vector2.zero;
 		sr.StopMovement();
-		Frames(1);
+		AnimTests.Frames(1, DT);
 		var seen = Broadcasts(() => {
 			var f = new Finger(sr).To(-100);
 			Assert.Equal(-48.35f, Y(sr), 2);
 			f.Up();
-			Frames(60);
+			AnimTests.Frames(60, DT);
 		});
 		Assert.Equal(0, Y(sr));
 		Assert.Equal(new[] { "ScrollReachEdge Up", "ScrollStop" }, seen.Distinct().ToArray());
@@ -113,16 +112,16 @@ public class ScrollListTests
 		var sr = View();
 		new Finger(sr).To(20).To(40).To(60).To(80).Up();
 		Assert.True(sr.velocity.y > 100);
-		Frames(1);
+		AnimTests.Frames(1, DT);
 		float y1 = Y(sr), v1 = sr.velocity.y;
-		Frames(5);
+		AnimTests.Frames(5, DT);
 		Assert.True(Y(sr) > y1 && sr.velocity.y < v1);
-		Frames(600);
+		AnimTests.Frames(600, DT);
 		Assert.Equal(0, sr.velocity.y);
 		Assert.InRange(Y(sr), 80, 600);
 
 		new Finger(sr).To(100).To(300).To(500).To(700).Up();
-		Frames(600);
+		AnimTests.Frames(600, DT);
 		Assert.Equal(600, Y(sr));
 		Assert.True(sr.IsAtBottom);
 	}
@@ -139,7 +138,7 @@ public class ScrollListTests
 		wheel.scrollDelta = new Vector2(0, 3);
 		sr.OnScroll(wheel);
 		Assert.Equal(-60, Y(sr));
-		Frames(60);
+		AnimTests.Frames(60, DT);
 		Assert.Equal(0, Y(sr));
 		sr.movementType = ScrollRect.MovementType.Clamped;
 		sr.OnScroll(wheel);
@@ -160,7 +159,7 @@ public class ScrollListTests
 		bar.value = 0.25f;
 		Assert.Equal(450, Y(sr));
 		sr.content.anchoredPosition = new Vector2(0, 150);
-		Frames(1);
+		AnimTests.Frames(1, DT);
 		Assert.Equal(0.4f, bar.size, 3);
 		Assert.Equal(0.75f, bar.value, 3);
 	}
@@ -171,24 +170,24 @@ public class ScrollListTests
 		var sr = View();
 		var seen = Broadcasts(() => {
 			sr.MoveToTarget(sr.content.GetChild(5).gameObject, false, false);
-			Frames(1);
+			AnimTests.Frames(1, DT);
 			Assert.Equal(200, Y(sr));
 			Assert.True(sr.IsMoveTo);
-			Frames(1);
+			AnimTests.Frames(1, DT);
 		});
 		Assert.False(sr.IsMoveTo);
 		Assert.Equal(new[] { "ScrollStop" }, seen);
 
 		sr.MoveToTarget(sr.content.GetChild(5).gameObject, true, true);
-		Frames(120);
+		AnimTests.Frames(120, DT);
 		Assert.Equal(350, Y(sr));
 		sr.MoveToTargetNow(sr.content.GetChild(9).gameObject, false, true);
 		Assert.Equal(600, Y(sr));
 		sr.MoveToFirst(true);
-		Frames(120);
+		AnimTests.Frames(120, DT);
 		Assert.Equal(0, Y(sr));
 		sr.MoveToLast(false);
-		Frames(3);
+		AnimTests.Frames(3, DT);
 		Assert.Equal(600, Y(sr));
 	}
 
@@ -196,15 +195,15 @@ public class ScrollListTests
 	public void AfterReleaseTheViewSnapsToTheNearestItem()
 	{
 		var sr = View(10, s => { s.itemSnapType = ScrollRect.ItemSnapType.Center; s.inertia = false; });
-		Frames(10);
+		AnimTests.Frames(10, DT);
 		Assert.Equal(0, Y(sr));
 		new Finger(sr).To(130).Up();
-		Frames(120);
+		AnimTests.Frames(120, DT);
 		Assert.Equal(150, Y(sr));
 
 		sr.itemSnapType = ScrollRect.ItemSnapType.LeftOrBottom;
 		new Finger(sr).To(-20).Up();
-		Frames(120);
+		AnimTests.Frames(120, DT);
 		Assert.Equal(100, Y(sr));
 	}
 
@@ -223,13 +222,13 @@ public class ScrollListTests
 	{
 		var sr = ToggleView(ScrollRect.MoveToSelection.Center);
 		sr.content.GetChild(7).GetComponent<Toggle>().isOn = true;
-		Frames(120);
+		AnimTests.Frames(120, DT);
 		Assert.Equal(550, Y(sr));
 
 		sr = ToggleView(ScrollRect.MoveToSelection.CenterAndAutoSelect);
 		sr.inertia = false;
 		new Finger(sr).To(250).Up();
-		Frames(120);
+		AnimTests.Frames(120, DT);
 		Assert.True(sr.content.GetChild(4).GetComponent<Toggle>().isOn);
 		Assert.Equal(new[] { "item4" }, sr.content.GetComponent<ToggleGroup>().GetSelectedItemList().Select(t => t.name));
 	}
@@ -239,11 +238,11 @@ public class ScrollListTests
 	{
 		var sr = View();
 		sr.content.anchoredPosition = new Vector2(0, 590);
-		Frames(1);
+		AnimTests.Frames(1, DT);
 		Assert.True(sr.IsAtBottom);
 		Assert.False(sr.IsAtTop);
 		sr.content.anchoredPosition = new Vector2(0, 589);
-		Frames(1);
+		AnimTests.Frames(1, DT);
 		Assert.False(sr.IsAtBottom);
 		sr.content.anchoredPosition = new Vector2(0, 100);
 		var rc = sr.GetViewRectInContent();
@@ -269,11 +268,11 @@ public class ScrollListTests
 		GraphicsTests.Set(ms, "m_Dir", MoveDirection.Down);
 		arrow.SetActive(true);
 		Assert.Equal(0, arrow.GetComponent<CanvasRenderer>().GetAlpha());
-		Frames(1);
+		AnimTests.Frames(1, DT);
 		Assert.True(button.interactable);
 		Assert.Equal(1, arrow.GetComponent<CanvasRenderer>().GetAlpha());
 		sr.content.anchoredPosition = new Vector2(0, 600);
-		Frames(1);
+		AnimTests.Frames(1, DT);
 		Assert.False(button.interactable);
 		Assert.Equal(0, arrow.GetComponent<CanvasRenderer>().GetAlpha());
 	}
@@ -306,21 +305,21 @@ public class ScrollListTests
 		g.spacing = 20;
 		CanvasUpdateRegistry.instance.PerformUpdate();
 		Assert.Equal(new Vector2(165, -30), Pos(g, 1));
-		Frames(1);
+		AnimTests.Frames(1, DT);
 		Assert.InRange(Pos(g, 2).x, 276, 294);
-		Frames(30);
+		AnimTests.Frames(30, DT);
 		Assert.InRange(Pos(g, 2).x, 294, 296);
 		Assert.Equal(new Vector2(0, 0), g.GetLayoutPosError((RectTransform)g.transform.GetChild(0)));
 
 		var c1 = g.transform.GetChild(1).gameObject;
 		g.HideItem(c1);
 		CanvasUpdateRegistry.instance.PerformUpdate();
-		Frames(30);
+		AnimTests.Frames(30, DT);
 		Assert.False(c1.activeSelf);
 		Assert.InRange(Pos(g, 2).x, 174, 176);
 		g.ShowItem(c1);
 		CanvasUpdateRegistry.instance.PerformUpdate();
-		Frames(30);
+		AnimTests.Frames(30, DT);
 		Assert.True(c1.activeSelf);
 		Assert.InRange(Pos(g, 2).x, 294, 296);
 	}
@@ -333,7 +332,7 @@ public class ScrollListTests
 		g.HideItem(c1, true);
 		CanvasUpdateRegistry.instance.PerformUpdate();
 		Assert.Equal(new Vector2(165, -30), Pos(g, 2));
-		Frames(2);
+		AnimTests.Frames(2, DT);
 		Assert.True(c1 == null);
 	}
 
@@ -390,7 +389,7 @@ public class ScrollListTests
 		Assert.Equal(1.5f, Scale(g, 2).x, 3);
 		var sr = g.GetComponentInParent<ScrollRect>();
 		sr.content.anchoredPosition = new Vector2(-110, 0);
-		Frames(1);
+		AnimTests.Frames(1, DT);
 		Assert.Equal(1, Scale(g, 1).x, 3);
 
 		g = Carousel<CurveLayoutModifier>(m => { GraphicsTests.Set(m, "m_PosAmount", 200f); GraphicsTests.Set(m, "m_PosCurve", Line(0, 1)); GraphicsTests.Set(m, "m_ScaleAmount", 1f); GraphicsTests.Set(m, "m_ScaleCurve", Line(0.2f, 0.2f)); });
@@ -409,9 +408,8 @@ public class ScrollListTests
 
 	// The game's serializer as the components use it: components go by reference, items come from a creator of 400x100 rows
 	// (with a Toggle in the list's group when it has one) that FreeItem takes out at once.
-	class Io : UICoreTests.NoResources, IResourceSaverEx, IResourceLoaderEx, IItemCreator
+	class Io : GraphicsTests.Resources, IResourceSaverEx, IResourceLoaderEx, IItemCreator
 	{
-		public readonly Queue<Component> comps = new Queue<Component>();
 		public int freed;
 		public ToggleGroup group;
 		public string name { get { return "rows"; } }
@@ -423,8 +421,6 @@ public class ScrollListTests
 		}
 		public void FreeItem(GameObject go) { freed++; go.transform.SetParent(null, false); UnityEngine.Object.Destroy(go); }
 		public new IItemCreator ItemCreator { get { return this; } }
-		public new void WriteComponent(Component comp) { comps.Enqueue(comp); }
-		public new Component ReadComponent() { return comps.Dequeue(); }
 	}
 
 	// The view's content as a List of rows under a damped vertical group (sized by its rows), saved with a template row and
@@ -491,7 +487,7 @@ public class ScrollListTests
 		Assert.Equal((100 - Rows(list).Length) * 100, list.layoutGroup.padding.bottom);
 
 		list.scrollRect.content.anchoredPosition = new Vector2(0, 1000);
-		Frames(1);
+		AnimTests.Frames(1, DT);
 		Assert.Equal(10, Rows(list)[0]);
 		Assert.InRange(Rows(list).Length, 4, 5);
 		Assert.Equal(1000, list.layoutGroup.padding.top);
@@ -515,12 +511,12 @@ public class ScrollListTests
 		Assert.False(list.IsDataVisible(50, 0));
 
 		list.MoveToItem(50, false, false);
-		Frames(10);
+		AnimTests.Frames(10, DT);
 		Assert.True(list.IsDataVisible(50, 0));
 		Assert.True(list.FindItemByData(50).GetComponent<Toggle>().isOn);
 		Assert.Equal(new object[] { 50 }, list.GetSelectedDataList());
 		list.MoveToFirst(true);
-		Frames(60);
+		AnimTests.Frames(60, DT);
 		Assert.Equal(0, list.scrollRect.content.anchoredPosition.y);
 		Assert.Equal(0, Rows(list)[0]);
 	}
@@ -544,9 +540,9 @@ public class ScrollListTests
 		Assert.Equal(1, alpha(copy.transform, 1));
 		Assert.Equal(0, alpha(list.transform, 1));
 		Assert.Equal(280, ((RectTransform)list.transform.GetChild(1)).anchoredPosition.x, 3);
-		Frames(9);
+		AnimTests.Frames(9, DT);
 		Assert.True(copy == null);
-		Frames(9);
+		AnimTests.Frames(9, DT);
 		Assert.Equal(new[] { 1f, 1f, 1f, 1f }, Enumerable.Range(1, 4).Select(i => alpha(list.transform, i)));
 		Assert.Equal(200, ((RectTransform)list.transform.GetChild(1)).anchoredPosition.x, 3);
 	}
@@ -571,13 +567,10 @@ public class ScrollListTests
 			foreach (var c in all) c.Save(io, bw);
 			return ms.ToArray();
 		};
-		var bytes = save(parts);
 
 		var other = new GameObject("other", typeof(RectTransform));
 		var copies = new UIBehaviour[] { other.AddComponent<ScrollRect>(), other.AddComponent<DampVerticalLayoutGroup>(), other.AddComponent<ScaleLayoutModifier>(), other.AddComponent<List>(), other.AddComponent<ScrollRectMoveState>() };
-		var br = new BinaryReader(new MemoryStream(bytes));
-		foreach (var c in copies) c.Load(io, br);
-		Assert.Equal(bytes.Length, br.BaseStream.Position);
+		ControlsTests.RoundTrip(parts, copies, io);
 		Assert.Equal(ScrollRect.ItemSnapType.Center, ((ScrollRect)copies[0]).itemSnapType);
 		Assert.Equal(1.25f, ((ScaleLayoutModifier)copies[2]).Curve.Evaluate(0.75f), 3);
 		Assert.True(((List)copies[3]).isDynamic);

@@ -9,10 +9,9 @@ public class StartTests
 {
 	// The scene the Player loads, with the platform address on a file that isn't there, so the request fails
 	// without a network.
-	public static Player.Options LoadScene(bool editor = false)
+	public static Player.Options LoadScene()
 	{
 		var o = Player.Parse(new[] { "--platform-url", "file://" + Path.Combine(Path.GetTempPath(), "no-such-platform") });
-		o.Editor = editor;
 		Player.LoadScene(o);
 		return o;
 	}

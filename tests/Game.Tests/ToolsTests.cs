@@ -11,13 +11,6 @@ using Xunit;
 // VersionSync, test (projected shadow), TestMem and TestLoadScriptObject (asset bundles).
 public class ToolsTests
 {
-	static string NewDir()
-	{
-		var dir = Path.Combine(Path.GetTempPath(), "iss9-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
-		return dir;
-	}
-
 	[Fact]
 	public void DynArrayGrowsToAPowerOfTwoKeepingItsItems()
 	{
@@ -89,7 +82,7 @@ public class ToolsTests
 	[Fact]
 	public void VersionSyncReadsTheRemoteTableOverWWWLoaderAndKeepsTheLocalFile()
 	{
-		var dir = NewDir();
+		var dir = Directory.CreateTempSubdirectory().FullName;
 		File.WriteAllText(Path.Combine(dir, "remote.txt"), "dll=4\nres=9\n");
 		var local = Path.Combine(dir, "local.txt");
 		File.WriteAllText(local, "dll=3\n");
@@ -124,7 +117,7 @@ public class ToolsTests
 	[Fact]
 	public void ProjectedShadowTestFeedsTheProjectorCamera1sMatrixAndTexture()
 	{
-		var dir = NewDir();
+		var dir = Directory.CreateTempSubdirectory().FullName;
 		EngineHost.Reset(dir, Path.Combine(dir, "Resources"), false);
 		Directory.CreateDirectory(Path.Combine(dir, "StreamingAssets"));
 		var main = new GameObject("Main Camera", typeof(Camera)).GetComponent<Camera>();
@@ -185,7 +178,7 @@ public class ToolsTests
 	[Fact]
 	public void BundleTestScriptsLoadUnloadAndListTheirBundles()
 	{
-		var dir = NewDir();
+		var dir = Directory.CreateTempSubdirectory().FullName;
 		var cwd = Directory.GetCurrentDirectory();
 		var console = Console.Out;
 		var log = new StringWriter();

@@ -35,21 +35,19 @@ public class UICoreTests
 	public void BroadcastsReachTheStaticEventThenTheNearestListener()
 	{
 		StartTests.LoadScene();
-		var order = new List<string>();
-		UIBehaviour.BroadcastEventHandler spy = (s, type, d) => order.Add("static " + type);
 		var root = Node("win", null, new Vector2(100, 100));
 		var handler = new Recorder();
+		UIBehaviour.BroadcastEventHandler spy = (s, type, d) => handler.Log.Add("static " + type);
 		root.AddComponent<UIEventListener>().SetHandler(handler);
 		var btn = Node("btn", Node("row", root.transform, Vector2.one).transform, Vector2.one).AddComponent<Button>();
 		handler.Log.Clear();
 		UIBehaviour.BordcastEvent += spy;
 		try {
 			btn.OnPointerRepeat(new PointerEventData(null));
-			handler.Log.ForEach(order.Add);
 		} finally {
 			UIBehaviour.BordcastEvent -= spy;
 		}
-		Assert.Equal(new[] { "static Repeat", "Repeat btn" }, order);
+		Assert.Equal(new[] { "static Repeat", "Repeat btn" }, handler.Log);
 	}
 
 	[Fact]
@@ -182,26 +180,6 @@ public class UICoreTests
 		Assert.Null(item.data);
 	}
 
-	// Binary save/load as the game's serializer runs it; the resources pass through unchanged here.
-	internal class NoResources : IResourceSaverEx, IResourceLoaderEx
-	{
-		public IItemCreator ItemCreator { get { return null; } }
-		public void WriteComponent(Component comp) { }
-		public void WriteSprite(Sprite obj) { }
-		public void WriteTexture(Texture tex) { }
-		public void WriteClip(AnimationClip clip) { }
-		public void WritePrefab(GameObject go) { }
-		public void WriteFont(Font font) { }
-		public void WriteLang(string text, Component comp) { }
-		public Component ReadComponent() { return null; }
-		public Sprite ReadSprite() { return null; }
-		public Texture ReadTexture() { return null; }
-		public AnimationClip ReadClip() { return null; }
-		public string ReadPrefab() { return null; }
-		public Font ReadFont() { return null; }
-		public string ReadLang() { return null; }
-	}
-
 	[Fact]
 	public void SettingsRoundTripThroughAStreamAndAPropertyDictionary()
 	{
@@ -214,7 +192,7 @@ public class UICoreTests
 		state.keepSide = KeepSide.FreePos;
 		listener.enabled = false;
 		var ms = new MemoryStream();
-		var io = new NoResources();
+		var io = new GraphicsTests.Resources();
 		state.Save(io, new BinaryWriter(ms));
 		listener.Save(io, new BinaryWriter(ms));
 		Assert.Equal(new byte[] { 1, 1, 5, 0 }, ms.ToArray());
