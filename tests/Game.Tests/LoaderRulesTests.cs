@@ -83,18 +83,12 @@ public class LoaderVersionRulesTests
 	public void WWWLoaderExGivesUpAfterItsOwnTimeOut()
 	{
 		EngineHost.Reset(Path.GetTempPath(), null, false);
-		var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0); // takes the connection, never answers
-		silent.Start();
-		try {
-			var loader = new WWWLoaderEx("http://127.0.0.1:" + ((System.Net.IPEndPoint)silent.LocalEndpoint).Port + "/platform.json", 0, null);
-			loader.time_out = 0.5f;
-			loader.max_retry = 1;
-			while (!loader.IsDone && Time.unscaledTime < WWWLoaderEx.TimeOut) EngineHost.RunFrame(0.1f);
-			Assert.Equal("time out", loader.Error);
-			Assert.True(Time.unscaledTime < WWWLoaderEx.TimeOut / 2);
-		} finally {
-			silent.Stop();
-		}
+		var loader = new WWWLoaderEx(StartTests.SilentUrl, 0, null);
+		loader.time_out = 0.5f;
+		loader.max_retry = 1;
+		while (!loader.IsDone && Time.unscaledTime < WWWLoaderEx.TimeOut) EngineHost.RunFrame(0.1f);
+		Assert.Equal("time out", loader.Error);
+		Assert.True(Time.unscaledTime < WWWLoaderEx.TimeOut / 2);
 	}
 
 	[Fact]

@@ -20,6 +20,7 @@ public class LoaderTests : IDisposable
 	readonly List<GameServer> _servers = new List<GameServer>();
 	readonly TextWriter _console = Console.Out;
 	StringWriter _out;
+	TextWriter _sync_out;
 
 	static string FindRepo()
 	{
@@ -62,20 +63,28 @@ public class LoaderTests : IDisposable
 		if (report_url != null) args.AddRange(new[] { "--report-url", report_url });
 		if (editor) args.Add("--editor");
 		_out = new StringWriter();
-		Console.SetOut(TextWriter.Synchronized(_out));
+		_sync_out = TextWriter.Synchronized(_out);
+		Console.SetOut(_sync_out);
 		var o = Player.Parse(args.ToArray());
 		Player.LoadScene(o);
 		EngineHost.RunFrame(0); // Main.Start: InitEngine, then the loader starts
 		return o;
 	}
 
-	bool Started { get { return _out.ToString().Contains("GameBase: BaseMain.Start"); } }
+	// Read under the lock the synchronized writer takes, as the loader's threads log too.
+	string Output { get { lock (_sync_out) return _out.ToString(); } }
+
+	bool Started { get { return Output.Contains("GameBase: BaseMain.Start"); } }
 
 	static bool RunUntil(Func<bool> done, double seconds = 20)
 	{
 		var clock = Stopwatch.StartNew();
+		double last = 0;
 		while (clock.Elapsed.TotalSeconds < seconds) {
-			EngineHost.RunFrame(0.033f);
+			// Frames take the time that passed, as the Player's do, so the loader's time_out counts real seconds.
+			double now = clock.Elapsed.TotalSeconds;
+			EngineHost.RunFrame((float)(now - last));
+			last = now;
 			if (done()) return true;
 			Thread.Sleep(5);
 		}
@@ -128,7 +137,7 @@ public class LoaderTests : IDisposable
 		Start(Url(server, "platform_update.json"));
 		var message = string.Format(LocalLang.GetLang("err_version_imcompare"), new VersionNum("1.0.0"), new VersionNum("2.0.0"));
 		Assert.True(RunUntil(() => EngineHost.LastGui.Any(i => i.Text.StartsWith(message + "\n"))));
-		Assert.Contains("ShowDialog", _out.ToString());
+		Assert.Contains("ShowDialog", Output);
 		Assert.Equal(Url(server, "res/app/" + BuilderConfig.GetAppBinName("2.0.0")), DefaultSdk.DownloadAppUrl);
 		Assert.DoesNotContain(server.Requests, r => r.Contains("GameBase"));
 	}
@@ -141,8 +150,8 @@ public class LoaderTests : IDisposable
 		Start("http://127.0.0.1:" + port + "/platform.json", report_url: Url(reports, "report"));
 		var failed = LocalLang.GetLang("stat_check_net_failed").Split('{')[0];
 		Assert.True(RunUntil(() => GameObject.Find("UI Root/ErrorMsgPanel canvas/ui_common_tips/desc")?.GetComponent<Text>().text.StartsWith(failed) == true));
-		Assert.True(RunUntil(() => _out.ToString().Contains("server: report")));
-		Assert.Contains("phase=ErrorInfo", _out.ToString());
+		Assert.True(RunUntil(() => Output.Contains("server: report")));
+		Assert.Contains("phase=ErrorInfo", Output);
 		Assert.Contains("POST /report", reports.Requests);
 
 		Serve(Www, GameBaseDll, port);

@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -7,11 +9,21 @@ using Xunit;
 
 public class StartTests
 {
-	// The scene the Player loads, with the platform address on a file that isn't there, so the request fails
-	// without a network.
+	// A loopback port that takes the connection and never answers.
+	static readonly TcpListener Silent = new TcpListener(IPAddress.Loopback, 0);
+	internal static readonly string SilentUrl = Listen();
+
+	static string Listen()
+	{
+		Silent.Start();
+		return "http://127.0.0.1:" + ((IPEndPoint)Silent.LocalEndpoint).Port + "/platform.json";
+	}
+
+	// The scene the Player loads, with the platform address on the silent port, so the request is still pending
+	// (within its time_out) while a test runs: no error panel comes up at a moment a background thread picks.
 	public static Player.Options LoadScene()
 	{
-		var o = Player.Parse(new[] { "--platform-url", "file://" + Path.Combine(Path.GetTempPath(), "no-such-platform") });
+		var o = Player.Parse(new[] { "--platform-url", SilentUrl });
 		Player.LoadScene(o);
 		return o;
 	}
