@@ -1,5 +1,5 @@
 /// <summary>
-/// Something that loads and can tell how much of its total size has arrived.
+/// Marks something that loads (WWWLoaderEx). No caller reads progress through it, so it has no members.
 /// </summary>
 public interface IProgress
 {
