@@ -45,7 +45,8 @@ public class Config : MonoBehaviour
 	{
 		var type = typeof(Config);
 		// Keys that name no public field of Config are skipped. Each value is converted to the
-		// field's type, and Convert.ChangeType throws on text that won't convert.
+		// field's type, and Convert.ChangeType throws on text that won't convert. Instance fields are
+		// set on App.config.
 		var dict = TextParser.ParseIni(text);
 		foreach (var item in dict)
 		{
@@ -53,7 +54,7 @@ public class Config : MonoBehaviour
 			if (field == null) continue;
 
 			var value = Convert.ChangeType(item.Value, field.FieldType);
-			field.SetValue(null, value);
+			field.SetValue(field.IsStatic ? null : App.config, value);
 		}
 	}
 

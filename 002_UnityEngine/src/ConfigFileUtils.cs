@@ -69,6 +69,7 @@ public static class ConfigFileUtils
 		
 		string ex_path = null;
 		string ex_ver = null;
+		bool matched = false;
 
 		foreach (var item in dict) { // : KeyValuePair<string, string>
 			string key = item.Key; // : string
@@ -93,10 +94,10 @@ public static class ConfigFileUtils
 
 				int start_aid;
 				int end_aid;
-				if (int.TryParse(start_key, out start_aid) && int.TryParse(end_key, out end_aid) && start_aid <= aid && aid <= end_aid) {
+				if (!matched && int.TryParse(start_key, out start_aid) && int.TryParse(end_key, out end_aid) && start_aid <= aid && aid <= end_aid) {
 					ParsePathAndVersion(val, ref ex_path, ref ex_ver);
-					// The first match in dictionary enumeration order is used.
-					break;
+					// The first match in dictionary enumeration order is used; the default may still follow.
+					matched = true;
 				}
 			}
 		}

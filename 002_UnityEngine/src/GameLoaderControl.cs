@@ -191,11 +191,13 @@ public class GameLoaderControl
             App.DefaultErrorMessage = LocalLang.GetLang("stat_check_net_failed", client_time);
             AppLoader.ShowLoadError(StartGetPlatformInfo);
             ReportNetError(error_info, client_time);
+            loader.Dispose();
             yield break;
         }
 
         List<PlatformInfo> list = new List<PlatformInfo>();
-        ArrayList arr = MiniJSON.JsonDecode(loader.Text) as ArrayList;
+        // A body that is not a JSON array (an error page) gives no platforms.
+        ArrayList arr = MiniJSON.JsonDecode(loader.Text) as ArrayList ?? new ArrayList();
         loader.Dispose();
         foreach(Hashtable ht in arr)
         {
@@ -267,7 +269,7 @@ public class GameLoaderControl
 			        if (i >= 8) {
 				        if ( i == 8) rc.x += btn_width + 20;
 				        if ( i == 18) rc.x += btn_width + 20;
-				        rc.y -= btn_add * (i - 7);
+				        if ( i == 8 || i == 18) rc.y = btn_list_rc.y;
 			        }
 		        }
 
@@ -448,6 +450,7 @@ public class GameLoaderControl
                         String error_info = "load www failed:" + rel_pathname + " IP:" + ip;
                          AppLoader.ShowLoadError(StartGetPlatformInfo);
                          ReportNetError(error_info, client_time);
+                        www.Dispose();
                         yield break;
                     }
 
@@ -588,6 +591,7 @@ public class GameLoaderControl
                 LoadPlatformConfigError = "cant load config_str: " + loader.Error;
                 App.DefaultErrorMessage = LoadPlatformConfigError;
                 AppLoader.ShowLoadError(null);
+                loader.Dispose();
                 yield break;
             }
 
@@ -682,6 +686,7 @@ public class GameLoaderControl
             WWWLoaderEx loader = new WWWLoaderEx(info.url, null, form);
 
             while (!loader.IsDone) yield return null;
+            loader.Dispose();
 
             if (loader.HasError)
             {

@@ -29,22 +29,23 @@ public static class MyPlayerPrefs
 
 	// 有修改时整体写入文件
 	public static void Save() {
-		// The flag is cleared before the write and errors are swallowed, so a failed write is not
-		// retried until the next Set.
+		// A failed write is logged and leaves the changes pending, so the next Save tries again.
 		if (_modify) {
 			_modify = false;
 			string text = TextParser.SaveIni(_dict);
 			try {
 				File.WriteAllText(_pathname, text);
-			} catch (Exception) {
+			} catch (Exception e) {
+				_modify = true;
+				Log.LogError("save PlayerPrefs failed, pathname:{0}, error:{1}", _pathname, e.Message);
 			}
 		}
 	}
 
 	// 不应该再便利使用该方法保存数据, 会加大 pc 写磁盘的次数和 io. 所以必须整体写一次. 但仍然提供此方法用于转存
 	public static void Remove(string key) {
-		// _modify is not set here, so a removal on its own is not written by Save.
 		_dict.Remove(key);
+		_modify = true;
 	}
 
 	public static int GetInt(string key, int def_value) {

@@ -29,6 +29,8 @@ public class TestLoadScriptObject : MonoBehaviour {
         {
             Log.LogError(_www.assetBundle.LoadAllAssets().Length + "~~");
         }
+        _www.assetBundle.Unload(false);
+        _www.Dispose();
         
 
 

@@ -37,5 +37,7 @@ public class TestMem : MonoBehaviour {
         Log.LogInfo("load2, www:{0}, ab:{1}", www, ab );
         tex = ab.LoadAsset("bg_box01_x") as Texture2D;
         Log.LogInfo("get tex, tex:{0}", tex );
+        ab.Unload( false );
+        www.Dispose();
     }
 }

@@ -36,6 +36,7 @@ public class VersionSync
 			// On failure the remote table is left as it was and may stay null, so GetRemoteVersion
 			// would throw.
 			_has_error = true;
+			www.Dispose();
 			yield break;
 		}
 

@@ -182,6 +182,8 @@ public class WWWLoaderEx : IProgress
             _cur_url += tail + "_retry=" + _retry;
         }
 
+        // A retry releases the request it replaces.
+        Dispose();
         if (_headers != null || _form != null)
         {
             // WWW needs the form data/headers overload when a Host header is set, even without a

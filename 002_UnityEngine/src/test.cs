@@ -56,13 +56,14 @@ public class test : MonoBehaviour
         {
             // While A is held, every frame overwrites the same PNG. ReadPixels reads from
             // RenderTexture.active, so the texture is made active before the read and reset
-            // afterwards.
+            // afterwards. The frame's copy is destroyed once written.
             Texture2D texture = new Texture2D(shadowTexture.width, shadowTexture.height);
             RenderTexture.active = shadowTexture;//设置保存的图片为camera渲染的图片  
             texture.ReadPixels(new Rect(0, 0, texture.width, texture.height), 0, 0);
             texture.Apply();
             RenderTexture.active = null;
             File.WriteAllBytes(Application.streamingAssetsPath + "/11.png", texture.EncodeToPNG());//用EncodeToPNG()把Texture2D转成png图片，用File类存到相应位置  
+            Destroy(texture);
         }
         
     }

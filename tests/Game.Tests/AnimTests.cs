@@ -170,6 +170,9 @@ public class AnimTests
 		EngineHost.RunFrame(2);
 		Assert.Equal(100, anim.Update());
 		Assert.False(anim.IsPlaying);
+		anim.Start(0, 100, 0, false); // no duration: at the end in the same frame
+		Assert.Equal(100, anim.Update());
+		Assert.False(anim.IsPlaying);
 	}
 
 	[Fact]

@@ -547,6 +547,7 @@ public class ControlsTests : System.IDisposable
 		((RectTransform)h.transform).sizeDelta = new Vector2(200, 100);
 		Drag(h.gameObject, null, new Vector2(100, 100), new Vector2(106, 108));
 		Assert.True(screen.Data[1].pointerEventData.eligibleForClick);
+		screen.Data[1].data = MoveDirection.Up; // as a ScrollRect's edge event leaves the shared data
 
 		screen.Events.Clear();
 		var p = Drag(h.gameObject, null, new Vector2(100, 100), new Vector2(106, 108), new Vector2(150, 125));
@@ -555,6 +556,7 @@ public class ControlsTests : System.IDisposable
 		var drag = screen.Data.Last().drag_data;
 		Assert.Equal(new Vector2(0.5f, 0.5f), drag.GetTotalDragRate());
 		Assert.Equal(new Vector2(0.44f, 0.34f), drag.GetDeltaDragRate());
+		Assert.Null(screen.Data.Last().data);
 
 		ExecuteEvents.Execute(h.gameObject, Pointer(), ExecuteEvents.dragHandler);
 		Assert.Equal(4, screen.Events.Count);

@@ -112,11 +112,16 @@ public class GraphicsTests
 		text.SetVerticesDirty();
 		var v = Draw(text);
 		Assert.Equal(8, v.Length);
-		Assert.Equal(new[] { "255,255,0,255", "255,255,0,255", "255,0,0,255", "255,0,0,255" }, v.Skip(4).Select(Rgba));
+		var gradient = new[] { "255,255,0,255", "255,255,0,255", "255,0,0,255", "255,0,0,255" };
+		Assert.Equal(gradient, v.Skip(4).Select(Rgba));
 
-		rg.color_list = rg.color_list.Take(1).ToArray();
+		var both = rg.color_list;
+		rg.color_list = both.Skip(1).ToArray();
 		text.SetVerticesDirty();
 		Assert.All(Draw(text), x => Assert.Equal("247,89,89,255", Rgba(x)));
+		rg.color_list = both.Take(1).ToArray(); // one entry is a whole gradient
+		text.SetVerticesDirty();
+		Assert.Equal(gradient, Draw(text).Skip(4).Select(Rgba));
 	}
 
 	static TextAlignModifier Aligned(string str, TextAlignModifier.TextAlignMode mode)
@@ -147,6 +152,14 @@ public class GraphicsTests
 		Assert.Equal(-70f, v[3 * 4].position.x);
 		Assert.Equal(-70f, v[10 * 4].position.x);
 		Assert.Single(v.Skip(11 * 4).Take(4).Select(Pos).Distinct());
+
+		// A row with fewer columns leaves the later columns' edges alone: "d", right-aligned, keeps its place.
+		Set(text.GetComponent<TextAlignModifier>(), "m_ColumnInfos", new[] { new TextAlignModifier.ColumnInfo(), new TextAlignModifier.ColumnInfo(),
+			new TextAlignModifier.ColumnInfo { align = TextAlignModifier.ColumnAlignMode.Right } });
+		text.text = "a\nab\tc|d";
+		Assert.Equal(-61f, Draw(text)[7 * 4].position.x);
+		text.text = string.Concat(Enumerable.Repeat("a\tb\n", 300)); // more rows than the table starts with
+		Assert.Equal(-91f, Draw(text)[(299 * 4 + 2) * 4].position.x);
 	}
 
 	[Fact]

@@ -50,6 +50,10 @@ public class LoaderVersionRulesTests
 		var config = new Dictionary<string, string> { { "oldest_version", "ios=2.0.0&" + os + "=1.5.0" } };
 		Assert.Equal("1.5.0", ConfigFileUtils.GetOldestVersion(config, "oldest_version"));
 		Assert.Null(ConfigFileUtils.GetOldestVersion(config, "default_version"));
+		// An aid range that names only a version takes the default's path, also when the default comes after it.
+		var paths = new Dictionary<string, string> { { "1-10", os + "=v5" }, { "default", "path=base&" + os + "=v1" } };
+		Assert.True(ConfigFileUtils.ParseConfig(5, paths, out var ver, out var dir));
+		Assert.Equal(("v5", "base"), (ver, dir));
 	}
 
 	[Fact]

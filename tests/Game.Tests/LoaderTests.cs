@@ -131,6 +131,20 @@ public class LoaderTests : IDisposable
 	}
 
 	[Fact]
+	public void PastNinePlatformsTheButtonsGoOnInASecondColumnFromTheTop()
+	{
+		var root = Directory.CreateTempSubdirectory("www-").FullName;
+		File.WriteAllText(Path.Combine(root, "many.json"), "[" + string.Join(",", Enumerable.Range(1, 11).Select(i =>
+			"{\"name\":\"P" + i + "\",\"oldest_version\":\"1.0.0\",\"default_version\":\"1.0.0\"}")) + "]");
+		Start(Url(Serve(root, null), "many.json"));
+		Assert.True(RunUntil(() => EngineHost.LastGui.Any(i => i.Kind == "Button")));
+		var rects = EngineHost.LastGui.Where(i => i.Kind == "Button").Select(i => i.Rect).ToList();
+		Assert.Equal(11, rects.Count);
+		Assert.Equal((rects[0].xMax + 20, rects[0].y), (rects[9].x, rects[9].y));
+		Assert.Equal((rects[9].x, rects[1].y), (rects[10].x, rects[10].y));
+	}
+
+	[Fact]
 	public void AnOlderAppStopsWithTheVersionMessageAndTheDownloadDialog()
 	{
 		var server = Serve(Www, GameBaseDll);
@@ -179,6 +193,7 @@ public class LoaderTests : IDisposable
 		var server = Serve(Www, null);
 		var work = Directory.CreateTempSubdirectory("work-").FullName;
 		File.Copy(GameBaseDll, Path.Combine(work, "GameBase.dll"));
+		File.WriteAllText(Path.Combine(work, "config.txt"), "net_log_enable=True\n"); // a field of the scene's Config
 		var cwd = Directory.GetCurrentDirectory();
 		try {
 			Directory.SetCurrentDirectory(work);
@@ -188,6 +203,7 @@ public class LoaderTests : IDisposable
 			Directory.SetCurrentDirectory(cwd);
 		}
 		Assert.StartsWith("GET /platform_update.json?os_name=editor&", server.Requests[0]);
+		Assert.True(App.config.net_log_enable);
 		Assert.DoesNotContain(server.Requests, r => r.Contains("GameBase"));
 	}
 }

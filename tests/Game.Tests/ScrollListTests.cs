@@ -189,6 +189,9 @@ public class ScrollListTests
 		sr.MoveToLast(false);
 		AnimTests.Frames(3, DT);
 		Assert.Equal(600, Y(sr));
+		sr.MoveToLast(false); // already there: nothing moves, and the move-to still ends
+		AnimTests.Frames(1, DT);
+		Assert.False(sr.IsMoveTo);
 	}
 
 	[Fact]
@@ -472,6 +475,19 @@ public class ScrollListTests
 		Assert.Equal(new object[] { 4, 5, 6 }, Rows(list));
 		Assert.Equal(2, io.freed - freed);
 		Assert.Equal(list.transform.Cast<Transform>().Select(t => t.GetComponent<Toggle>()), io.group.GetAllToggles());
+	}
+
+	[Fact]
+	public void AStaticListWithoutTogglesScrollsToItsRowsAndTellsWhichAreInView()
+	{
+		var list = MakeList(false, false, new Io());
+		list.UpdateItems(Enumerable.Range(0, 10).ToList(), (go, d) => { });
+		AnimTests.Frames(1, DT);
+		Assert.True(list.IsDataVisible(0, 0));
+		Assert.False(list.IsDataVisible(9, 0));
+		list.MoveToLast(false);
+		AnimTests.Frames(3, DT);
+		Assert.True(list.IsDataVisible(9, 0));
 	}
 
 	[Fact]

@@ -37,6 +37,8 @@ namespace UnityEngine.EventSystems
              pointerEventData = null;
              str1 = null;
              go1 = null;
+             drag_data = null;
+             data = null;
         }  
     }
 

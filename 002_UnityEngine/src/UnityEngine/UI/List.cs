@@ -72,13 +72,15 @@ namespace UnityEngine.UI
         {
             if (_has_toggle)
             {
-                _group = GetComponentInParent<ToggleGroup>();
+                // The group that Load read is kept.
+                if (_group == null)
+                    _group = GetComponentInParent<ToggleGroup>();
                 _sr = GetComponentInParent<ScrollRect>();
             }
             else
             {
                 _group = null;
-                _sr = null;
+                _sr = GetComponentInParent<ScrollRect>();
             }
         }
         else
@@ -552,7 +554,7 @@ namespace UnityEngine.UI
         var go = FindItemByData(data);
         if (go != null)
         {
-            return _scroll_rect.IsTargetVisible(go, error_rate);
+            return _sr.IsTargetVisible(go, error_rate);
         }
         return false;
     }
@@ -673,7 +675,7 @@ namespace UnityEngine.UI
     {
         base.Clear();
 
-        selectDefault = false;
+        selectDefault = true;
         _item_creator = null;
 
         _group = null;

@@ -21,6 +21,8 @@ namespace UnityEngine.UI
         /// 0 when idle. A rate of 0 means every child is in place and opaque.
         /// </summary>
         private int _fly_dir;
+        // The direction that orders the children; a fly-out that reverses a running fly-in keeps it.
+        private int _order_dir;
         private float _fly_rate;
         private float _wait_time;
         private bool _auto_destroy;
@@ -59,6 +61,7 @@ namespace UnityEngine.UI
 
         private void StartFly(int dir, float rate, float wait_time, bool auto_destroy)
         {
+            _order_dir = dir > 0 && _fly_dir < 0 ? _fly_dir : dir;
             _fly_dir = dir;
             _fly_rate = rate;
             _wait_time = wait_time;
@@ -184,7 +187,7 @@ namespace UnityEngine.UI
         private void SetFlyRate()
         {
             float rate = _fly_rate;
-            int dir = _fly_dir;
+            int dir = _order_dir;
             float rate_start = 1 - _line_rate;
 
             RectTransform rt = transform as RectTransform;

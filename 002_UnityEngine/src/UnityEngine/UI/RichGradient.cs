@@ -88,8 +88,8 @@ namespace UnityEngine.UI
             if ( !IsActive() )
                 return;
 
-            // Fewer than two entries turns the effect off.
-            if ( color_list == null || color_list.Length < 2 )
+            // An empty list turns the effect off; each entry holds a whole gradient.
+            if ( color_list == null || color_list.Length < 1 )
                 return;
 
             InitColorInfo();

@@ -660,6 +660,11 @@ namespace UnityEngine.UI
                 StopMoveTo();
                 FireBroadcastEvent("ScrollStop", null);
             }
+            else if (!need_spring)
+            {
+                // A move-to whose target is where the content already is has no moving frame to end it.
+                StopMoveTo();
+            }
 
             // Runs every frame except during a selection move, so the toggle nearest the view
             // follows the scroll.
@@ -1384,6 +1389,9 @@ namespace UnityEngine.UI
             m_IsMoveTo = MoveToType.None;
             m_HasSnap = false;
 
+            // OnDisable can no longer reach the group once it is dropped here.
+            if (_m_ToggleGroup)
+                _m_ToggleGroup.onChanged.RemoveListener(OnToggleChange);
             _m_ToggleGroup = null;
             m_ToggleChanged = false;
             m_Dragging = false;
@@ -1395,6 +1403,7 @@ namespace UnityEngine.UI
             _content_state = null;
 
             _move_to_bounds = null;
+            _move_to_first_last = 0;
 
             _move_to_align_center = false;
             _move_to_play_anim = false;

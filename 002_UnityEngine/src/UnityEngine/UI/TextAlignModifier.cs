@@ -185,11 +185,25 @@ namespace UnityEngine.UI
             str.CopyTo(0, s_charArr, 0, num_char - 1);
             s_charArr[num_char - 1] = '\n';     //末尾添加换行符，方便以后处理
 
-            // Rows and columns are fixed at MAX_ROW and MAX_COL; every cell is reset so earlier
-            // text leaves nothing behind.
-            for (int i = 0; i < MAX_ROW; ++i)
+            // The table starts at MAX_ROW by MAX_COL and grows to the text's rows and columns; every
+            // cell is reset so earlier text leaves nothing behind.
+            int num_row = 0, num_col = 0;
+            for (int i = 0, n = 0; i < num_char; ++i)
             {
-                for (int j = 0; j < MAX_COL; ++j)
+                char ch = s_charArr[i];
+                if (ch == '\t' || ch == '|' || ch == '\n')
+                    num_col = Math.Max(num_col, ++n);
+                if (ch == '\n')
+                {
+                    n = 0;
+                    ++num_row;
+                }
+            }
+            if (num_row > s_tabPos.GetLength(0) || num_col > s_tabPos.GetLength(1))
+                s_tabPos = new float[Math.Max(num_row, MAX_ROW), Math.Max(num_col, MAX_COL)];
+            for (int i = 0; i < s_tabPos.GetLength(0); ++i)
+            {
+                for (int j = 0; j < s_tabPos.GetLength(1); ++j)
                     s_tabPos[i, j] = float.MinValue;
             }
             int len_col = 0;           //记录列的个数
@@ -245,7 +259,8 @@ namespace UnityEngine.UI
                     // Shifting this cell and every later cell in the row keeps the rest of the
                     // row's columns at their relative offsets.
                     float delta = new_pos - old_pos;                 // 缩小统一长度，让左右文字靠齐
-                    if (delta != 0)
+                    // A row with fewer columns has no cell here to move.
+                    if (delta != 0 && old_pos != float.MinValue)
                     {
                         for (int i = col; i < len_col; ++i)
                             s_tabPos[row, i] += delta;

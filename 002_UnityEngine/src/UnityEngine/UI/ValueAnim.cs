@@ -59,7 +59,7 @@ namespace UnityEngine.UI
         {
             float time = GetTimeNow();
             float dt = time - _time_start;
-            float rate = Mathf.Clamp01(dt / _duration);
+            float rate = _duration > 0 ? Mathf.Clamp01(dt / _duration) : 1;
 
             float value = Mathf.Lerp(_value0, _value1, rate);
 

@@ -46,7 +46,8 @@ namespace UnityEngine.UI
 
                 m_ToggleGroup = value;
 
-                if (m_ToggleGroup)
+                // A disabled stack gets its listener from OnEnable.
+                if (m_ToggleGroup && IsActive())
                 {
                     m_ToggleGroup.onChanged.AddListener(OnToggleGroupChange);
                 }
