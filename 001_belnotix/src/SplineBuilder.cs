@@ -51,11 +51,9 @@ public class SplineBuilder
     while (path.MoveNext())
     {
       SplineNode current = path.Current;
-      float step = 0.0f;
       if (lastNode != null)
       {
-        step = Vector3.Distance(current.pos, lastNode.pos);
-        segmentDist += step;
+        segmentDist += Vector3.Distance(current.pos, lastNode.pos);
       }
       lastNode = current;
       if (current.is_key)
@@ -173,8 +171,7 @@ public class SplineBuilder
     splineBuilder.Build(GetAllNodes(target), loop);
     if (!splineBuilder.Valid)
       return null;
-    IEnumerator<SplineNode> path = splineBuilder.GetPath(speed, true);
-    return path;
+    return splineBuilder.GetPath(speed, true);
   }
 
   public static IEnumerator<SplineNode> BuildPath(List<Transform> t_list, float speed, bool loop)
@@ -183,8 +180,7 @@ public class SplineBuilder
     splineBuilder.Build(t_list, loop);
     if (!splineBuilder.Valid)
       return null;
-    IEnumerator<SplineNode> path = splineBuilder.GetPath(speed, true);
-    return path;
+    return splineBuilder.GetPath(speed, true);
   }
 
   public static List<Transform> GetAllNodes(GameObject target)
@@ -193,11 +189,11 @@ public class SplineBuilder
     // Only direct children are used, sorted by name as text, so "P10" sorts before "P2".
     foreach (Transform transform in target.transform)
       transformList.Add(transform);
-    transformList.Sort(Comparison);
+    transformList.Sort(CompareByName);
     return transformList;
   }
 
-  private static int Comparison(Transform a, Transform b) => string.Compare(a.name, b.name);
+  private static int CompareByName(Transform a, Transform b) => string.Compare(a.name, b.name);
 
   private static Vector3 CatmullRom(Vector3 p0, Vector3 p1, Vector3 p2, Vector3 p3, float t)
   {

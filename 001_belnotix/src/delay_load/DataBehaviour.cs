@@ -1,5 +1,4 @@
 using UnityEngine;
-using delay_load;
 
 namespace delay_load {
     public class DataBehaviour : MonoBehaviour {
