@@ -147,8 +147,7 @@ namespace UnityEngine.UI
         }
 
         var st = go.GetComponent<UIState>();
-        // FreePos is reset to None, presumably so the parent layout can place pooled items. It is
-        // kept exactly as written.
+        // FreePos is reset to None, presumably so the parent layout can place pooled items.
         if (st.keepSide == KeepSide.FreePos)
         {
             st.keepSide = KeepSide.None;
@@ -598,7 +597,6 @@ namespace UnityEngine.UI
 
     private void PlayFlyIn(float wait_time)
     {
-      var gameObject = this.gameObject;
       var slideAnim = gameObject.GetOrCreateComponent<ListSlideAnim>();
       slideAnim.StartFlyIn(wait_time);
     }
@@ -1170,7 +1168,7 @@ namespace UnityEngine.UI
         {
             var item = _item_list[i];
             // Sibling indices start at 1 and are only set when they differ, which avoids layout
-            // churn. The offset of one is kept exactly as written.
+            // churn.
             item.rt.SetSiblingIndexIfNeed(i + 1); // 比 padding 大
         }
 
@@ -1186,8 +1184,7 @@ namespace UnityEngine.UI
         for (int i = 0; i < prev_item_list.Count; ++i)
         {
             var it = prev_item_list[i];
-            var it_data = it.data;
-            if (it_data.Equals(data))
+            if (it.data.Equals(data))
             {
                 prev_item_list.Remove(it);
                 return it;
@@ -1333,11 +1330,10 @@ namespace UnityEngine.UI
         bool is_horz = _layout_group.IsHorz;
         float sp = _layout_group.spacing;
         var item_size = this.GetItemDefaultSize();
-        float item_size_old = is_horz ? item_size.x : item_size.y;
+        float item_len = is_horz ? item_size.x : item_size.y;
 
         // NOTE 添加一个间隔
-        float len_sp = item_size_old + sp;
-        return len_sp;
+        return item_len + sp;
     }
 
     /// <summary>
@@ -1454,19 +1450,18 @@ namespace UnityEngine.UI
         // 如果还存在,使用默认的方法获得
         if (_move_to_rt != null)
         {
-            var b1 = _scroll_rect.GetBounds(_move_to_rt);
-            return b1;
+            return _scroll_rect.GetBounds(_move_to_rt);
         }
 
         // 不存在,动态计算出
-        var b2 = _DynCalcuateBounds(_move_to_data);
-        if (!b2.HasValue)
+        var bounds = _DynCalcuateBounds(_move_to_data);
+        if (!bounds.HasValue)
         {
             _DynStopMoveTo();
-            b2 = new Bounds (); // 错误情况
+            bounds = new Bounds (); // 错误情况
         }
 
-        return b2.Value;
+        return bounds.Value;
     }
 
     // 如果目标不可见,且不能直接使用 dyn_item,计算目标的可见的位置
@@ -1538,11 +1533,11 @@ namespace UnityEngine.UI
 
         _RemoveAll(true, false);
 
-        foreach (var var in list)
+        foreach (var data in list)
         {
             var go = AddItem();
-            UpdateUIHandler(go, var);
-            go.GetComponent<UIState>().data = var;
+            UpdateUIHandler(go, data);
+            go.GetComponent<UIState>().data = data;
         }
 
         if (_has_toggle)
@@ -1587,8 +1582,7 @@ namespace UnityEngine.UI
 			throw new Exception ("index out of bounds!");
 		}
 
-		var go = parent.GetChild (index).gameObject;
-		return go;
+		return parent.GetChild (index).gameObject;
 	}
 
     public void RemoveItem(GameObject item)
