@@ -1060,8 +1060,7 @@ namespace UnityEngine.UI
             GetNearestSnapItem(vb, out rc, out ret_err);
             // ret_err is item minus view reference, so the content must move by -ret_err to line
             // the item up.
-            Vector2 retPos = deltaPos - ret_err;
-            return retPos;
+            return deltaPos - ret_err;
         }
 
         //取参照值
@@ -1299,28 +1298,28 @@ namespace UnityEngine.UI
             var min = vb.min;
             var max = vb.max;
 
-            var vmin = target_bounds.min;
-            var vmax = target_bounds.max;
+            var target_min = target_bounds.min;
+            var target_max = target_bounds.max;
             Vector2 delta = Vector2.zero;
             // The shift is the least that brings the target inside the view on each axis. If the
             // target is larger than the view, its min side is the one aligned. Example: view x
             // -200..200 and target 150..260 give -60.
-            if (vmin.x < min.x)
+            if (target_min.x < min.x)
             {
-                delta.x = min.x - vmin.x;
+                delta.x = min.x - target_min.x;
             }
-            else if (vmax.x > max.x)
+            else if (target_max.x > max.x)
             {
-                delta.x = max.x - vmax.x;
+                delta.x = max.x - target_max.x;
             }
 
-            if (vmin.y < min.y)
+            if (target_min.y < min.y)
             {
-                delta.y = min.y - vmin.y;
+                delta.y = min.y - target_min.y;
             }
-            else if (vmax.y > max.y)
+            else if (target_max.y > max.y)
             {
-                delta.y = max.y - vmax.y;
+                delta.y = max.y - target_max.y;
             }
 
             return delta;
