@@ -171,11 +171,11 @@ namespace UnityEngine.UI
         /// <summary>
         /// Disabling only stops later LateUpdate calls; the current call carries on.
         /// </summary>
-        private void AssetObj(Object obj, string msg)
+        private void AssertObj(Object obj, string msg)
         {
             if (obj == null)
             {
-                Log.LogError("AssetObj failed, msg:{0}" ,msg);
+                Log.LogError("AssertObj failed, msg:{0}" ,msg);
                 enabled = false;
             }
         }
@@ -191,7 +191,7 @@ namespace UnityEngine.UI
             float rate_start = 1 - _line_rate;
 
             RectTransform rt = transform as RectTransform;
-            AssetObj(rt, "no rt");
+            AssertObj(rt, "no rt");
 
             // 第一个不需要显示
             int count = rt.childCount;
@@ -202,9 +202,9 @@ namespace UnityEngine.UI
             {
                 // 设置子控件的显示
                 Transform t2 = rt.GetChild(i);
-                AssetObj(t2, "no t2");
+                AssertObj(t2, "no t2");
                 UIState state = t2.GetComponent<UIState>();
-                AssetObj(state, "no state2");
+                AssertObj(state, "no state2");
 
                 // 启动动画完成一次后，数据需要保留
                 state.keepSide = KeepSide.FreePos;
@@ -222,7 +222,7 @@ namespace UnityEngine.UI
                 float rate2 = Mathf.Clamp01((rate - rate_start2) / _line_rate);
 
                 RectTransform rt2 = t2.GetComponent<RectTransform>();
-                AssetObj(rt2, "no rt2");
+                AssertObj(rt2, "no rt2");
                 float size2 = rt2.rect.size[_move_axis];
 
                 float outside = Mathf.Lerp(0, size2 * distance_rate, rate2);
@@ -245,7 +245,7 @@ namespace UnityEngine.UI
 
                 // The child fades out in step with sliding away.
                 CanvasGroup group = t2.gameObject.GetOrCreateComponent<CanvasGroup>();
-                AssetObj(group, "no cg2");
+                AssertObj(group, "no cg2");
                 group.alpha = Mathf.Lerp(1, 0, rate2);
             }
         }
