@@ -60,21 +60,21 @@ namespace UnityEngine.UI
             var radian = Mathf.Deg2Rad * m_Start;
             // Equal angular spacing in radians, e.g. 4 items give PI/2 apart; a negative step
             // walks clockwise.
-            var deg_step = Mathf.PI * 2 / count;
+            var rad_step = Mathf.PI * 2 / count;
             if (m_Clockwise)
             {
-                deg_step = -deg_step;
+                rad_step = -rad_step;
             }
 
             for (int i = 0; i < list.Count; i++)
             {
-                // Cosine gives the x offset and sine the y offset despite the variable names; e.g.
+                // Cosine gives the x offset and sine the y offset; e.g.
                 // 90 degrees with radius 100 gives (0, 100) from the rect center.
-                var s = Mathf.Cos(radian) * m_Radius;
-                var c = Mathf.Sin(radian) * m_Radius;
+                var x = Mathf.Cos(radian) * m_Radius;
+                var y = Mathf.Sin(radian) * m_Radius;
                 var item = list[i];
-                item.target_pos = center + new Vector2(s, c);
-                radian += deg_step;
+                item.target_pos = center + new Vector2(x, y);
+                radian += rad_step;
             }
         }
     }
