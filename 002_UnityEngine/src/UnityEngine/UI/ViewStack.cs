@@ -129,10 +129,10 @@ namespace UnityEngine.UI
                 return null;
             }
 
-            var find = trans.FindChild(name);
-            if (find != null)
+            var view = trans.FindChild(name);
+            if (view != null)
             {
-                return find;
+                return view;
             }
 
             Log.LogError("FindViewByName, cant find view! name:{0}", name);
@@ -145,10 +145,10 @@ namespace UnityEngine.UI
             // Moving the chosen view to index 0 does not change which children the loop visits;
             // every child still gets exactly one call.
             view.transform.SetAsFirstSibling();
-            Transform root_go = this.transform;
-            for (int i = 0, icnt = root_go.childCount; i < icnt; ++i)
+            Transform root = this.transform;
+            for (int i = 0, icnt = root.childCount; i < icnt; ++i)
             {
-                var child = root_go.GetChild(i);
+                var child = root.GetChild(i);
                 // Every child passes through the same call, active or not, so hidden views fade
                 // out at the same rate the shown one fades in.
                 PlayEffect(child.gameObject, (child == view), play_effect);
