@@ -137,10 +137,10 @@ namespace UnityEngine.UI
         {
             if (is_click)
             {
-                var item = GetUIEventData();
-                item.item = toggle;
-                FireBroadcastEvent("PreChange", item);
-                if (item.canceled)
+                var ui_event = GetUIEventData();
+                ui_event.item = toggle;
+                FireBroadcastEvent("PreChange", ui_event);
+                if (ui_event.canceled)
                     return false;
             }
 

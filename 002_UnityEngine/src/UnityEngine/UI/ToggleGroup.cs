@@ -189,8 +189,8 @@ namespace UnityEngine.UI
                 int idx = tf.GetSiblingIndex();
 
                 for (n = 0; n < m_Toggles.Count; ++n) {
-                    int ii = m_Toggles[n].transform.GetSiblingIndex();
-                    if (ii > idx) break;
+                    int other_idx = m_Toggles[n].transform.GetSiblingIndex();
+                    if (other_idx > idx) break;
                 }
 
                 m_Toggles.Insert(n, toggle);
