@@ -70,7 +70,7 @@ namespace UnityEngine.UI
 			Keyframe[] keyframes = new Keyframe[length];
 			for (int i = 0; i < length; i++)
 			{
-				var kf = new Keyframe()
+				keyframes[i] = new Keyframe()
 				{
                     inTangent = br.ReadSingle(),
                     outTangent = br.ReadSingle(),
@@ -78,8 +78,6 @@ namespace UnityEngine.UI
                     time = br.ReadSingle(),
                     value = br.ReadSingle(),
 				};
-
-				keyframes[i] = kf;
 			}
 			return new AnimationCurve(keyframes) { preWrapMode = preWrapMode, postWrapMode = postWrapMode };
 		}
