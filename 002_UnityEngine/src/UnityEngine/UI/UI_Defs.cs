@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ICSharpCode.SharpZipLib.Zip.Compression;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
