@@ -67,8 +67,8 @@ namespace UnityEngine.UI
 		public override void Load( global::IResourceLoaderEx loader, System.IO.BinaryReader br)
 		{
 			base.Load( loader, br);
-            m_StartColor = (Color)global::BinaryIOUtils.Read_Color(br);
-            m_EndColor = (Color)global::BinaryIOUtils.Read_Color(br);
+            m_StartColor = global::BinaryIOUtils.Read_Color(br);
+            m_EndColor = global::BinaryIOUtils.Read_Color(br);
 		}
         public override void Clear()
 		{

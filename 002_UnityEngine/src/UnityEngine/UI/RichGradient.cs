@@ -37,8 +37,8 @@ namespace UnityEngine.UI
             public void Load(System.IO.BinaryReader br)
             {
                 ColorId = (TextStyleId)br.ReadUInt16();
-                StartColor = (Color)global::BinaryIOUtils.Read_Color(br);
-                EndColor = (Color)global::BinaryIOUtils.Read_Color(br);
+                StartColor = global::BinaryIOUtils.Read_Color(br);
+                EndColor = global::BinaryIOUtils.Read_Color(br);
             }
 
         }
@@ -72,9 +72,9 @@ namespace UnityEngine.UI
             uint key = ugui_ext.GetColorKey(color);
             for ( int i = 0; i < color_list.Length; i++ )
             {
-                var clgh = color_list[i];
-                if (clgh.key == key)
-                    return clgh;
+                var ci = color_list[i];
+                if (ci.key == key)
+                    return ci;
             }
             
             return null; 
