@@ -32,8 +32,8 @@ namespace UnityEngine.UI
             float vHeight = rc.height;
             // Converts half the border width into a fraction of the rect. Example: width 10 on a
             // 200-wide rect gives 0.025.
-            float extendX = (float)m_Width / vWidth / 2;
-            float extendY = (float)m_Width / vHeight / 2; 
+            float extendX = m_Width / vWidth / 2;
+            float extendY = m_Width / vHeight / 2; 
 
             // 左上角顶点顺时针方向为1开始
             var clipArr = new Vector2[] { new Vector2(0 - extendX, 0 - extendY), new Vector2(0 - extendX, 1 + extendY), new Vector2(1 + extendX, 1 + extendY), new Vector2(1 + extendX, 0 - extendY),

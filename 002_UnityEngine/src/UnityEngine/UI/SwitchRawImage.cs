@@ -64,7 +64,7 @@ namespace UnityEngine.UI
         {
             if (m_fatherimage == null)
             {
-                m_fatherimage = (RawImage)GetComponent<T>();
+                m_fatherimage = GetComponent<T>();
             }
             if (m_child == null)
             {
@@ -74,7 +74,7 @@ namespace UnityEngine.UI
             }
             if (m_childImage == null)
             {
-                m_childImage = (RawImage)m_child.GetComponent<T>();
+                m_childImage = m_child.GetComponent<T>();
             }
         }
 
