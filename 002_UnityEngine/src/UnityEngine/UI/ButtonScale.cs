@@ -28,11 +28,11 @@ using UnityEngine.EventSystems;
         {
             styleDic = new Dictionary<int, ButtonScaleInfo>();
             //100->0.9, 0.9, 0.1  
-            styleDic.Add(100, new ButtonScaleInfo(0.9f, 0.9f, 0.1f));
+            styleDic.Add((int)ButtonScaleStyle.small1, new ButtonScaleInfo(0.9f, 0.9f, 0.1f));
             //101不为定义
-            styleDic.Add(102, new ButtonScaleInfo(0.8f, 0.8f, 0.1f));
-            styleDic.Add(300, new ButtonScaleInfo(1.1f, 1.1f, 0.1f));
-            styleDic.Add(301, new ButtonScaleInfo(1.2f, 1.2f, 0.1f));
+            styleDic.Add((int)ButtonScaleStyle.small2, new ButtonScaleInfo(0.8f, 0.8f, 0.1f));
+            styleDic.Add((int)ButtonScaleStyle.bigger1, new ButtonScaleInfo(1.1f, 1.1f, 0.1f));
+            styleDic.Add((int)ButtonScaleStyle.bigger2, new ButtonScaleInfo(1.2f, 1.2f, 0.1f));
         }
 
         public static ButtonScaleInfo GetScaleInfo(ButtonScaleStyle style)
@@ -120,11 +120,8 @@ using UnityEngine.EventSystems;
             {
                 return -c * 0.5f * (Mathf.Sqrt(1 - t * t) - 1) + b;
             }
-            float ts = c * 0.5f;
-            float m = 1;
-            float a = t - 2;
-            t = a;
-            return ts * (Mathf.Sqrt(m - a * t) + 1) + b;
+            t -= 2;
+            return c * 0.5f * (Mathf.Sqrt(1 - t * t) + 1) + b;
         }
 
         private void Update()
