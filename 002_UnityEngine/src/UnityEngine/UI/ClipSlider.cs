@@ -105,25 +105,25 @@ namespace UnityEngine.UI
                 /// 需要处理部分
                 /// 根据剪裁将uv值做相应的处理
                 float fa = fSrcRight - fSrcLeft;
-                float x0 = vertsSource[i]    .uv0.x;
-                float y0 = vertsSource[i + 1].uv0.x;
-                float x1 = vertsSource[i + 2].uv0.x;
-                float y1 = vertsSource[i + 3].uv0.x;
+                float u0 = vertsSource[i]    .uv0.x;
+                float u1 = vertsSource[i + 1].uv0.x;
+                float u2 = vertsSource[i + 2].uv0.x;
+                float u3 = vertsSource[i + 3].uv0.x;
                 if (fLeft > fSrcLeft)
                 {
                     float fb = (fLeft - fSrcLeft) / fa;
                     vertsSource[i].position.x = fLeft;
-                    vertsSource[i].uv0.x = Mathf.Lerp(x0, x1, fb);
+                    vertsSource[i].uv0.x = Mathf.Lerp(u0, u2, fb);
                     vertsSource[i + 1].position.x = fLeft;
-                    vertsSource[i + 1].uv0.x = Mathf.Lerp(y0, y1, fb);
+                    vertsSource[i + 1].uv0.x = Mathf.Lerp(u1, u3, fb);
                 }
                 if (fRight < fSrcRight)
                 {
                     float fc = (fRight - fSrcLeft) / fa;
                     vertsSource[i + 2].position.x = fRight;
-                    vertsSource[i + 2].uv0.x = Mathf.Lerp(x0, x1, fc);
+                    vertsSource[i + 2].uv0.x = Mathf.Lerp(u0, u2, fc);
                     vertsSource[i + 3].position.x = fRight;
-                    vertsSource[i + 3].uv0.x = Mathf.Lerp(y0, y1, fc);
+                    vertsSource[i + 3].uv0.x = Mathf.Lerp(u1, u3, fc);
                 }
                 i += 4;
             }
