@@ -81,10 +81,10 @@ namespace UnityEngine.UI
             // positions, even a hidden one, so character i stays at i * 4.
             for (int n = 0; n < cnt; n += 4) {
                 Vector3 p0 = vbo[n].position;
-                Vector3 p2 = vbo[n + 1].position;
+                Vector3 p1 = vbo[n + 1].position;
 
                 // 过滤不生效字符
-                if (p0.x == p2.x) {
+                if (p0.x == p1.x) {
                     // Equal x on the first two vertices marks a zero-width glyph. Only its first
                     // vertex's alpha is cleared, in the caller's array, and its positions skip
                     // toLocal.
@@ -95,7 +95,7 @@ namespace UnityEngine.UI
                     _pos_list.Add(p0);
                 } else {
                     _pos_list.Add(p0 + toLocal);
-                    _pos_list.Add(p2 + toLocal);
+                    _pos_list.Add(p1 + toLocal);
                     _pos_list.Add(vbo[n + 2].position + toLocal);
                     _pos_list.Add(vbo[n + 3].position + toLocal);
 
@@ -119,12 +119,12 @@ namespace UnityEngine.UI
                     Vector3 tl = _pos_list[p0];
 
                     Vector3 tr = _pos_list[p0 + 1];
-                    Vector3 bl = _pos_list[p0 + 2];
-                    Vector3 br = _pos_list[p0 + 3];
+                    Vector3 br = _pos_list[p0 + 2];
+                    Vector3 bl = _pos_list[p0 + 3];
                     // Later pieces of a multi-character face move vertices 0 and 3 to the previous
                     // face's right edge so the pieces join. last_r carries across all face tags.
                     if (info.face_sub_id > 0 && tl.x > last_r) {
-                        tl.x = br.x = last_r;
+                        tl.x = bl.x = last_r;
                     }
                     // Makes the quad square and drops it by an eighth of its width. Width 24 with
                     // vertex 2 at y -10 gives bottom -13 and top 11. Width is taken after the left
@@ -132,14 +132,14 @@ namespace UnityEngine.UI
                     float face_w = tr.x - tl.x;
                     float h2 = face_w / 8f;
 
-                    bl.y = br.y = bl.y - h2;
-                    tl.y = tr.y = bl.y + face_w;
+                    br.y = bl.y = br.y - h2;
+                    tl.y = tr.y = br.y + face_w;
                     last_r = tr.x;
 
                     _pos_list[p0] = tl;
                     _pos_list[p0 + 1] = tr;
-                    _pos_list[p0 + 2] = bl;
-                    _pos_list[p0 + 3] = br;
+                    _pos_list[p0 + 2] = br;
+                    _pos_list[p0 + 3] = bl;
 
                 }
             }
@@ -162,15 +162,15 @@ namespace UnityEngine.UI
             for ( int i = p0; i < p1;  ) {               
                 // A visible character whose left x falls below that of the run's first character
                 // starts a new underline. Zero-width characters are skipped.
-                float y0 = _pos_list[i * 4].x;
+                float x0 = _pos_list[i * 4].x;
                 int ii = i+1;
                 for ( ; ii < p1; ++ii) {
-                    float y1 = _pos_list[ii * 4].x;
-                    float my_vert = _pos_list[ii * 4+1].x;
+                    float x1 = _pos_list[ii * 4].x;
+                    float right_x = _pos_list[ii * 4+1].x;
                     // 空格是可能跳过的
-                    if (my_vert == y1) continue;
+                    if (right_x == x1) continue;
 
-                    if (y1 < y0) {
+                    if (x1 < x0) {
                         break;
                     }
                 }
