@@ -273,25 +273,25 @@ namespace UnityEngine.UI
             {
                 int idx1 = 0;
                 pos = rc.xMin;
-                for (int i = 0, len_row_cur = 0, j = 0; i < num_char; ++i)
+                for (int i = 0, col = 0, j = 0; i < num_char; ++i)
                 {
                     char ch = s_charArr[i];
                     if (ch == '\t' || ch == '|' || ch == '\n')
                     {
-                        float max_right = s_tabPos[j, len_row_cur];
+                        float max_right = s_tabPos[j, col];
 
                         // The separator at i is excluded from its own column, so the range end is
                         // i itself.
-                        AlignColumun(verts, j, len_row_cur, idx1, i, pos, max_right); // 因为i是\t，所以不需要加1
+                        AlignColumun(verts, j, col, idx1, i, pos, max_right); // 因为i是\t，所以不需要加1
 
                         idx1 = i + 1;
                         pos = max_right;
 
-                        ++len_row_cur;          // 下一列
+                        ++col;                  // 下一列
                                                 // 是换行符，需要再换到下一行
                         if (ch == '\n')
                         {
-                            len_row_cur = 0;
+                            col = 0;
                             pos = rc.xMin;
                             ++j;
                         }
@@ -417,11 +417,11 @@ namespace UnityEngine.UI
 
         static void SetCharPos(UIVertex[] verts, int idx, float pos)
         {
-            int i2 = idx * 4;
-            int i1 = i2 + 4;
+            int i1 = idx * 4;
+            int i2 = i1 + 4;
 
-            float delta = pos - verts[i2].position.x;
-            for (int i = i2; i < i1; ++i)
+            float delta = pos - verts[i1].position.x;
+            for (int i = i1; i < i2; ++i)
                 verts[i].position.x += delta;
         }
 
