@@ -25,7 +25,7 @@ namespace UnityEngine.UI
         float _target_alpha;
         float _speed;
 
-        #region IOwnProperties implementation
+        #region IPropertiesOwner implementation
         void IPropertiesOwner.SaveProperties(Dictionary<string, object> ht)
         {
             // Add throws if a key is already present, so the dictionary must not already hold
@@ -151,21 +151,21 @@ namespace UnityEngine.UI
                 _scroll.SetContentDirty();
             }
 
-            Bounds set0, set1;
-            // set0 is the viewport's bounds and set1 the content's bounds.
-            _scroll.GetBounds(out set0, out set1, true);
-            var size1 = set0.size;
-            var size2 = set1.size;
+            Bounds view_bounds, content_bounds;
+            // view_bounds is the viewport's bounds and content_bounds the content's bounds.
+            _scroll.GetBounds(out view_bounds, out content_bounds, true);
+            var view_size = view_bounds.size;
+            var content_size = content_bounds.size;
 
             // uvRect shows the part of the texture under the viewport. For example, a 200-wide
             // view on 400-wide content gives width 0.5, and content starting 100 to the left gives
             // u 0.25.
-            float dx_rate = size1.x / size2.x;
-            float dy_rate = size1.y / size2.y;
-            var del_min = set0.min - set1.min;
+            float dx_rate = view_size.x / content_size.x;
+            float dy_rate = view_size.y / content_size.y;
+            var del_min = view_bounds.min - content_bounds.min;
 
-            float u_offset = del_min.x / size2.x;
-            float v_offset = del_min.y / size2.y;
+            float u_offset = del_min.x / content_size.x;
+            float v_offset = del_min.y / content_size.y;
 
 
             this.uvRect = new Rect(u_offset, v_offset, dx_rate, dy_rate);
