@@ -12,7 +12,7 @@ namespace UnityEngine.UI
         public float duration = 1.0f;
         private bool _is_play;
         private ITextOwner _text;
-        private int _value1;
+        private int _value;
         private float _time_start;
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace UnityEngine.UI
 
             float dt = Time.time - _time_start;
             float rate = Mathf.Clamp01(dt / duration);
-            float c = Mathf.Lerp(0, _value1, rate);
+            float c = Mathf.Lerp(0, _value, rate);
 
             _text.text = c.ToString(format);
 
@@ -59,7 +59,7 @@ namespace UnityEngine.UI
             {
                 _is_play = true;
                 _text = GetComponent(typeof(ITextOwner)) as ITextOwner;
-                int.TryParse(_text.text, out _value1);
+                int.TryParse(_text.text, out _value);
                 _time_start = Time.time;
             }
         }
@@ -70,7 +70,7 @@ namespace UnityEngine.UI
             {
                 _is_play = false;
                 // Stopping early jumps to the final integer and writes it without format.
-                _text.text = _value1.ToString();
+                _text.text = _value.ToString();
             }
         }
     }
