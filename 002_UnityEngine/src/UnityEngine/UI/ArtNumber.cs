@@ -39,10 +39,10 @@ namespace UnityEngine.UI
         void UpdateUI()
         {
             var li = GetItemList();
-            int num = li.Count;
+            int count = li.Count;
 
             var root = transform;
-            for (int i = 0; i < num; ++i)
+            for (int i = 0; i < count; ++i)
             {
                 var info = li[i];
 
@@ -81,7 +81,7 @@ namespace UnityEngine.UI
 
             // Extra children are deactivated instead of destroyed, so a longer value can reuse
             // them later.
-            for (int i = num; i < root.childCount; ++i)
+            for (int i = count; i < root.childCount; ++i)
             {
                 var item = root.GetChild(i);
                 item.gameObject.SetActive(false);
@@ -112,18 +112,18 @@ namespace UnityEngine.UI
             // The do-while makes zero still produce one "0" item.
             do
             {
-                int x = num % 10;
+                int digit = num % 10;
                 num /= 10;
 
                 // Digits without a sprite are skipped, so that digit simply does not appear.
-                if (x >= m_digit_list.Length)
+                if (digit >= m_digit_list.Length)
                     continue;
 
-                var sp = m_digit_list[x];
+                var sp = m_digit_list[digit];
                 if (sp == null)
                     continue;
 
-                var name = x.ToString();
+                var name = digit.ToString();
                 li.Add(new ItemInfo { sprite = sp, name = name });
             }
             while (num > 0);

@@ -11,9 +11,9 @@ namespace UnityEngine.UI
     {
         public void SetSpriteList(List<Sprite> list)
         {
-            int num = list != null ? list.Count : 0;
+            int count = list != null ? list.Count : 0;
             var root = transform;
-            for (int i = 0; i < num; ++i)
+            for (int i = 0; i < count; ++i)
             {
                 Transform item;
                 if (i < root.childCount)
@@ -36,7 +36,7 @@ namespace UnityEngine.UI
                 img.sprite = list[i];
             }
 
-            for (int i = num; i < root.childCount; ++i)
+            for (int i = count; i < root.childCount; ++i)
             {
                 root.GetChild(i).gameObject.SetActive(false);
             }
