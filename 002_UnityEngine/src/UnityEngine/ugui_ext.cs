@@ -81,12 +81,12 @@ namespace UnityEngine
 
         public static T GetComponentInChildrenEx<T>(this GameObject go) where T : Component
         {
-            var trans = go.GetComponent<T>();
-            if (trans == null)
+            var com = go.GetComponent<T>();
+            if (com == null)
             {
-                trans = go.GetComponentInChildren<T>();
+                com = go.GetComponentInChildren<T>();
             }
-            return trans;
+            return com;
         }
         public static T GetComponentInFirstChild<T>(this GameObject go) where T : Component
         {
@@ -296,7 +296,7 @@ namespace UnityEngine
 
         public static GameObject CreateCopy(this GameObject go1)
         {
-            var go2 = (GameObject)GameObject.Instantiate(go1);
+            var go2 = GameObject.Instantiate(go1);
             RectTransform rt1 = go1.transform as RectTransform;
             RectTransform rt2 = go2.transform as RectTransform;
             rt2.SetParent(rt1.parent, false);
@@ -376,15 +376,15 @@ namespace UnityEngine
         }
         public static bool Contains(RectTransform my_rt, RectTransform other_rt, float error_rate)
         {
-            var rc1 = my_rt.rect;
+            var rc = my_rt.rect;
             var bounds = CalculateRelativeRectTransformBounds(my_rt, other_rt);
             // The tolerance is a fraction of the child's own size; for example, rate 0.1 on a
             // 50-wide child allows 5 units past each side.
             var range = bounds.size * error_rate;
-            if (bounds.min.x < rc1.xMin - range.x) return false;
-            if (bounds.max.x > rc1.xMax + range.x) return false;
-            if (bounds.min.y < rc1.yMin - range.y) return false;
-            if (bounds.max.y > rc1.yMax + range.y) return false;
+            if (bounds.min.x < rc.xMin - range.x) return false;
+            if (bounds.max.x > rc.xMax + range.x) return false;
+            if (bounds.min.y < rc.yMin - range.y) return false;
+            if (bounds.max.y > rc.yMax + range.y) return false;
             return true;
         }
 
