@@ -222,8 +222,7 @@ namespace UnityEngine.EventSystems {
             _rect_transform = _transform as RectTransform;
             _bhv_list = new List<UIBehaviour>();
 
-            var coms = comps;
-            foreach (var c in coms) {
+            foreach (var c in comps) {
                 var bhv = c as UIBehaviour;
                 if (bhv != null) {
                     bhv.InitState(this);
@@ -352,8 +351,7 @@ namespace UnityEngine.EventSystems {
 
         //测试用
         public List<UIState> GetLayoutTree() {
-            var ret = new List<UIState>();
-            return ret;
+            return new List<UIState>();
         }
 
         public UIState layoutRoot {
