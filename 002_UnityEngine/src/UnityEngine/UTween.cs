@@ -36,8 +36,7 @@ namespace UnityEngine
                 // 1 or 0; a later frame's positive elapsed time still reaches 1. Example: 0.25s
                 // into a 1s fade gives rate 0.25.
                 float rate = Mathf.Clamp01(time_pass / duration);
-                float value = Mathf.Lerp(value0, value1, rate);
-                group.alpha = value;
+                group.alpha = Mathf.Lerp(value0, value1, rate);
                 // Alpha is set to the final value before breaking, so the last frame always lands
                 // exactly on value1.
                 if (rate >= 1f)
@@ -63,8 +62,7 @@ namespace UnityEngine
             {
                 var time_pass = Time.time - time_start;
                 float rate = Mathf.Clamp01(time_pass / duration);
-                float value = Mathf.Lerp(a0, a1, rate);
-                cg.alpha = value;
+                cg.alpha = Mathf.Lerp(a0, a1, rate);
                 if (rate >= 1f)
                     break;
 
@@ -85,8 +83,7 @@ namespace UnityEngine
             {
                 float time_pass = (useRealTime ? Time.realtimeSinceStartup : Time.time) - time_start;
                 float rate = Mathf.Clamp01(time_pass / duration);
-                float value = Mathf.Lerp(from, to, rate);
-                render.SetAlpha(value);
+                render.SetAlpha(Mathf.Lerp(from, to, rate));
                 
                 if (rate >= 1f)
                     break;
