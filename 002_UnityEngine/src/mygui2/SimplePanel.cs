@@ -15,7 +15,7 @@ namespace mygui2 {
 		/// <summary>
 		/// With thickness 1, each panel takes 100 units of plane distance.
 		/// </summary>
-		protected int _depth = 3000;
+		protected int _depth = UIDefs.PD_NORMAL_3000;
 
 		protected int _tickness = 1;
 

@@ -93,13 +93,13 @@ public static class UIChain {
 		// Clearing only depth with camera depth 100 draws the UI over whatever lower-depth cameras
 		// rendered.
 		cam.clearFlags = CameraClearFlags.Depth;
-		cam.depth = 100;
-		cam.nearClipPlane = 10;
+		cam.depth = UIDefs.CAMERA_DEPTH_100;
+		cam.nearClipPlane = UIDefs.CAMERA_NEAR;
 		// Plane distances set by UpdateOrders must stay between 10 and 3000. At 100 per thickness
 		// unit, a stack whose summed thickness passes 30 goes beyond the far plane.
-		cam.farClipPlane = 3000;
+		cam.farClipPlane = UIDefs.CAMERA_FAR;
 		cam.orthographic = true;
-		cam.orthographicSize = 1;
+		cam.orthographicSize = UIDefs.CAMERA_SIZE;
 		cam.enabled = true;
 		go.SetActive(true);
 
@@ -231,7 +231,7 @@ public static class UIChain {
 
 			RectTransform rt = cur_info.rt;
 
-			float cur_thick = cur_panel.thickness * 100;
+			float cur_thick = cur_panel.thickness * UIDefs.PANEL_DISTANCE;
 			cur_dis += cur_thick;
 			canvas.planeDistance = cur_dis;
 
