@@ -10,13 +10,13 @@ namespace UnityEngine.EventSystems
     /// </summary>
     public abstract class BaseRaycaster : UIBehaviour
     {
-        /// <summary>
-        /// Line 20: priority always reads as int.MaxValue and assignments are discarded. A subclass
-        /// must override it to change the value.
-        /// </summary>
         [System.NonSerialized]
         public bool can_input = true;
 
+        /// <summary>
+        /// priority always reads as int.MaxValue and assignments are discarded. A subclass
+        /// must override it to change the value.
+        /// </summary>
         public virtual int priority
         {
             get { return int.MaxValue; }
