@@ -80,10 +80,6 @@ namespace UnityEngine.EventSystems
 			OnHandleEvent(sender, type, eventData);
 		}
 
-		static readonly Dictionary<string, int> s_lookup = new Dictionary<string, int>
-		{
-		};
-
 		public void HandleUpdate()
 		{
 			// Updates run only between show and hide.
