@@ -48,7 +48,7 @@ public static class App
 
 	internal static void InitEngine(MonoBehaviour main, GUISkin skin)
 	{
-		ScreenUtils0.OptimizeResolution();
+		ScreenUtils.OptimizeResolution();
 
 		string log_dir = GetLocalSavePath("logs");
 		// File logging is enabled before the first LogInfo below.

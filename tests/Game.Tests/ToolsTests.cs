@@ -7,7 +7,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The utility and developer-test files of 002_UnityEngine/src: DynArray, ScreenUtils0, ObjRefBehaviour, RenderTextureCache,
+// The utility and developer-test files of 002_UnityEngine/src: DynArray, ScreenUtils, ObjRefBehaviour, RenderTextureCache,
 // VersionSync, test (projected shadow), TestMem and TestLoadScriptObject (asset bundles).
 public class ToolsTests
 {
@@ -31,10 +31,10 @@ public class ToolsTests
 	public void OptimizeResolutionBringsAWideScreenDownTo1920WideAndLeavesASmallerOne()
 	{
 		EngineHost.Reset(Path.GetTempPath(), null, false, 2560, 1440);
-		ScreenUtils0.OptimizeResolution();
+		ScreenUtils.OptimizeResolution();
 		Assert.Equal((1920, 1080), (Screen.width, Screen.height));
 		EngineHost.Reset(Path.GetTempPath(), null, false, 1280, 720);
-		ScreenUtils0.OptimizeResolution();
+		ScreenUtils.OptimizeResolution();
 		Assert.Equal((1280, 720), (Screen.width, Screen.height));
 	}
 

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Caps rendering width at MAX_SCREEN_WIDTH, scaling height to keep the aspect ratio.
 /// </summary>
-public static class ScreenUtils0
+public static class ScreenUtils
 {
 	public static int MAX_SCREEN_WIDTH = 1920;
 	
@@ -32,7 +32,7 @@ public static class ScreenUtils0
 			
             Screen.SetResolution(w, h, true);
 
-			Log.LogInfo("[ScreenUtils0.OptimizeResolution] screen:{0},{1}, ori:{2},{3}", w,h, Screen.width, Screen.height);
+			Log.LogInfo("[ScreenUtils.OptimizeResolution] screen:{0},{1}, ori:{2},{3}", w,h, Screen.width, Screen.height);
 		}
 		catch(System.Exception)
 		{
