@@ -11,7 +11,7 @@ public class DynArray<T>
 	// 如果数组长度不够, 将对数组长度加倍, 直到够用为止, 实际长度肯定 >= min_size
 	public void Grow(int min_size) {
 		if (_array.Length < min_size) {
-			int new_size = MathUtils.MakePowerOfTow(min_size);
+			int new_size = MathUtils.MakePowerOfTwo(min_size);
 
 			// Elements are copied into a new array, so a reference taken earlier from Array no
 			// longer sees later writes.

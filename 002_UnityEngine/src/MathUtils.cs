@@ -3,7 +3,7 @@ using UnityEngine;
 public static class MathUtils
 {
 	// The smallest power of two >= v (1 for v <= 1).
-	public static int MakePowerOfTow(int v)
+	public static int MakePowerOfTwo(int v)
 	{
 		return Mathf.NextPowerOfTwo(v);
 	}
