@@ -13,7 +13,7 @@ public class DataFile
 	}
 
 	// Null when name was never added.
-	public byte[] GetData2(string name)
+	public byte[] GetData(string name)
 	{
 		byte[] data;
 		_data.TryGetValue(name, out data);

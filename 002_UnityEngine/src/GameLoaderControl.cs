@@ -499,8 +499,8 @@ public class GameLoaderControl
             Assembly asm = null;
             try
             {
-                byte[] bytes_asm = df.GetData2(dll_name);
-                byte[] bytes_symbol = df.GetData2(symbol_name);
+                byte[] bytes_asm = df.GetData(dll_name);
+                byte[] bytes_symbol = df.GetData(symbol_name);
                 asm = Assembly.Load(bytes_asm, bytes_symbol);                
                 base_type = asm.GetType(base_type_name);
             }
