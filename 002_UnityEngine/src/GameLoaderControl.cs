@@ -20,15 +20,15 @@ public class GameLoaderControl
 
     }
 
-    public String CheckVersion1Error
+    public String CheckVersionError
     {
         get;
         private set;
     }
-    public IEnumerator CheckVersion1()
+    public IEnumerator CheckVersion()
     {
-        CheckVersion1Error = null;
-        Log.LogGameState("CheckVersion1, ly_name:{0}, local_version:{1}", BuilderConfig.ly_name, BuilderConfig.local_version);
+        CheckVersionError = null;
+        Log.LogGameState("CheckVersion, ly_name:{0}, local_version:{1}", BuilderConfig.ly_name, BuilderConfig.local_version);
         VersionNum local_ver = new VersionNum(BuilderConfig.local_version);
         
         Dictionary<string, string> config_dict = MM.game_loader.model.platform.config;
@@ -57,7 +57,7 @@ public class GameLoaderControl
                 VersionNum remote_ver = new VersionNum(version_str);
                 if (!local_ver.IsMajorMinorEqual(remote_ver))
                 {
-                    CheckVersion1Error = string.Format(LocalLang.GetLang("err_version_imcompare"), local_ver, remote_ver);
+                    CheckVersionError = string.Format(LocalLang.GetLang("err_version_imcompare"), local_ver, remote_ver);
                     ShowDownload(version_str, url_str, title_str, desc_str);
                     yield break;
                 }
@@ -74,7 +74,7 @@ public class GameLoaderControl
                 {
                     version_str = ConfigFileUtils.GetOldestVersion(config_dict, "default_version");
 
-                    CheckVersion1Error = string.Format(LocalLang.GetLang("err_version_imcompare"), local_ver, remote_ver);
+                    CheckVersionError = string.Format(LocalLang.GetLang("err_version_imcompare"), local_ver, remote_ver);
                     ShowDownload(version_str);
                 }
             }
@@ -336,11 +336,11 @@ public class GameLoaderControl
         // check first
         if ( !Application.isEditor )
         {
-            yield return Task.Call(CheckVersion1());
+            yield return Task.Call(CheckVersion());
             // start other
-            if (CheckVersion1Error != null)
+            if (CheckVersionError != null)
             {
-                SetLoadingStatus(CheckVersion1Error);
+                SetLoadingStatus(CheckVersionError);
                 yield break;
 
             }
