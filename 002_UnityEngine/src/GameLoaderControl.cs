@@ -144,7 +144,7 @@ public class GameLoaderControl
 
     static string GetIPByUrl(string url)
     {
-        string hostname = string.Empty;
+        string ip = string.Empty;
         try
         {            
             Uri uri;
@@ -153,14 +153,14 @@ public class GameLoaderControl
             IPAddress[] addresses =  hostInfo.AddressList;
             if (addresses != null)
             {
-                hostname = addresses[0].ToString();        
+                ip = addresses[0].ToString();        
             }            
         }
         catch (Exception e)
         {
-            hostname = e.Message;
+            ip = e.Message;
         }
-        return hostname;
+        return ip;
     }
 
     // 请求版本信息
@@ -645,19 +645,19 @@ public class GameLoaderControl
         ht.Add("content", msg);
         ht.Add("client_time", time);
 
-        var sdk_version = string.Empty;
+        var report_url = string.Empty;
         var plat_info = App.sdk.GetPlatformInfo();
         if (plat_info != null)
         {
-            sdk_version = plat_info.report_url;
+            report_url = plat_info.report_url;
         }
-        if (string.IsNullOrEmpty(sdk_version))
+        if (string.IsNullOrEmpty(report_url))
         {
             return;
         }
         ReportInfo info = new ReportInfo()
         {
-            url = sdk_version,
+            url = report_url,
             data = ht,
             callback = callback,
         };
