@@ -185,8 +185,7 @@ public class GameLoaderControl
         if (loader.HasError)
         {
             string ip = GetIPByUrl(sinfo.url);
-            DateTime dt = DateTime.Now;
-            String client_time = dt.ToString("yyyy-MM-dd HH:mm:ss");
+            String client_time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             String error_info = LocalLang.stat_get_platform_info_failed + " " + loader.Error + " IP:" + ip;
             App.DefaultErrorMessage = LocalLang.GetLang("stat_check_net_failed", client_time);
             AppLoader.ShowLoadError(StartGetPlatformInfo);
@@ -444,8 +443,7 @@ public class GameLoaderControl
                     if (www.HasError)
                     {
                         string ip = GetIPByUrl(url);
-                        DateTime dt = DateTime.Now;
-                        string client_time = dt.ToString("yyyy-MM-dd HH:mm:ss");
+                        string client_time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                         App.DefaultErrorMessage = LocalLang.GetLang("stat_check_net_failed", client_time);
                         String error_info = "load www failed:" + rel_pathname + " IP:" + ip;
                          AppLoader.ShowLoadError(StartGetPlatformInfo);
@@ -470,8 +468,7 @@ public class GameLoaderControl
                 try
                 {
                     bytes = ZipUtils.DecompressFast(bytes);
-                    byte[] bytes2 = ZipUtils.Decompress(bytes);
-                    df.AddData(dll_name, bytes2);
+                    df.AddData(dll_name, ZipUtils.Decompress(bytes));
                 }
                 catch (Exception)
                 {
