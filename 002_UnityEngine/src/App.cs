@@ -71,7 +71,7 @@ public static class App
 
         UnityEngine.Application.logMessageReceived += MyExpception.OnLogCallback;
 
-		Screen.sleepTimeout = ( int	)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
 		GUIScale.UpdateScale( Screen.width, Screen.height );
 		string prefs_path = Path.Combine( GetLocalSavePath(), "prefs.ini" );
