@@ -328,7 +328,7 @@ public static class App
 		FixedUpdateCount++;
 	}
 
-	private static GUIStyle _loading_style, _loading_style2;
+	private static GUIStyle _loading_style, _loading_shadow_style;
 	private static Texture2D _loading_tex;
 	private static Texture2D _loading_role;
 	private static void	DrawSystemUI() {
@@ -351,13 +351,13 @@ public static class App
 				_loading_style.wordWrap = true;
 				// The black copy is offset by one pixel and drawn first, giving the white text a
 				// drop shadow.
-				_loading_style2 = new GUIStyle( _loading_style );
-				_loading_style2.normal.textColor = Color.black;
-				_loading_style2.contentOffset = new Vector2( 1,1 );
+				_loading_shadow_style = new GUIStyle( _loading_style );
+				_loading_shadow_style.normal.textColor = Color.black;
+				_loading_shadow_style.contentOffset = new Vector2( 1,1 );
 			}
 			// Text sits at the bottom, raised a scaled 20 pixels.
 			UnityEngine.Rect rc = new Rect( 0, 0, Screen.width, Screen.height - GUIScale.Scale(20) );
-			GUI.Label( rc, str, _loading_style2 );
+			GUI.Label( rc, str, _loading_shadow_style );
 			GUI.Label( rc, str, _loading_style );
 		}else if( full_screen_panel != null && full_screen_panel.Visible ){
 			full_screen_panel.Hide();
