@@ -265,15 +265,15 @@ public static class App
 		}
 	}
 
-	internal static void FireOnApplicationFocus(bool flag)
+	internal static void FireOnApplicationFocus(bool has_focus)
 	{
 		try
 		{
-			Log.LogInfo("FireOnApplicationFocus, flag:{0}", flag);
-			IsFocus = flag;
+			Log.LogInfo("FireOnApplicationFocus, flag:{0}", has_focus);
+			IsFocus = has_focus;
 			if (OnApplicationFocusEvent != null)
 			{
-				OnApplicationFocusEvent(flag);
+				OnApplicationFocusEvent(has_focus);
 			}
 		}
 		catch (Exception e)
@@ -284,15 +284,15 @@ public static class App
 		}
 	}
 
-	internal static void FireOnApplicationPause(bool flag)
+	internal static void FireOnApplicationPause(bool paused)
 	{
 		try
 		{
-			Log.LogInfo("FireOnApplicationPause, flag:{0}", flag);
-			IsPause = flag;
+			Log.LogInfo("FireOnApplicationPause, flag:{0}", paused);
+			IsPause = paused;
 			if( OnApplicationPauseEvent != null )
 			{
-				OnApplicationPauseEvent(flag);
+				OnApplicationPauseEvent(paused);
 			}
 		}
 		catch (Exception e)

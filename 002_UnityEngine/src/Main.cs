@@ -72,14 +72,14 @@ class Main : MonoBehaviour
 		App.FireOnApplicationQuit();
 	}
 
-	private void OnApplicationFocus(bool flag)
+	private void OnApplicationFocus(bool has_focus)
 	{
-		App.FireOnApplicationFocus(flag);
+		App.FireOnApplicationFocus(has_focus);
 	}
 
-	private void OnApplicationPause(bool flag)
+	private void OnApplicationPause(bool paused)
 	{
-		App.FireOnApplicationPause(flag);
+		App.FireOnApplicationPause(paused);
 	}
 
 	#endregion
