@@ -17,7 +17,7 @@ public class WWWLoaderEx : IProgress
     /// Shared by all loaders: once one loader needed the backup IP, later loaders go straight to
     /// it.
     /// </summary>
-    static bool has_backupId_error = false;
+    static bool has_backup_ip_error = false;
     
     public bool enable_info = EnableInfo;
     public bool enable_error = EnableError;
@@ -128,7 +128,7 @@ public class WWWLoaderEx : IProgress
     {
         // Only http URLs can have their host replaced; the Host header keeps the original name for
         // the server.
-        if (_backup_ip != null && has_backupId_error && _init_url.StartsWith("http"))
+        if (_backup_ip != null && has_backup_ip_error && _init_url.StartsWith("http"))
         {
             string host;
             string url = NetworkUtils.ReplaceHost2Ip(_init_url, _backup_ip, out host);
@@ -159,7 +159,7 @@ public class WWWLoaderEx : IProgress
                 // The backup address gets its own full set of retries.
                 _retry = 0;
                 _is_download_ip = true;
-                has_backupId_error = true;
+                has_backup_ip_error = true;
             }
             else
             {
