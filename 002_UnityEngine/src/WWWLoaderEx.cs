@@ -131,8 +131,7 @@ public class WWWLoaderEx : IProgress
         if (_backup_ip != null && has_backup_ip_error && _init_url.StartsWith("http"))
         {
             string host;
-            string url = NetworkUtils.ReplaceHost2Ip(_init_url, _backup_ip, out host);
-            _init_url = url;
+            _init_url = NetworkUtils.ReplaceHost2Ip(_init_url, _backup_ip, out host);
             _backup_ip = null;
             _headers = new Dictionary<string, string>();
             _headers.Add("host", host);
@@ -334,8 +333,7 @@ public class WWWLoaderEx : IProgress
     public static int GetRandowVersion()
     {
         // Ticks / 10^7 gives whole seconds, then / 10, so the value changes every ten seconds.
-        int rand = (int)((DateTime.Now.Ticks / 10000 / 1000 / 10) % 2147483648L);
-        return rand;
+        return (int)((DateTime.Now.Ticks / 10000 / 1000 / 10) % 2147483648L);
     }
 
     public static string GetVersionedUrl(string basepath, string rel_pathname, string version)
