@@ -17,8 +17,7 @@ public static class ConfigFileUtils
             dict = TextParser.ParseUrl(val);
             if (dict != null)
             {
-                val = StringDictUtils.GetString(dict, BuilderConfig.os_name);
-                return val;
+                return StringDictUtils.GetString(dict, BuilderConfig.os_name);
             }
         }
         return null;
@@ -106,7 +105,6 @@ public static class ConfigFileUtils
 		out_path = ex_path != null ? ex_path : def_path; 
 		out_ver = ex_ver != null ? ex_ver : def_ver; // aid 的 version, 不能用 def_ver代替 (因为要检查更新用) 多渠道方案
 		
-		bool is_ok = out_path != null && out_ver != null; // : bool
-		return is_ok;
+		return out_path != null && out_ver != null;
 	}
 }

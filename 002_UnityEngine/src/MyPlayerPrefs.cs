@@ -142,8 +142,7 @@ public static class MyPlayerPrefs
 	}
 
 	static FieldInfo[] GetFields(object obj) {
-		Type obj_type = obj.GetType();
 		// Properties and non-public fields are never loaded or saved.
-		return obj_type.GetFields(BindingFlags.Public | BindingFlags.Instance);
+		return obj.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance);
 	}
 }
