@@ -22,18 +22,18 @@ public static class VersionConfigUtils
 
         if (text.IndexOf('=') > 0)
         {
-            Dictionary<string, string> tmp = TextParser.ParseUrl(text);
-            if (!tmp.TryGetValue("path", out path))
+            Dictionary<string, string> val_dict = TextParser.ParseUrl(text);
+            if (!val_dict.TryGetValue("path", out path))
             {
             }
 
             string key = BuilderConfig.ly_name + "-" + BuilderConfig.os_name;
 
-            if ( !tmp.TryGetValue(key, out version ))
+            if ( !val_dict.TryGetValue(key, out version ))
             {
                 // try default
                 key = BuilderConfig.os_name;
-                if (!tmp.TryGetValue(key, out version))
+                if (!val_dict.TryGetValue(key, out version))
                 {
                 }    
             }
