@@ -10,7 +10,7 @@ internal class ErrorMsgPanel : mygui2.SimplePanel
     public ErrorMsgPanel()
         : base("panels/common_tips")
     {
-        _depth = 8000;
+        _depth = mygui2.UIDefs.PD_SYS_ALERT_8000;
         _show_mode = mygui2.ShowMode.Modal;
     }
 
