@@ -87,11 +87,11 @@ public static class ZipUtils
     {
         int key = data.Length;
         // The XOR value starts at length + 123 and rises by one per byte, truncated to a byte.
-        int num = key + 123;
+        int mask = key + 123;
 
         for (int i = 0; i < key; i++) {
-            data[i] = (byte)(data[i] ^ num);
-            num++;
+            data[i] = (byte)(data[i] ^ mask);
+            mask++;
         }
 
         return data;
