@@ -48,7 +48,7 @@ public static class App
 
 	internal static void InitEngine(MonoBehaviour main, GUISkin skin)
 	{
-		ScreenUtils0.OptimizeResolution();
+		ScreenUtils.OptimizeResolution();
 
 		string log_dir = GetLocalSavePath("logs");
 		// File logging is enabled before the first LogInfo below.
@@ -71,7 +71,7 @@ public static class App
 
         UnityEngine.Application.logMessageReceived += MyExpception.OnLogCallback;
 
-		Screen.sleepTimeout = ( int	)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
 		GUIScale.UpdateScale( Screen.width, Screen.height );
 		string prefs_path = Path.Combine( GetLocalSavePath(), "prefs.ini" );
@@ -265,15 +265,15 @@ public static class App
 		}
 	}
 
-	internal static void FireOnApplicationFocus(bool flag)
+	internal static void FireOnApplicationFocus(bool has_focus)
 	{
 		try
 		{
-			Log.LogInfo("FireOnApplicationFocus, flag:{0}", flag);
-			IsFocus = flag;
+			Log.LogInfo("FireOnApplicationFocus, flag:{0}", has_focus);
+			IsFocus = has_focus;
 			if (OnApplicationFocusEvent != null)
 			{
-				OnApplicationFocusEvent(flag);
+				OnApplicationFocusEvent(has_focus);
 			}
 		}
 		catch (Exception e)
@@ -284,15 +284,15 @@ public static class App
 		}
 	}
 
-	internal static void FireOnApplicationPause(bool flag)
+	internal static void FireOnApplicationPause(bool paused)
 	{
 		try
 		{
-			Log.LogInfo("FireOnApplicationPause, flag:{0}", flag);
-			IsPause = flag;
+			Log.LogInfo("FireOnApplicationPause, flag:{0}", paused);
+			IsPause = paused;
 			if( OnApplicationPauseEvent != null )
 			{
-				OnApplicationPauseEvent(flag);
+				OnApplicationPauseEvent(paused);
 			}
 		}
 		catch (Exception e)
@@ -328,7 +328,7 @@ public static class App
 		FixedUpdateCount++;
 	}
 
-	private static GUIStyle _loading_style, _loading_style2;
+	private static GUIStyle _loading_style, _loading_shadow_style;
 	private static Texture2D _loading_tex;
 	private static Texture2D _loading_role;
 	private static void	DrawSystemUI() {
@@ -351,13 +351,13 @@ public static class App
 				_loading_style.wordWrap = true;
 				// The black copy is offset by one pixel and drawn first, giving the white text a
 				// drop shadow.
-				_loading_style2 = new GUIStyle( _loading_style );
-				_loading_style2.normal.textColor = Color.black;
-				_loading_style2.contentOffset = new Vector2( 1,1 );
+				_loading_shadow_style = new GUIStyle( _loading_style );
+				_loading_shadow_style.normal.textColor = Color.black;
+				_loading_shadow_style.contentOffset = new Vector2( 1,1 );
 			}
 			// Text sits at the bottom, raised a scaled 20 pixels.
 			UnityEngine.Rect rc = new Rect( 0, 0, Screen.width, Screen.height - GUIScale.Scale(20) );
-			GUI.Label( rc, str, _loading_style2 );
+			GUI.Label( rc, str, _loading_shadow_style );
 			GUI.Label( rc, str, _loading_style );
 		}else if( full_screen_panel != null && full_screen_panel.Visible ){
 			full_screen_panel.Hide();

@@ -20,15 +20,15 @@ public class GameLoaderControl
 
     }
 
-    public String CheckVersion1Error
+    public String CheckVersionError
     {
         get;
         private set;
     }
-    public IEnumerator CheckVersion1()
+    public IEnumerator CheckVersion()
     {
-        CheckVersion1Error = null;
-        Log.LogGameState("CheckVersion1, ly_name:{0}, local_version:{1}", BuilderConfig.ly_name, BuilderConfig.local_version);
+        CheckVersionError = null;
+        Log.LogGameState("CheckVersion, ly_name:{0}, local_version:{1}", BuilderConfig.ly_name, BuilderConfig.local_version);
         VersionNum local_ver = new VersionNum(BuilderConfig.local_version);
         
         Dictionary<string, string> config_dict = MM.game_loader.model.platform.config;
@@ -57,7 +57,7 @@ public class GameLoaderControl
                 VersionNum remote_ver = new VersionNum(version_str);
                 if (!local_ver.IsMajorMinorEqual(remote_ver))
                 {
-                    CheckVersion1Error = string.Format(LocalLang.GetLang("err_version_imcompare"), local_ver, remote_ver);
+                    CheckVersionError = string.Format(LocalLang.GetLang("err_version_imcompare"), local_ver, remote_ver);
                     ShowDownload(version_str, url_str, title_str, desc_str);
                     yield break;
                 }
@@ -74,7 +74,7 @@ public class GameLoaderControl
                 {
                     version_str = ConfigFileUtils.GetOldestVersion(config_dict, "default_version");
 
-                    CheckVersion1Error = string.Format(LocalLang.GetLang("err_version_imcompare"), local_ver, remote_ver);
+                    CheckVersionError = string.Format(LocalLang.GetLang("err_version_imcompare"), local_ver, remote_ver);
                     ShowDownload(version_str);
                 }
             }
@@ -144,7 +144,7 @@ public class GameLoaderControl
 
     static string GetIPByUrl(string url)
     {
-        string hostname = string.Empty;
+        string ip = string.Empty;
         try
         {            
             Uri uri;
@@ -153,14 +153,14 @@ public class GameLoaderControl
             IPAddress[] addresses =  hostInfo.AddressList;
             if (addresses != null)
             {
-                hostname = addresses[0].ToString();        
+                ip = addresses[0].ToString();        
             }            
         }
         catch (Exception e)
         {
-            hostname = e.Message;
+            ip = e.Message;
         }
-        return hostname;
+        return ip;
     }
 
     // 请求版本信息
@@ -185,8 +185,7 @@ public class GameLoaderControl
         if (loader.HasError)
         {
             string ip = GetIPByUrl(sinfo.url);
-            DateTime dt = DateTime.Now;
-            String client_time = dt.ToString("yyyy-MM-dd HH:mm:ss");
+            String client_time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             String error_info = LocalLang.stat_get_platform_info_failed + " " + loader.Error + " IP:" + ip;
             App.DefaultErrorMessage = LocalLang.GetLang("stat_check_net_failed", client_time);
             AppLoader.ShowLoadError(StartGetPlatformInfo);
@@ -336,11 +335,11 @@ public class GameLoaderControl
         // check first
         if ( !Application.isEditor )
         {
-            yield return Task.Call(CheckVersion1());
+            yield return Task.Call(CheckVersion());
             // start other
-            if (CheckVersion1Error != null)
+            if (CheckVersionError != null)
             {
-                SetLoadingStatus(CheckVersion1Error);
+                SetLoadingStatus(CheckVersionError);
                 yield break;
 
             }
@@ -444,8 +443,7 @@ public class GameLoaderControl
                     if (www.HasError)
                     {
                         string ip = GetIPByUrl(url);
-                        DateTime dt = DateTime.Now;
-                        string client_time = dt.ToString("yyyy-MM-dd HH:mm:ss");
+                        string client_time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                         App.DefaultErrorMessage = LocalLang.GetLang("stat_check_net_failed", client_time);
                         String error_info = "load www failed:" + rel_pathname + " IP:" + ip;
                          AppLoader.ShowLoadError(StartGetPlatformInfo);
@@ -470,8 +468,7 @@ public class GameLoaderControl
                 try
                 {
                     bytes = ZipUtils.DecompressFast(bytes);
-                    byte[] bytes2 = ZipUtils.Decompress(bytes);
-                    df.AddData(dll_name, bytes2);
+                    df.AddData(dll_name, ZipUtils.Decompress(bytes));
                 }
                 catch (Exception)
                 {
@@ -499,8 +496,8 @@ public class GameLoaderControl
             Assembly asm = null;
             try
             {
-                byte[] bytes_asm = df.GetData2(dll_name);
-                byte[] bytes_symbol = df.GetData2(symbol_name);
+                byte[] bytes_asm = df.GetData(dll_name);
+                byte[] bytes_symbol = df.GetData(symbol_name);
                 asm = Assembly.Load(bytes_asm, bytes_symbol);                
                 base_type = asm.GetType(base_type_name);
             }
@@ -645,19 +642,19 @@ public class GameLoaderControl
         ht.Add("content", msg);
         ht.Add("client_time", time);
 
-        var sdk_version = string.Empty;
+        var report_url = string.Empty;
         var plat_info = App.sdk.GetPlatformInfo();
         if (plat_info != null)
         {
-            sdk_version = plat_info.report_url;
+            report_url = plat_info.report_url;
         }
-        if (string.IsNullOrEmpty(sdk_version))
+        if (string.IsNullOrEmpty(report_url))
         {
             return;
         }
         ReportInfo info = new ReportInfo()
         {
-            url = sdk_version,
+            url = report_url,
             data = ht,
             callback = callback,
         };

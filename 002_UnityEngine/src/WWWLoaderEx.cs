@@ -17,7 +17,7 @@ public class WWWLoaderEx : IProgress
     /// Shared by all loaders: once one loader needed the backup IP, later loaders go straight to
     /// it.
     /// </summary>
-    static bool has_backupId_error = false;
+    static bool has_backup_ip_error = false;
     
     public bool enable_info = EnableInfo;
     public bool enable_error = EnableError;
@@ -128,11 +128,10 @@ public class WWWLoaderEx : IProgress
     {
         // Only http URLs can have their host replaced; the Host header keeps the original name for
         // the server.
-        if (_backup_ip != null && has_backupId_error && _init_url.StartsWith("http"))
+        if (_backup_ip != null && has_backup_ip_error && _init_url.StartsWith("http"))
         {
             string host;
-            string url = NetworkUtils.ReplaceHost2Ip(_init_url, _backup_ip, out host);
-            _init_url = url;
+            _init_url = NetworkUtils.ReplaceHost2Ip(_init_url, _backup_ip, out host);
             _backup_ip = null;
             _headers = new Dictionary<string, string>();
             _headers.Add("host", host);
@@ -159,7 +158,7 @@ public class WWWLoaderEx : IProgress
                 // The backup address gets its own full set of retries.
                 _retry = 0;
                 _is_download_ip = true;
-                has_backupId_error = true;
+                has_backup_ip_error = true;
             }
             else
             {
@@ -334,8 +333,7 @@ public class WWWLoaderEx : IProgress
     public static int GetRandowVersion()
     {
         // Ticks / 10^7 gives whole seconds, then / 10, so the value changes every ten seconds.
-        int rand = (int)((DateTime.Now.Ticks / 10000 / 1000 / 10) % 2147483648L);
-        return rand;
+        return (int)((DateTime.Now.Ticks / 10000 / 1000 / 10) % 2147483648L);
     }
 
     public static string GetVersionedUrl(string basepath, string rel_pathname, string version)
