@@ -19,13 +19,13 @@ public static class ScreenUtils
 				return;
 			
 			// Example: a 2560x1440 screen gives 1920/2560 = 0.75, so 1920x1080.
-			float times = ((float)w)/((float)Screen.width);
+			float times = (float)w/Screen.width;
 			if(times>1)
 			{
 				times = 1;
 			}
 			
-			int h = Mathf.RoundToInt(((float)Screen.height)*times);
+			int h = Mathf.RoundToInt(Screen.height*times);
 			
 			_now_width = w; 
 			_now_height = h;
